@@ -1,0 +1,35 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace EllaRel.DataAccess
+{
+    class FilterDependencyList : SortedList<long, bool>
+    {
+        /// <summary>
+        /// Tokens are comma separated ids, and a "!" marks an id as excluded. For example "12,!7"
+        /// gives 7=false and 12=true. Empty input gives an empty list, and a repeated id throws.
+        /// </summary>
+        public FilterDependencyList(string ds)
+        {
+            if (ds.Length > 0)
+            {
+                string[] tokens = ds.Split(',');
+
+                foreach (string s in tokens)
+                {
+                    string str = s;
+                    bool Include = true;
+
+                    if (s.Contains('!'))
+                    {
+                        Include = false;
+                        str = s.Replace("!", "");
+                    }
+
+                    Add(Convert.ToInt64(str), Include);
+                }
+            }
+        }
+    }
+}
