@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 
-using Alvolix.General;
-using Alvolix.General.Registry;
-using EllaRel.Storage;
 using EllaRel.Storage.Base;
 using ICSharpCode.SharpZipLib.Zip;
 using System.Data.SqlClient;

@@ -8,7 +8,6 @@ using System.Globalization;
 using System.IO;
 using System.Reflection;
 using Alvolix.Utils;
-using Alvolix.Windows;
 
 namespace EllaRel.DataAccess
 {
@@ -562,10 +561,10 @@ namespace EllaRel.DataAccess
 
         // symbol version without suspended bar volume option
         public static (OperationResult, List<RecOHLC> records) GetData(string symbol,
-            DateTime fromDate = default(DateTime), DateTime toDate = default(DateTime),
-            PaddingType paddingSetting = PaddingType.PaddingNone,
-            AdjustmentType stockPriceVolumeAdjustmentSetting = AdjustmentType.UnadjustedPriceAndVolume,
-            int limit = -1, string interval = "D", bool showIncompleteBar = true)
+            DateTime fromDate, DateTime toDate,
+            PaddingType paddingSetting,
+            AdjustmentType stockPriceVolumeAdjustmentSetting,
+            int limit, string interval, bool showIncompleteBar)
         {
             if (!_ellaRelAPIavailable)
             {
@@ -576,10 +575,10 @@ namespace EllaRel.DataAccess
 
         // original version passes in AssetId
         public static (OperationResult, List<RecOHLC> records) GetData(int assetId,
-            DateTime fromDate = default(DateTime), DateTime toDate = default(DateTime),
-            PaddingType paddingSetting = PaddingType.PaddingNone,
-            AdjustmentType stockPriceVolumeAdjustmentSetting = AdjustmentType.UnadjustedPriceAndVolume,
-            int limit = -1, string interval = "D", bool showIncompleteBar = true)
+            DateTime fromDate, DateTime toDate,
+            PaddingType paddingSetting,
+            AdjustmentType stockPriceVolumeAdjustmentSetting,
+            int limit, string interval, bool showIncompleteBar)
         {
             if (!_ellaRelAPIavailable)
             {

@@ -7,9 +7,6 @@ using System.Windows.Forms;
 using ICSharpCode.SharpZipLib.BZip2;
 using ICSharpCode.SharpZipLib.Tar;
 using ICSharpCode.SharpZipLib.Zip;
-using Alvolix.General;
-using Alvolix.General.Registry;
-using EllaRel.Storage;
 
 namespace EllaRel.DataAccess
 {
@@ -88,8 +85,8 @@ namespace EllaRel.DataAccess
         {
             // AdjustmentType.NoAdjustment is what makes this series unadjusted. Changing it would
             // turn the close values into adjusted prices under the same method name.
-            var rv = GetData(assetId, fromDate: fromDate, toDate: toDate, paddingSetting: paddingSetting, adjustType: AdjustmentType.NoAdjustment, limit: limit, interval: interval);
-            var res = rv.result;
+            var rv = GetData(assetId, fromDate: fromDate, toDate: toDate, paddingSetting: paddingSetting, stockPriceVolumeAdjustmentSetting: AdjustmentType.NoAdjustment, limit: limit, interval: interval);
+            var res = rv.Item1;
             var r = rv.Item2;
             // Capacity is set to the source count, because at most one output row is produced per
             // input bar.
@@ -181,7 +178,7 @@ namespace EllaRel.DataAccess
         }
 
 
-        public static (OperationResult result, List<RecIndicator> data) GetValidDates(int assetId, DateTime fromDate = default(DateTime), DateTime toDate = default(DateTime), PaddingType paddingSetting = PaddingType.None, int limit = -1, string interval = "D", bool showIncompleteBar = true)
+        public static (OperationResult _result, List<RecIndicator> _data) GetValidDates(int assetId, DateTime fromDate = default(DateTime), DateTime toDate = default(DateTime), PaddingType paddingSetting = PaddingType.None, int limit = -1, string interval = "D", bool showIncompleteBar = true)
         {
             if (!_ellaRelAPIavailable)
             {
@@ -197,8 +194,8 @@ namespace EllaRel.DataAccess
         {
             // Dates come from the unadjusted OHLC series, so valid dates are exactly the bars that
             // GetData returns for the given range, padding and interval.
-            var rv = GetData(assetId, fromDate: fromDate, toDate: toDate, paddingSetting: paddingSetting, adjustType: AdjustmentType.NoAdjustment, limit: limit, interval: interval);
-            var res = rv.result;
+            var rv = GetData(assetId, fromDate: fromDate, toDate: toDate, paddingSetting: paddingSetting, stockPriceVolumeAdjustmentSetting: AdjustmentType.NoAdjustment, limit: limit, interval: interval);
+            var res = rv.Item1;
             var rx = rv.Item2;
             // On failure the data is an empty list rather than null, and the failing result code
             // is passed through unchanged.

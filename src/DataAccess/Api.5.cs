@@ -1,14 +1,11 @@
 using ICSharpCode.SharpZipLib.Zip;
 using EllaRel.DataAccess.Properties;
-using EllaRel.Formats;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Microsoft.Win32;
-using Alvolix.General.Log;
-using Alvolix.General.Version;
 
 namespace EllaRel.DataAccess
 {

@@ -11,14 +11,12 @@ using System.Windows.Forms;
 using System.Data.SQLite;
 using System.Data.Common;
 using Microsoft.Win32;
-using Alvolix.General;
 using System.Security.Cryptography;
 using System.Drawing.Design;
 using System.Collections.Concurrent;
 using ICSharpCode.SharpZipLib.Zip;
 using System.Diagnostics;
 using Alvolix.Utils;
-using EllaRel.Storage;
 using EllaRel.DataAccess;
 
 namespace EllaRel.DataAccess {
@@ -578,7 +576,6 @@ namespace EllaRel.DataAccess {
 			AppendToAPILog("Assembly location: " + System.Reflection.Assembly.GetExecutingAssembly().Location, false);
 			AppendToAPILog("App exe: " + System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName, false);
 			AppendToAPILog("NGDB Path: " + ngdbPath, false);
-			LU();
 			globalNgdbPath = ngdbPath;
 			WatchlistPath = Path.Combine(ngdbPath, "Configuration", "Watchlists");
 

@@ -1,4 +1,3 @@
-using EllaRel.Storage.Base;
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;

@@ -1,11 +1,8 @@
 using System;
-using Alvolix.General.Registry;
 using System.Collections.Generic;
 using ICSharpCode.SharpZipLib.Zip;
-using Alvolix.General;
 
 using EllaRel.WatchListLibrary;
-using EllaRel.Storage.DataAccess;
 using System.Windows.Forms;
 
 namespace EllaRel.DataAccess

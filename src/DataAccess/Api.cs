@@ -41,15 +41,15 @@ namespace EllaRel.DataAccess
 
 		private static readonly object _apiUsageLock = new object();
 
-		private static Dictionary<int, ApiUsage> _apiAssetIdUsage = null;
+		private static Dictionary<int, ApiUsage> _apiAssetIdUsage = new Dictionary<int, ApiUsage>();
 
-		private static Dictionary<string, ApiUsage> _apiAppUsage = null;
+		private static Dictionary<string, ApiUsage> _apiAppUsage = new Dictionary<string, ApiUsage>();
 
-		private static string[] au_hicindexnames;
+		private static string[] au_hicindexnames = { "ASX20", "ASX50", "ASX100", "ASX200", "ASX300", "AllOrds" };
 
-		private static string[] ca_hicindexnames;
+		private static string[] ca_hicindexnames = { "TSX60", "TSXComposite" };
 
-		private static string[] us_hicindexnames;
+		private static string[] us_hicindexnames = { "SP500", "SP400", "SP600", "SP1500", "NASDAQ100", "DJIA", "Russell1000", "Russell2000", "Russell3000" };
 
 		private static int intflavour;
 		private static int codemaploadedEditionID;
@@ -61,9 +61,9 @@ namespace EllaRel.DataAccess
 
 		private static string logpath;
 
-		private static ConcurrentDictionary<string, long> statsCalls;
+		private static ConcurrentDictionary<string, long> statsCalls = new ConcurrentDictionary<string, long>();
 
-		private static ConcurrentDictionary<string, double> statsTimes;
+		private static ConcurrentDictionary<string, double> statsTimes = new ConcurrentDictionary<string, double>();
 
 		static object codeMapLock = new object();
 
@@ -80,13 +80,13 @@ namespace EllaRel.DataAccess
 		
 		public static uint UpdaterMessageID;
 
-		private static string NDUMessagename;
+		private static string NDUMessagename = "NDU_UPDATER_MESSAGE";
 
 		/// <summary>
 		/// Keys fix which databases can be opened. A null value stays until GetDBBaseFor opens that
 		/// database.
 		/// </summary>
-		private static Dictionary<Database, DBBase> dbList;
+		private static Dictionary<Database, DBBase> dbList = new Dictionary<Database, DBBase>();
 
 		internal static EditionCollection Editions;
 
@@ -683,16 +683,16 @@ namespace EllaRel.DataAccess
 		}
 
 		[System.Obsolete("GetUnadjustedDividendList without specifying showUpcomingDividends is obsolete - please add the showUpcomingDividends to your call")]
-		public static (OperationResult result, List<DividendInfo> dividends) GetUnadjustedDividendList(string symbol, DateTime startDate = new DateTime(),
-			DateTime endDate = new DateTime())
+		public static (OperationResult result, List<DividendInfo> dividends) GetUnadjustedDividendList(string symbol, DateTime startDate,
+			DateTime endDate)
 		{
 			// Forwards with showUpcomingDividends set to false.
 			return GetUnadjustedDividendList(symbol, startDate, endDate, false);
 		}
 
 		[System.Obsolete("GetUnadjustedDividendList without specifying showUpcomingDividends is obsolete - please add the showUpcomingDividends to your call")]
-		public static (OperationResult result, List<DividendInfo> dividends) GetUnadjustedDividendList(int assetId, DateTime startDate = new DateTime(),
-			DateTime endDate = new DateTime())
+		public static (OperationResult result, List<DividendInfo> dividends) GetUnadjustedDividendList(int assetId, DateTime startDate,
+			DateTime endDate)
 		{
 			return GetUnadjustedDividendList(assetId, startDate, endDate, false);
 		}

@@ -5,7 +5,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Text;
 using System.Data.SQLite;
-using EllaRel.Storage;
 
 namespace EllaRel.DataAccess
 {

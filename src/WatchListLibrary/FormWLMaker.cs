@@ -1488,7 +1488,7 @@ namespace EllaRel.WatchListLibrary
                 return;
             }
             Security s = e.Item.RowObject as Security;
-            Tuple<string, string> sector = EllaRel.DataAccess.Api.GetBusinessSummary(s.AssetId);
+            var sector = EllaRel.DataAccess.Api.GetBusinessSummary(s.AssetId);
             var busSummary = sector.Item2;
             // A summary starting with "n/a", in any case, counts as no data.
             if(busSummary.ToLower().StartsWith("n/a"))

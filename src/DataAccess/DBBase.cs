@@ -1,0 +1,185 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SQLite;
+using System.IO;
+using System.Linq;
+using Nis.Tools;
+
+namespace EllaRel.DataAccess
+{
+	/// <summary>
+	/// One database of the data folder: core_&lt;db&gt;.ngdb (GetCoreCon) and its cobra files.
+	/// </summary>
+	internal partial class DBBase
+	{
+		/// <summary>Bytes per record of the cobra data files: price bars and dilutions.</summary>
+		internal const int PriceRecordSize = 68, DilutionRecordSize = 20;
+
+		private readonly string folder;
+		private readonly Database db;
+
+		/// <summary>
+		/// Opens core_&lt;db&gt;.ngdb in ngdbPath. databaseIsValid tells whether its asset table
+		/// can be read; DBLoaded is Cobra when the price and dilution files are whole records.
+		/// </summary>
+		internal DBBase(string ngdbPath, Database db)
+		{
+			folder = ngdbPath;
+			this.db = db;
+			// No limit unless the registry value dbfd gives this database a first date.
+			minStartDate = new DateTime(1900, 1, 1);
+			string core = Path.Combine(ngdbPath, "core_" + db + ".ngdb");
+			if (!File.Exists(core))
+				return;
+			GetCoreCon = new SQLiteConnection("Data Source=" + core + ";version=3");
+			try
+			{
+				GetCoreCon.Open();
+				new SQLiteCommand("SELECT count(*) FROM asset", GetCoreCon).ExecuteScalar();
+				databaseIsValid = true;
+			}
+			catch (Exception ex)
+			{
+				Api.AppendToAPILog("Could not open " + core + ": " + ex.Message, false);
+				return;
+			}
+			if (CobraFilesValid("price", PriceRecordSize) && CobraFilesValid("dilutions", DilutionRecordSize) && File.Exists(CobraFile("databaseinfo")))
+				DBLoaded = TypeOfPriceDatabase.Cobra;
+		}
+
+		internal bool databaseIsValid { get; private set; }
+		internal DateTime minStartDate { get; set; }
+		internal TypeOfPriceDatabase DBLoaded { get; private set; }
+		internal DateTime NextEdition { get; set; }
+		internal SQLiteConnection GetCoreCon { get; private set; }
+
+		internal void Close()
+		{
+			GetCoreCon?.Close();
+			GetCoreCon?.Dispose();
+		}
+
+		private string CobraFile(string kind) => Path.Combine(folder, db + "." + kind + ".cobra");
+
+		private bool CobraFilesValid(string kind, int recordSize)
+		{
+			var index = new FileInfo(CobraFile(kind + ".index"));
+			var data = new FileInfo(CobraFile(kind + ".data"));
+			return index.Exists && data.Exists && File.Exists(CobraFile(kind + ".bloxindex")) && index.Length % 12 == 0 && data.Length % recordSize == 0;
+		}
+
+		/// <summary>
+		/// The records of one asset in &lt;db&gt;.&lt;kind&gt;.data.cobra (kind "price" or "dilutions",
+		/// recordSize PriceRecordSize or DilutionRecordSize), found by binary search in the index
+		/// file {int32 assetId, int32 first record, int32 count}, ascending assetId. count is 0 and
+		/// the reader empty when the asset has none.
+		/// </summary>
+		internal BinaryReader ReadCobra(string kind, int assetId, int recordSize, out int count)
+		{
+			count = 0;
+			int first = 0;
+			using (var index = new BinaryReader(new FileStream(CobraFile(kind + ".index"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+			{
+				long lo = 0, hi = index.BaseStream.Length / 12 - 1;
+				while (lo <= hi)
+				{
+					long mid = (lo + hi) / 2;
+					index.BaseStream.Position = mid * 12;
+					int id = index.ReadInt32();
+					if (id < assetId)
+						lo = mid + 1;
+					else if (id > assetId)
+						hi = mid - 1;
+					else
+					{
+						first = index.ReadInt32();
+						count = index.ReadInt32();
+						break;
+					}
+				}
+			}
+			var buffer = new byte[count * recordSize];
+			if (count > 0)
+			{
+				using (var data = new FileStream(CobraFile(kind + ".data"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+				{
+					data.Position = (long)first * recordSize;
+					if (data.Read(buffer, 0, buffer.Length) != buffer.Length)
+						throw new EndOfStreamException(CobraFile(kind + ".data"));
+				}
+			}
+			return new BinaryReader(new MemoryStream(buffer));
+		}
+
+		/// <summary>A cobra date (int32 yyyyMMdd).</summary>
+		internal static DateTime CobraDate(int yyyymmdd) => new DateTime(yyyymmdd / 10000, yyyymmdd / 100 % 100, yyyymmdd % 100);
+
+		private const string AssetColumns = "SELECT assetid,symbol,name,statuscode,shortname,issuerid,pcode FROM asset ";
+
+		private List<T> ReadAssets<T>(string where, object value = null) where T : AssetInfo, new()
+		{
+			var cmd = new SQLiteCommand(AssetColumns + where, GetCoreCon);
+			if (value != null)
+				cmd.Parameters.AddWithValue("@v", value);
+			var list = new List<T>();
+			NGTable t = new NGTable(cmd);
+			while (!t.EOF)
+			{
+				var a = new T { AssetId = t.FieldAsInt64(0), Symbol = t.FieldAsString(1), Name = t.FieldAsString(2), StatusCode = t.FieldAsInteger(3) };
+				if (a is AssetInfoAdv adv)
+				{
+					adv.ShortName = t.FieldAsString(4);
+					adv.IssuerId = t.FieldAsInteger(5);
+					adv.PCode = t.FieldAsInt64(6);
+				}
+				list.Add(a);
+				t.Next();
+			}
+			t.Close();
+			return list;
+		}
+
+		internal List<AssetInfo> GetAssetList() => ReadAssets<AssetInfo>("ORDER BY assetid");
+
+		internal List<AssetInfoAdv> GetAdvancedAssetList() => ReadAssets<AssetInfoAdv>("ORDER BY assetid");
+
+		internal AssetInfo GetAssetInfo(int assetId) => ReadAssets<AssetInfo>("WHERE assetid=@v", assetId).FirstOrDefault();
+
+		internal AssetInfo GetAssetInfo(string symbol) => ReadAssets<AssetInfo>("WHERE symbol=@v", symbol).FirstOrDefault();
+
+		/// <summary>
+		/// Adds the asset's short name, issuer, product bits, asset types and the extent of its
+		/// price history; info keeps the defaults when the asset is not in this database.
+		/// </summary>
+		internal void PopulateAssetInfoEx(ref AssetInfoEx info)
+		{
+			int assetId = (int)info.Basic.AssetId;
+			var adv = ReadAssets<AssetInfoAdv>("WHERE assetid=@v", assetId).FirstOrDefault();
+			if (adv == null)
+				return;
+			info.ShortName = adv.ShortName;
+			info.IssuerId = adv.IssuerId;
+			info.PCode = adv.PCode;
+			info.AssetTypes = GetAssetTypeCollection(assetId);
+			using (var bars = ReadCobra("price", assetId, PriceRecordSize, out int count))
+			{
+				info.RecordCount = count;
+				if (count == 0)
+					return;
+				info.FirstDate = CobraDate(bars.ReadInt32());
+				bars.BaseStream.Position = (long)(count - 1) * PriceRecordSize;
+				info.LastDate = CobraDate(bars.ReadInt32());
+			}
+		}
+
+		internal AssetTypeCollection GetAssetTypeCollection(int assetId)
+		{
+			var cmd = new SQLiteCommand("SELECT basetype,subtype1,subtype2,subtype3 FROM asset WHERE assetid=@id", GetCoreCon);
+			cmd.Parameters.AddWithValue("@id", assetId);
+			NGTable t = new NGTable(cmd);
+			AssetTypeCollection types = t.EOF ? null : new AssetTypeCollection { BaseType = t.FieldAsInteger(0), Subtype1 = t.FieldAsInteger(1), Subtype2 = t.FieldAsInteger(2), Subtype3 = t.FieldAsInteger(3) };
+			t.Close();
+			return types;
+		}
+	}
+}

@@ -1,0 +1,45 @@
+using System;
+using System.Reflection;
+using System.Windows.Forms;
+
+namespace EllaRel.WatchListLibrary
+{
+	/// <summary>The tab control of the filter panel.</summary>
+	public class TabControlEx : TabControl
+	{
+		public TabControlEx()
+		{
+			DoubleBuffered = true;
+		}
+
+		/// <summary>Mono's TabControl reads SelectedTab on Enter, which throws while it has no pages.</summary>
+		protected override void OnEnter(EventArgs e)
+		{
+			if (TabCount > 0)
+				base.OnEnter(e);
+		}
+	}
+
+	public static class ControlExtensions
+	{
+		/// <summary>Turns the protected DoubleBuffered property of any control on or off.</summary>
+		public static void DoubleBuffered(this Control control, bool enabled)
+		{
+			typeof(Control).GetProperty("DoubleBuffered", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(control, enabled, null);
+		}
+	}
+
+	/// <summary>A default watchlist of the bundles and whether the user keeps it; saved in useralvolixwatchlist.set.</summary>
+	[Serializable]
+	public class EnabledAlvolixWatchlists
+	{
+		public EnabledAlvolixWatchlists(string wlName, bool enabled)
+		{
+			WLName = wlName;
+			Enabled = enabled;
+		}
+
+		public string WLName { get; }
+		public bool Enabled { get; set; }
+	}
+}
