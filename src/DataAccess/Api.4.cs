@@ -90,7 +90,7 @@ namespace EllaRel.DataAccess
             var r = rv.Item2;
             // Capacity is set to the source count, because at most one output row is produced per
             // input bar.
-            var r2 = new List<RecIndicator>(r.Count);
+            var r2 = new List<RecIndicator>(r?.Count ?? 0);
             if (res.IsSuccess())
             {
                 // Each element is cast to RecOHLC, and only Date and Close are kept. Open, high,
