@@ -95,16 +95,31 @@ namespace EllaRel.DataAccess
 		public override string ToString() => string.Format(CultureInfo.InvariantCulture, "{0:yyyy-MM-dd} O {1} H {2} L {3} C {4} V {5}", Date, Open, High, Low, Close, Volume);
 	}
 
+	/// <summary>One dividend: ex date, pay date (null when not known), cash per share (unadjusted), DividendType id (1 ordinary, 2 special).</summary>
 	public class DividendInfo
 	{
+		public DateTime ExDate { get; set; }
+		public DateTime? PayDate { get; set; }
+		public double Amount { get; set; }
+		public int DividendType { get; set; }
+		public override string ToString() => string.Format(CultureInfo.InvariantCulture, "{0:yyyy-MM-dd} {1} type {2} pay {3:yyyy-MM-dd}", ExDate, Amount, DividendType, PayDate);
 	}
 
+	/// <summary>The dividends of one ex date added up (ordinary and special); PayDate the latest of theirs.</summary>
 	public class AggregatedDividendInfo
 	{
+		public DateTime ExDate { get; set; }
+		public DateTime? PayDate { get; set; }
+		public double Amount { get; set; }
 	}
 
+	/// <summary>One capital event as stored: dilutiontype id (1, 2 dividends: Value cash per share; 10, 11 split, consolidation: Value new shares per old).</summary>
 	public class DilutionInfo
 	{
+		public DateTime ExDate { get; set; }
+		public DateTime? PayDate { get; set; }
+		public int DilutionType { get; set; }
+		public double Value { get; set; }
 	}
 
 	/// <summary>A date as the updater writes it (yyyyMMdd).</summary>
