@@ -83,9 +83,15 @@ namespace Alvolix.Utils
 
 	public static class NgRegUtils
 	{
-		/// <summary>The value item of root\section, or defVal when the key or the value is missing.</summary>
+		private static readonly object regLock = new object();
+
+		/// <summary>
+		/// The value item of root\section, or defVal when the key or the value is missing. One read at
+		/// a time: Mono's registry, read from several threads at once, sometimes misses the key.
+		/// </summary>
 		public static object readRegValue(Microsoft.Win32.RegistryKey root, string section, string item, object defVal)
 		{
+			lock (regLock)
 			using (var regkey = root.OpenSubKey(section))
 			{
 				return regkey?.GetValue(item, defVal) ?? defVal;
