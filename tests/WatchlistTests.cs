@@ -80,7 +80,7 @@ namespace EllaRel.Tests
 			Assert.Equal(new[] { "CPRZ", "TNDR.ca" }, Symbols(miners));
 			Assert.Equal(new[] { "CPRZ", "TNDR.ca" }, Rebuilt(miners));
 			Assert.Contains("s1.gicscode/100=151040", miners.SqlText);
-			Assert.Equal(new[] { "$USXENGY", "$USXSOFT" }, Rebuilt(Get("Industry Indices")));
+			Assert.Equal(new[] { "$USXENGY", "$USXENGYTR", "$USXSOFT", "$USXSOFTTR", "$USXTECH", "$USXTECHTR" }, Rebuilt(Get("Industry Indices")));
 			Assert.Equal(new[] { "GLVD" }, Rebuilt(Get("US Delisted")));
 			Assert.Equal(new[] { "ARVX", "BLQN", "CPRZ", "DWLT", "EMBQ" }, Rebuilt(Get("US Stocks")));
 
