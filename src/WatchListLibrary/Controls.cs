@@ -20,6 +20,15 @@ namespace EllaRel.WatchListLibrary
 		}
 	}
 
+	/// <summary>Windows keeps a form at least its MinimumSize when code sets its size (Init sets a saved size, 0x0 at first); Mono does not.</summary>
+	internal partial class FormWLMaker
+	{
+		protected override void SetBoundsCore(int x, int y, int width, int height, BoundsSpecified specified)
+		{
+			base.SetBoundsCore(x, y, Math.Max(width, MinimumSize.Width), Math.Max(height, MinimumSize.Height), specified);
+		}
+	}
+
 	public static class ControlExtensions
 	{
 		/// <summary>Turns the protected DoubleBuffered property of any control on or off.</summary>

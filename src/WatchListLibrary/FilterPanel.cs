@@ -702,6 +702,8 @@ namespace EllaRel.WatchListLibrary
         private void PaintBorderlessGroupBox(Object sender, PaintEventArgs p)
         {
             GroupBox box = (GroupBox)sender;
+            // Mono still paints a box that adjustControls has removed from the panel (Windows parks it unseen).
+            if (box.Parent == null) return;
             p.Graphics.Clear(box.Parent.BackColor);
             p.Graphics.DrawString(box.Text, box.Font, Brushes.Black, 0, 0);
         }

@@ -411,8 +411,8 @@ namespace EllaRel.WatchListLibrary
 					{
 						foreach (Watchlist wl in watchlists)
 						{
-							// NavID -2 marks the node as a watchlist, and its NavidSelected text
-							// is what timerTv2_Tick compares with Dbs. If the call fails or
+							// NavID -2 marks the node as a watchlist, and its name is what
+							// timerTv2_Tick looks up. If the call fails or
 							// returns nothing, the folder expands to an empty list.
 							watchlistItems.Add(new NavTreeItem(-2, wl.Name, wl.NavidSelected.ToString(), -1, "", "", false));
 
@@ -813,7 +813,7 @@ namespace EllaRel.WatchListLibrary
 				{
 					foreach (Watchlist wl in watchlists)
 					{
-						if(wl.NavidSelected.ToString() == navTreeItem.Dbs)
+						if(wl.Name == navTreeItem.Description)
 						{
 							watchlist = wl;
 							break;

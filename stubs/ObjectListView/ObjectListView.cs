@@ -149,6 +149,9 @@ public class ObjectListView : ListView, ISupportInitialize
         View = View.Details;
         OwnerDraw = true;
         VirtualMode = true;
+        // Windows selects a row on a click anywhere in its first column; Mono only on its text's measured
+        // width from x=2 (missing the tree's indent). Every list here has one column or sets this anyway.
+        FullRowSelect = true;
         HeaderControl = new HeaderControl(this);
         tipTimer.Tick += (s, e) => ShowTip();
         if (HeaderControl.Ctl != null)
