@@ -16,9 +16,11 @@ namespace Example
 		static void Main()
 		{
 			Application.EnableVisualStyles();
-			var main = new Form { Text = "Watchlists", Size = new Size(1100, 700) };
+			var main = new Form { Text = "Watchlists", Size = new Size(1240, 820), StartPosition = FormStartPosition.CenterScreen };
 			var status = new Label { Dock = DockStyle.Bottom, Height = 24, Text = Api.DatabasesOpenedOK ? "Pick a security in the selector." : "No data folder: run the updater stand-in first." };
-			var split = new SplitContainer { Dock = DockStyle.Fill, SplitterDistance = 450 };
+			// Sized before the splitter is placed: the library keeps its width, the selector gets the rest.
+			var split = new SplitContainer { Size = main.ClientSize, FixedPanel = FixedPanel.Panel1, SplitterDistance = 380 };
+			split.Dock = DockStyle.Fill;
 			split.Panel1.Controls.Add(new WatchlistLibraryUserControl { Dock = DockStyle.Fill });
 			if (Api.DatabasesOpenedOK)
 			{

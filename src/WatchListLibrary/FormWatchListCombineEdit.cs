@@ -99,6 +99,9 @@ namespace EllaRel.WatchListLibrary
             this.inPageLoad = true;
             this.combineType = combType;
             this.InitializeComponent();
+            // Mono creates the binding context on the first combo edit and ends that edit with an
+            // empty value; made here, before any edit, it leaves the Included/Excluded cells alone.
+            this.BindingContext = new BindingContext();
             Application.DoEvents();
             if (this.combineType == WatchListCombineType.Intersection)
                 this.rdoIntersection.Checked = true;
