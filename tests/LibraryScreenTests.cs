@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows.Forms;
 using EllaRel.DataAccess;
 using EllaRel.WatchListLibrary;
@@ -197,7 +198,7 @@ namespace EllaRel.Tests
 		}
 
 		[Fact]
-		public void J17_DefaultsDeletesUntickedListsRemembersThemAndRestoresTicked()
+		public void J17_DefaultsDeleteUntickedListsAndRememberTheChoice()
 		{
 			string au = Wl("AU Stocks.wld"), set = Wl("useralvolixwatchlist.set");
 			byte[] original = File.ReadAllBytes(au);
@@ -220,11 +221,11 @@ namespace EllaRel.Tests
 					Assert.False(File.Exists(au));
 					Assert.DoesNotContain(Rows(screen), r => r.StartsWith("AU Stocks"));
 
-					// The choice is remembered; ticking the list again restores it from its bundle.
+					// The choice is remembered; ticking the list again records it, for the next data update to return it.
 					Click(host, screen, "btnNew", null, defaults, toggleAu);
 					Assert.Equal("AU Stocks-,Industry Indices+,US Stocks+,US Tech+", shown);
-					Assert.Equal(new[] { "KRBX.au", "WTLM.au" }, Symbols("AU Stocks"));
-					Assert.Contains("AU Stocks/Dynamic/2", Rows(screen));
+					using (var stream = File.OpenRead(set))
+						Assert.True(((List<EnabledAlvolixWatchlists>)new BinaryFormatter().Deserialize(stream)).Single(w => w.WLName == "AU Stocks").Enabled);
 				}
 				finally
 				{

@@ -29,9 +29,6 @@ namespace EllaRel.WatchListLibrary
 
         private List<EnabledAlvolixWatchlists> userEnabledWL = new List<EnabledAlvolixWatchlists>();
 
-        /// <summary>The bundle (zip file and entry) each listed watchlist comes from.</summary>
-        private Dictionary<string, (string zip, string entry)> bundleOfWL = new Dictionary<string, (string zip, string entry)>();
-
         /// <summary>
         /// Only these types are accepted when reading the settings file. Any other type named in
         /// the stream throws SerializationException.
@@ -155,7 +152,6 @@ namespace EllaRel.WatchListLibrary
                                 }
 
                                 clbAlvolixWLs.Items.Add(filenameWithoutExt, enabling);
-                                bundleOfWL[filenameWithoutExt] = (file, filenames);
                             }
                         }
                     }
@@ -375,7 +371,6 @@ namespace EllaRel.WatchListLibrary
                 if (clbAlvolixWLs.GetItemChecked(i))
                 {
                     enableStateToSAve = true;
-                    restoreMissingWL(clbAlvolixWLs.Items[i].ToString());
                 }
                 else
                 {
@@ -459,26 +454,6 @@ namespace EllaRel.WatchListLibrary
         }
 
 
-        /// <summary>Extracts a ticked list that is missing from the Watchlists folder out of its bundle.</summary>
-        private void restoreMissingWL(string name)
-        {
-            string wlFileWithoutExt = Path.Combine(Api.WatchlistPath, name);
-            if (File.Exists(wlFileWithoutExt + ".wld") || File.Exists(wlFileWithoutExt + ".wls") || !bundleOfWL.TryGetValue(name, out var b))
-                return;
-            try
-            {
-                using (ZipFile zFile = new ZipFile(b.zip))
-                using (Stream s = zFile.GetInputStream(zFile.GetEntry(b.entry)))
-                using (Stream o = File.Create(Path.Combine(Api.WatchlistPath, Path.GetFileName(b.entry))))
-                    s.CopyTo(o);
-                UpdateWatchlistConstituents.RefreshTextfiles(name);
-            }
-            catch (Exception x)
-            {
-                Console.WriteLine(x.ToString());
-            }
-        }
-
         /// <summary>
         /// Any check change after loading enables OK, even one that restores the original state.
         /// </summary>
@@ -540,7 +515,7 @@ namespace EllaRel.WatchListLibrary
             this.label1.Size = new System.Drawing.Size(327, 66);
             this.label1.TabIndex = 27;
             this.label1.Text = "Untick a watchlist to remove it from the Library.\r\n\r\nRe-ticking a watchlist will " +
-    "return it to the Library.";
+    "return it with the next data update.";
             // 
             // clbAlvolixWLs
             // 

@@ -31,7 +31,6 @@ namespace EllaRel.WatchListLibrary
 		private Button btnNew;
 		private Button btnEdit;
 		private Button btnDelete;
-		private Button btnRefresh;
 		private List<Watchlist> watchlists = new List<Watchlist>();
 
 		public WatchlistLibraryUserControl()
@@ -171,7 +170,6 @@ namespace EllaRel.WatchListLibrary
 			this.btnNew = new Button();
 			this.btnEdit = new Button();
 			this.btnDelete = new Button();
-			this.btnRefresh = new Button();
 			this.panelButtons.SuspendLayout();
 			this.SuspendLayout();
 			this.colName.Text = "Watchlist";
@@ -193,11 +191,11 @@ namespace EllaRel.WatchListLibrary
 			this.panelButtons.Dock = DockStyle.Bottom;
 			this.panelButtons.Height = 35;
 			this.panelButtons.Padding = new Padding(0, 3, 0, 0);
-			this.panelButtons.Controls.AddRange(new Control[] { this.btnNew, this.btnEdit, this.btnDelete, this.btnRefresh });
+			this.panelButtons.Controls.AddRange(new Control[] { this.btnNew, this.btnEdit, this.btnDelete });
 			int tab = 1;
 			foreach (var (b, name, text, click) in new (Button, string, string, EventHandler)[] {
 				(this.btnNew, "btnNew", "New...", this.btnNew_Click), (this.btnEdit, "btnEdit", "Edit...", this.btnEdit_Click),
-				(this.btnDelete, "btnDelete", "Delete", this.btnDelete_Click), (this.btnRefresh, "btnRefresh", "Refresh", (s, e) => RefreshList()) })
+				(this.btnDelete, "btnDelete", "Delete", this.btnDelete_Click) })
 			{
 				b.Name = name;
 				b.Text = text;

@@ -5,6 +5,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization.Formatters.Binary;
+using EllaRel.WatchListLibrary;
 using ICSharpCode.SharpZipLib.Zip;
 using Database = EllaRel.Storage.Base.Enumerations.Database;
 
@@ -94,7 +96,13 @@ namespace Updater
 				["Energy Package.wlh"] = WatchlistFile(100, "17,101", ids(a => a.Db == Database.StocksUSA && a.StatusCode < 100 && sector(a) == 10)),
 				["Core Picks.wlc"] = WatchlistFile(0, "", tech.Union(miners).Except(industryIndices), ("US Tech", true), ("NA Miners", true), ("Industry Indices", false)),
 			};
-			foreach (var f in files)
+			// A default list the user unticked (useralvolixwatchlist.set) is not written again; a ticked one comes back.
+			string set = Path.Combine(Folder, "Configuration", "Watchlists", "useralvolixwatchlist.set");
+			var unticked = new List<string>();
+			if (File.Exists(set))
+				using (var stream = File.OpenRead(set))
+					unticked = ((List<EnabledAlvolixWatchlists>)new BinaryFormatter().Deserialize(stream)).Where(w => !w.Enabled).Select(w => w.WLName).ToList();
+			foreach (var f in files.Where(f => !unticked.Contains(Path.GetFileNameWithoutExtension(f.Key))))
 				File.WriteAllBytes(Path.Combine(Folder, "Configuration", "Watchlists", f.Key), f.Value);
 
 			// Default-watchlist bundles; N is the product bit mask (US 4, AU 1) the user's plastupdate must hold.
