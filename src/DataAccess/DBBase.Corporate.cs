@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Data.SQLite;
 using System.Linq;
 
 namespace EllaRel.DataAccess
@@ -12,27 +11,6 @@ namespace EllaRel.DataAccess
 	internal partial class DBBase
 	{
 		private readonly Dictionary<ClassificationScheme, Dictionary<int, string>> preloadedClassifications = new Dictionary<ClassificationScheme, Dictionary<int, string>>();
-
-		/// <summary>Rows of a query on core_&lt;db&gt;.ngdb, the values bound to its ? parameters in order.</summary>
-		private List<object[]> CorporateRows(string sql, params object[] values)
-		{
-			var rows = new List<object[]>();
-			using (var cmd = new SQLiteCommand(sql, GetCoreCon))
-			{
-				foreach (var v in values)
-					cmd.Parameters.Add(new SQLiteParameter { Value = v });
-				using (var r = cmd.ExecuteReader())
-				{
-					while (r.Read())
-					{
-						var row = new object[r.FieldCount];
-						r.GetValues(row);
-						rows.Add(row);
-					}
-				}
-			}
-			return rows;
-		}
 
 		private static int DateKey(DateTime d) => d.Year * 10000 + d.Month * 100 + d.Day;
 
@@ -66,7 +44,7 @@ namespace EllaRel.DataAccess
 		/// <summary>The asset's classification code (ICB 8 digits, GICS 10); "" when it has none.</summary>
 		internal (OperationResult, string) GetClassification(int assetId, ClassificationScheme cs, ClassificationResult res)
 		{
-			var rows = CorporateRows("SELECT code FROM classification WHERE assetid=? AND scheme=?", assetId, cs.ToString());
+			var rows = Rows("SELECT code FROM classification WHERE assetid=? AND scheme=?", assetId, cs.ToString());
 			return (OperationResult.Success, rows.Count == 0 ? "" : Convert.ToString(rows[0][0]));
 		}
 
@@ -77,7 +55,7 @@ namespace EllaRel.DataAccess
 			{
 				if (doRefresh || !preloadedClassifications.TryGetValue(cs, out var codes))
 				{
-					codes = CorporateRows("SELECT assetid,code FROM classification WHERE scheme=?", cs.ToString())
+					codes = Rows("SELECT assetid,code FROM classification WHERE scheme=?", cs.ToString())
 						.ToDictionary(r => Convert.ToInt32(r[0]), r => Convert.ToString(r[1]));
 					preloadedClassifications[cs] = codes;
 				}
@@ -104,7 +82,7 @@ namespace EllaRel.DataAccess
 		/// </summary>
 		internal (OperationResult, string) CorrespondingIndustryIndex(int index, int ttntrsuffix, int level, ClassificationScheme scheme, string classval, int ttntr)
 		{
-			var rows = CorporateRows("SELECT a.symbol FROM industryindex i JOIN asset a ON a.assetid=i.assetid WHERE i.family=? AND i.ttntrsuffix=? AND i.level=? AND i.scheme=? AND i.code=? AND i.ttntr=?",
+			var rows = Rows("SELECT a.symbol FROM industryindex i JOIN asset a ON a.assetid=i.assetid WHERE i.family=? AND i.ttntrsuffix=? AND i.level=? AND i.scheme=? AND i.code=? AND i.ttntr=?",
 				index, ttntrsuffix, level, scheme.ToString(), classval, ttntr);
 			if (rows.Count > 0)
 				return (OperationResult.Success, Convert.ToString(rows[0][0]));
@@ -173,15 +151,13 @@ namespace EllaRel.DataAccess
 					list.Add(new RecIndicator(date, close == 0 ? 0 : 100 * sum / close));
 				}
 			}
-			if (limit >= 0 && list.Count > limit)
-				list.RemoveRange(0, list.Count - limit);
-			return (OperationResult.Success, list);
+			return (OperationResult.Success, Last(list, limit));
 		}
 
 		/// <summary>The latest value of a named field (table fundamentals) and its date; ErrorAccessingItem when the asset has none.</summary>
 		internal (OperationResult, double?, DateTime?) GetFundamentalsData(int assetId, string field)
 		{
-			var rows = CorporateRows("SELECT value,date FROM fundamentals WHERE assetid=? AND field=? ORDER BY date DESC LIMIT 1", assetId, field);
+			var rows = Rows("SELECT value,date FROM fundamentals WHERE assetid=? AND field=? ORDER BY date DESC LIMIT 1", assetId, field);
 			if (rows.Count == 0)
 			{
 				var result = OperationResult.ErrorAccessingItem;
@@ -197,7 +173,7 @@ namespace EllaRel.DataAccess
 		/// </summary>
 		internal (OperationResult, List<RecIndicator>) GetIndexConstituentTimeSeries(int assetId, string indexName, List<RecIndicator> validDates)
 		{
-			var periods = CorporateRows("SELECT fromdate,todate FROM indexmember WHERE assetid=? AND indexname=?", assetId, indexName)
+			var periods = Rows("SELECT fromdate,todate FROM indexmember WHERE assetid=? AND indexname=?", assetId, indexName)
 				.Select(r => (from: Convert.ToInt32(r[0]), to: Convert.ToInt32(r[1]))).ToList();
 			var list = validDates.Select(v =>
 			{
@@ -207,19 +183,11 @@ namespace EllaRel.DataAccess
 			return (OperationResult.Success, list);
 		}
 
-		/// <summary>Per valid date 1 when it is a padded day (no bar of the asset), else 0.</summary>
+		/// <summary>Per valid date 1 when it is a padded day, else 0.</summary>
 		internal (OperationResult, List<RecIndicator>) GetPaddingStatusTimeSeries(int assetId, List<RecIndicator> validDates, PaddingType paddingSetting)
 		{
-			var bars = new HashSet<int>();
-			using (var r = ReadCobra("price", assetId, PriceRecordSize, out int count))
-			{
-				for (int i = 0; i < count; i++)
-				{
-					r.BaseStream.Position = (long)i * PriceRecordSize;
-					bars.Add(r.ReadInt32());
-				}
-			}
-			return (OperationResult.Success, validDates.Select(v => new RecIndicator(v.Date, bars.Contains(DateKey(v.Date)) ? 0 : 1)).ToList());
+			// The valid dates are the asset's own bars (only PaddingType.None exists): none is padded.
+			return (OperationResult.Success, validDates.ConvertAll(v => new RecIndicator(v.Date, 0)));
 		}
 
 		/// <summary>

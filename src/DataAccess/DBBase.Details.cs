@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Data.SQLite;
 using System.Globalization;
-using System.IO;
 
 namespace EllaRel.DataAccess
 {
@@ -17,62 +15,50 @@ namespace EllaRel.DataAccess
 	internal partial class DBBase
 	{
 		private const string Detail = "SELECT {0} FROM asset a LEFT JOIN assetdetail d ON d.assetid=a.assetid LEFT JOIN exchange e ON e.exchangeid=d.exchangeid";
-		private const string Market = "SELECT {0} FROM futuresmarket fm JOIN issuerfuturesdetail ifd ON fm.futuresmarketid = ifd.futuresmarketid JOIN asset a ON a.issuerid = ifd.issuerid WHERE a.assetid=@k";
+		private const string Market = "SELECT {0} FROM futuresmarket fm JOIN issuerfuturesdetail ifd ON fm.futuresmarketid = ifd.futuresmarketid JOIN asset a ON a.issuerid = ifd.issuerid WHERE a.assetid=?";
 		private const string Session = "SELECT {0} FROM futurescontract c JOIN futuressession s ON s.sessionsymbol=c.sessionsymbol";
-		private const string Contract = "SELECT {0} FROM asset a LEFT JOIN futurescontract c ON c.assetid=a.assetid WHERE a.assetid=@k";
+		private const string Contract = "SELECT {0} FROM asset a LEFT JOIN futurescontract c ON c.assetid=a.assetid WHERE a.assetid=?";
 
 		/// <summary>Filled on first use and on doRefresh: asset id to exchange full name, and contract id to session name.</summary>
 		private Dictionary<int, string> exchangeNamesFull, sessionNames;
 
-		/// <summary>The first column of sql's first row (@k = key): (notFound, null) without a row, else Success and the value (null for NULL).</summary>
-		private static (OperationResult, object) Value(SQLiteConnection con, string sql, object key, OperationResult notFound)
+		/// <summary>The first column of sql's first row (? = key): (notFound, null) without a row, else Success and the value (null for NULL).</summary>
+		private (OperationResult, object) Value(string sql, object key, OperationResult notFound)
 		{
-			var cmd = new SQLiteCommand(sql, con);
-			cmd.Parameters.AddWithValue("@k", key);
-			using (var r = cmd.ExecuteReader())
-				return r.Read() ? (OperationResult.Success, r.IsDBNull(0) ? null : r.GetValue(0)) : (notFound, null);
+			var rows = Rows(sql, key);
+			return rows.Count == 0 ? (notFound, null) : (OperationResult.Success, Convert.IsDBNull(rows[0][0]) ? null : rows[0][0]);
 		}
 
 		private (OperationResult, string) Text(string sql, object key, OperationResult notFound, string missing = null)
 		{
-			var (res, v) = Value(GetCoreCon, sql, key, notFound);
+			var (res, v) = Value(sql, key, notFound);
 			return (res, v == null ? missing : Convert.ToString(v, CultureInfo.InvariantCulture));
 		}
 
 		/// <summary>A number is never made up: a NULL gives ErrorAccessingItem and 0.</summary>
 		private (OperationResult, double) Number(string sql, object key, OperationResult notFound)
 		{
-			var (res, v) = Value(GetCoreCon, sql, key, notFound);
+			var (res, v) = Value(sql, key, notFound);
 			return v == null ? (res.IsSuccess() ? OperationResult.ErrorAccessingItem : res, 0.0) : (res, Convert.ToDouble(v));
 		}
 
-		private (OperationResult, string) AssetText(int assetId, string column, string missing = null) => Text(string.Format(Detail, column) + " WHERE a.assetid=@k", assetId, OperationResult.ErrorAccessingItem, missing);
+		private (OperationResult, string) AssetText(int assetId, string column, string missing = null) => Text(string.Format(Detail, column) + " WHERE a.assetid=?", assetId, OperationResult.ErrorAccessingItem, missing);
 
-		private (OperationResult, string) SessionText(int assetId, string column) => Text(string.Format(Session, column) + " WHERE c.assetid=@k", assetId, OperationResult.ErrorAccessingItem);
+		private (OperationResult, string) SessionText(int assetId, string column) => Text(string.Format(Session, column) + " WHERE c.assetid=?", assetId, OperationResult.ErrorAccessingItem);
 
 		private (OperationResult, double) MarketNumber(int assetId, string column) => Number(string.Format(Market, column), assetId, OperationResult.ErrorAccessingItem);
 
-		private (OperationResult, double) MarketNumber(string futuresMarketSymbol, string column) => Number("SELECT " + column + " FROM futuresmarket WHERE symbol=@k", futuresMarketSymbol, OperationResult.AccessDenied);
+		private (OperationResult, double) MarketNumber(string futuresMarketSymbol, string column) => Number("SELECT " + column + " FROM futuresmarket WHERE symbol=?", futuresMarketSymbol, OperationResult.AccessDenied);
 
-		private List<string> Strings(string sql, object key = null)
-		{
-			var cmd = new SQLiteCommand(sql, GetCoreCon);
-			cmd.Parameters.AddWithValue("@k", key);
-			var list = new List<string>();
-			using (var r = cmd.ExecuteReader())
-				while (r.Read())
-					list.Add(r.GetString(0));
-			return list;
-		}
+		private List<string> Strings(string sql, params object[] values) => Rows(sql, values).ConvertAll(r => (string)r[0]);
 
 		private Dictionary<int, string> Preload(ref Dictionary<int, string> cache, bool doRefresh, string sql)
 		{
 			if (cache != null && !doRefresh)
 				return cache;
 			var all = new Dictionary<int, string>();
-			using (var r = new SQLiteCommand(sql, GetCoreCon).ExecuteReader())
-				while (r.Read())
-					all[r.GetInt32(0)] = r.IsDBNull(1) ? null : r.GetString(1);
+			foreach (var r in Rows(sql))
+				all[Convert.ToInt32(r[0])] = Convert.IsDBNull(r[1]) ? null : (string)r[1];
 			return cache = all;
 		}
 
@@ -96,7 +82,7 @@ namespace EllaRel.DataAccess
 
 		internal (OperationResult, string) GetFuturesMarketName(int assetId) => Text(string.Format(Market, "fm.name"), assetId, OperationResult.ErrorAccessingItem);
 
-		internal (OperationResult, string) GetFuturesMarketName(string futuresMarketSymbol) => Text("SELECT name FROM futuresmarket WHERE symbol=@k", futuresMarketSymbol, OperationResult.AccessDenied);
+		internal (OperationResult, string) GetFuturesMarketName(string futuresMarketSymbol) => Text("SELECT name FROM futuresmarket WHERE symbol=?", futuresMarketSymbol, OperationResult.AccessDenied);
 
 		internal (OperationResult, string) GetFuturesMarketSessionSymbol(int assetId) => SessionText(assetId, "s.sessionsymbol");
 
@@ -105,9 +91,9 @@ namespace EllaRel.DataAccess
 		internal (OperationResult, string) GetFuturesMarketSessionName(int assetId) => SessionText(assetId, "s.sessionname");
 
 		/// <summary>By session symbol: a market's sessions each have their own.</summary>
-		internal (OperationResult, string) GetFuturesMarketSessionType(string sessionSymbol) => Text("SELECT sessiontype FROM futuressession WHERE sessionsymbol=@k", sessionSymbol, OperationResult.AccessDenied);
+		internal (OperationResult, string) GetFuturesMarketSessionType(string sessionSymbol) => Text("SELECT sessiontype FROM futuressession WHERE sessionsymbol=?", sessionSymbol, OperationResult.AccessDenied);
 
-		internal (OperationResult, string) GetFuturesMarketSessionName(string sessionSymbol) => Text("SELECT sessionname FROM futuressession WHERE sessionsymbol=@k", sessionSymbol, OperationResult.AccessDenied);
+		internal (OperationResult, string) GetFuturesMarketSessionName(string sessionSymbol) => Text("SELECT sessionname FROM futuressession WHERE sessionsymbol=?", sessionSymbol, OperationResult.AccessDenied);
 
 		internal (OperationResult, string) GetFuturesMarketSessionNamePRELOADED(int assetId, bool doRefresh)
 		{
@@ -122,9 +108,9 @@ namespace EllaRel.DataAccess
 		/// <summary>The symbols of the session's contracts in asset id order.</summary>
 		internal (OperationResult, List<string>) GetFuturesMarketSessionContracts(string sessionSymbol)
 		{
-			if (!Value(GetCoreCon, "SELECT 1 FROM futuressession WHERE sessionsymbol=@k", sessionSymbol, OperationResult.AccessDenied).Item1.IsSuccess())
+			if (!Value("SELECT 1 FROM futuressession WHERE sessionsymbol=?", sessionSymbol, OperationResult.AccessDenied).Item1.IsSuccess())
 				return (OperationResult.AccessDenied, null);
-			return (OperationResult.Success, Strings("SELECT a.symbol FROM futurescontract c JOIN asset a ON a.assetid=c.assetid WHERE c.sessionsymbol=@k ORDER BY a.assetid", sessionSymbol));
+			return (OperationResult.Success, Strings("SELECT a.symbol FROM futurescontract c JOIN asset a ON a.assetid=c.assetid WHERE c.sessionsymbol=? ORDER BY a.assetid", sessionSymbol));
 		}
 
 		internal (OperationResult, string) GetExchangeName(int assetId) => AssetText(assetId, "e.exchangename");
@@ -153,17 +139,14 @@ namespace EllaRel.DataAccess
 
 		internal (OperationResult, string) GetSubType3(int assetId) => AssetTypeName(assetId, "subtype3");
 
-		/// <summary>The name (core.ngdb's assettype) of the asset's type in column; null for none (0).</summary>
+		/// <summary>The name (Api.GetAssetTypeList: core.ngdb's assettype) of the asset's type in column; null for none (0).</summary>
 		private (OperationResult, string) AssetTypeName(int assetId, string column)
 		{
-			var (res, id) = Value(GetCoreCon, "SELECT " + column + " FROM asset WHERE assetid=@k", assetId, OperationResult.ErrorAccessingItem);
+			var (res, id) = Value("SELECT " + column + " FROM asset WHERE assetid=?", assetId, OperationResult.ErrorAccessingItem);
 			if (!res.IsSuccess() || id == null || Convert.ToInt32(id) == 0)
 				return (res, null);
-			using (var core = new SQLiteConnection("Data Source=" + Path.Combine(folder, "core.ngdb") + ";version=3"))
-			{
-				core.Open();
-				return ((OperationResult, string))Value(core, "SELECT assettypename FROM assettype WHERE assettypeid=@k", id, OperationResult.ErrorAccessingItem);
-			}
+			var type = Api.GetAssetTypeList()?.Find(t => t.AssetTypeId == Convert.ToInt32(id));
+			return type == null ? (OperationResult.ErrorAccessingItem, null) : (OperationResult.Success, type.AssetTypeName);
 		}
 
 		internal (OperationResult, DateTime?) GetFirstNoticeDate(int assetId) => ContractDate(assetId, "c.firstnoticedate");
@@ -173,7 +156,7 @@ namespace EllaRel.DataAccess
 
 		private (OperationResult, DateTime?) ContractDate(int assetId, string column)
 		{
-			var (res, v) = Value(GetCoreCon, string.Format(Contract, column), assetId, OperationResult.ErrorAccessingItem);
+			var (res, v) = Value(string.Format(Contract, column), assetId, OperationResult.ErrorAccessingItem);
 			return (res, v == null ? (DateTime?)null : CobraDate(Convert.ToInt32(v)));
 		}
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace EllaRel.DataAccess
 {
@@ -17,13 +18,12 @@ namespace EllaRel.DataAccess
 		/// zeroSuspended zeroes the volume of a suspended bar: one with no trade, whose open, high,
 		/// low and close are all the previous close carried forward.
 		/// </summary>
-		private List<RecOHLC> ReadBars(int assetId, DateTime fromDate, DateTime toDate, AdjustmentType adjustment, bool zeroSuspended, out DateTime lastStored)
+		private List<RecOHLC> ReadBars(int assetId, DateTime fromDate, DateTime toDate, AdjustmentType adjustment, bool zeroSuspended)
 		{
 			if (fromDate < minStartDate)
 				fromDate = minStartDate;
 			if (toDate == default(DateTime))
 				toDate = DateTime.MaxValue;
-			lastStored = DateTime.MinValue;
 			var bars = new List<RecOHLC>();
 			double previousClose = double.NaN;
 			using (var r = ReadCobra("price", assetId, PriceRecordSize, out int count))
@@ -34,33 +34,25 @@ namespace EllaRel.DataAccess
 					if (zeroSuspended && b.Open == previousClose && b.High == previousClose && b.Low == previousClose && b.Close == previousClose)
 						b.Volume = 0;
 					previousClose = b.Close;
-					lastStored = b.Date;
 					if (b.Date >= fromDate && b.Date <= toDate)
 						bars.Add(b);
 				}
 			}
 			if (adjustment != AdjustmentType.Capital || bars.Count == 0)
 				return bars;
-			using (var r = ReadCobra("dilutions", assetId, DilutionRecordSize, out int count))
+			foreach (var c in ReadDilutionRecords(assetId).Where(IsCapitalRecord))
 			{
-				for (int i = 0; i < count; i++)
+				if (c.Value <= 0)
+					continue;
+				foreach (var b in bars)
 				{
-					DateTime exDate = CobraDate(r.ReadInt32());
-					int type = r.ReadInt32();
-					double factor = r.ReadDouble();
-					r.ReadInt32();
-					if ((type != 10 && type != 11) || factor <= 0)
-						continue;
-					foreach (var b in bars)
-					{
-						if (b.Date >= exDate)
-							break;
-						b.Open /= factor;
-						b.High /= factor;
-						b.Low /= factor;
-						b.Close /= factor;
-						b.Volume *= factor;
-					}
+					if (b.Date >= c.ExDate)
+						break;
+					b.Open /= c.Value;
+					b.High /= c.Value;
+					b.Low /= c.Value;
+					b.Close /= c.Value;
+					b.Volume *= c.Value;
 				}
 			}
 			return bars;
@@ -76,14 +68,15 @@ namespace EllaRel.DataAccess
 		/// <summary>
 		/// Period bars from the daily bars: the first open, highest high, lowest low, last close,
 		/// summed volume and the last aux values, dated by the period's last daily bar. The last
-		/// period has not ended when the data (to toDate) stops before the period's last weekday;
-		/// showIncompleteBar false drops it. limit keeps the last bars (-1: all).
+		/// period has not ended when toDate (Api's GetDataWorker has cut it to the last stored bar)
+		/// is before the period's last weekday; showIncompleteBar false drops it. limit keeps the
+		/// last bars (-1: all).
 		/// </summary>
 		private (OperationResult, List<RecOHLC>) GetPeriodData(Func<DateTime, DateTime> periodStart, Func<DateTime, DateTime> nextPeriod, int assetId, DateTime fromDate, DateTime toDate, AdjustmentType adjustment, int limit, bool showIncompleteBar, bool forceZeroVolumeOnSuspendedBars)
 		{
 			var periods = new List<RecOHLC>();
 			DateTime start = DateTime.MinValue;
-			var bars = ReadBars(assetId, fromDate, toDate, adjustment, forceZeroVolumeOnSuspendedBars, out DateTime lastStored);
+			var bars = ReadBars(assetId, fromDate, toDate, adjustment, forceZeroVolumeOnSuspendedBars);
 			foreach (var b in bars)
 			{
 				RecOHLC p = periods.Count == 0 ? null : periods[periods.Count - 1];
@@ -107,7 +100,7 @@ namespace EllaRel.DataAccess
 				DateTime lastDay = nextPeriod(start).AddDays(-1);
 				while (lastDay.DayOfWeek == DayOfWeek.Saturday || lastDay.DayOfWeek == DayOfWeek.Sunday)
 					lastDay = lastDay.AddDays(-1);
-				if ((toDate == default(DateTime) || toDate > lastStored ? lastStored : toDate) < lastDay)
+				if (toDate < lastDay)
 					periods.RemoveAt(periods.Count - 1);
 			}
 			return (OperationResult.Success, Last(periods, limit));
@@ -122,7 +115,7 @@ namespace EllaRel.DataAccess
 
 		internal (OperationResult, List<RecOHLC>) GetData(int assetId, DateTime fromDate, DateTime toDate, PaddingType paddingSetting, AdjustmentType adjustment, int limit, bool showIncompleteBar, bool forceZeroVolumeOnSuspendedBars)
 		{
-			return (OperationResult.Success, Last(ReadBars(assetId, fromDate, toDate, adjustment, forceZeroVolumeOnSuspendedBars, out _), limit));
+			return (OperationResult.Success, Last(ReadBars(assetId, fromDate, toDate, adjustment, forceZeroVolumeOnSuspendedBars), limit));
 		}
 
 		/// <summary>Weeks run Monday to Sunday.</summary>
@@ -149,12 +142,12 @@ namespace EllaRel.DataAccess
 		/// <summary>The number of daily bars GetData returns for the range.</summary>
 		internal (OperationResult, int) GetRecordCount(int assetId, DateTime fromDate, DateTime toDate, PaddingType paddingSetting)
 		{
-			return (OperationResult.Success, ReadBars(assetId, fromDate, toDate, AdjustmentType.NoAdjustment, false, out _).Count);
+			return (OperationResult.Success, ReadBars(assetId, fromDate, toDate, AdjustmentType.NoAdjustment, false).Count);
 		}
 
 		internal (OperationResult, List<RecIndicator>) GetAux1TimeSeries(int assetId, CobraDateTimeRecordstatus fromDate, CobraDateTimeRecordstatus toDate, PaddingType paddingSetting, int limit)
 		{
-			var list = ReadBars(assetId, fromDate.DateTime, toDate.DateTime, AdjustmentType.NoAdjustment, false, out _).ConvertAll(b => new RecIndicator(b.Date, b.Aux1));
+			var list = ReadBars(assetId, fromDate.DateTime, toDate.DateTime, AdjustmentType.NoAdjustment, false).ConvertAll(b => new RecIndicator(b.Date, b.Aux1));
 			return (OperationResult.Success, Last(list, limit));
 		}
 
@@ -164,13 +157,10 @@ namespace EllaRel.DataAccess
 		/// </summary>
 		private (OperationResult, DateTime) QuotedDate(int assetId, bool first, int fromEnd)
 		{
-			using (var r = ReadCobra("price", assetId, PriceRecordSize, out int count))
-			{
-				if (count <= fromEnd)
-					return (OperationResult.ErrorAccessingItem, DateTime.MaxValue);
-				r.BaseStream.Position = first ? 0 : (long)(count - 1 - fromEnd) * PriceRecordSize;
-				return (OperationResult.Success, CobraDate(r.ReadInt32()));
-			}
+			CobraRange("price", assetId, out int start, out int count);
+			if (count <= fromEnd)
+				return (OperationResult.ErrorAccessingItem, DateTime.MaxValue);
+			return (OperationResult.Success, PriceDates(first ? start : (long)start + count - 1 - fromEnd)[0]);
 		}
 
 		internal (OperationResult, DateTime) GetSecondLastQuotedDate(int assetId) => QuotedDate(assetId, false, 1);
@@ -182,7 +172,7 @@ namespace EllaRel.DataAccess
 		/// <summary>The first and last date and the number of the daily bars GetData returns from the start; MinValue dates without bars.</summary>
 		internal void GetFirstdateLastdateReccount(int assetId, out DateTime firstDate, out DateTime lastDate, out int recordCount, PaddingType padtype, AdjustmentType adjtype)
 		{
-			var bars = ReadBars(assetId, default(DateTime), default(DateTime), adjtype, false, out _);
+			var bars = ReadBars(assetId, default(DateTime), default(DateTime), adjtype, false);
 			recordCount = bars.Count;
 			firstDate = recordCount == 0 ? DateTime.MinValue : bars[0].Date;
 			lastDate = recordCount == 0 ? DateTime.MinValue : bars[recordCount - 1].Date;

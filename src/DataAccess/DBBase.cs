@@ -35,7 +35,7 @@ namespace EllaRel.DataAccess
 			try
 			{
 				GetCoreCon.Open();
-				new SQLiteCommand("SELECT count(*) FROM asset", GetCoreCon).ExecuteScalar();
+				Rows("SELECT 1 FROM asset LIMIT 1");
 				databaseIsValid = true;
 			}
 			catch (Exception ex)
@@ -69,15 +69,13 @@ namespace EllaRel.DataAccess
 		}
 
 		/// <summary>
-		/// The records of one asset in &lt;db&gt;.&lt;kind&gt;.data.cobra (kind "price" or "dilutions",
-		/// recordSize PriceRecordSize or DilutionRecordSize), found by binary search in the index
-		/// file {int32 assetId, int32 first record, int32 count}, ascending assetId. count is 0 and
-		/// the reader empty when the asset has none.
+		/// Where the records of one asset lie in &lt;db&gt;.&lt;kind&gt;.data.cobra (kind "price" or
+		/// "dilutions"), found by binary search in the index file {int32 assetId, int32 first record,
+		/// int32 count}, ascending assetId; count is 0 when the asset has none.
 		/// </summary>
-		internal BinaryReader ReadCobra(string kind, int assetId, int recordSize, out int count)
+		internal void CobraRange(string kind, int assetId, out int first, out int count)
 		{
-			count = 0;
-			int first = 0;
+			first = count = 0;
 			using (var index = new BinaryReader(new FileStream(CobraFile(kind + ".index"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
 			{
 				long lo = 0, hi = index.BaseStream.Length / 12 - 1;
@@ -98,6 +96,15 @@ namespace EllaRel.DataAccess
 					}
 				}
 			}
+		}
+
+		/// <summary>
+		/// The asset's records of &lt;db&gt;.&lt;kind&gt;.data.cobra (recordSize PriceRecordSize or
+		/// DilutionRecordSize); count is 0 and the reader empty when it has none.
+		/// </summary>
+		internal BinaryReader ReadCobra(string kind, int assetId, int recordSize, out int count)
+		{
+			CobraRange(kind, assetId, out int first, out count);
 			var buffer = new byte[count * recordSize];
 			if (count > 0)
 			{
@@ -111,31 +118,68 @@ namespace EllaRel.DataAccess
 			return new BinaryReader(new MemoryStream(buffer));
 		}
 
+		/// <summary>The dates (each record's first int32) of the given records of &lt;db&gt;.price.data.cobra.</summary>
+		private DateTime[] PriceDates(params long[] records)
+		{
+			using (var data = new BinaryReader(new FileStream(CobraFile("price.data"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+				return Array.ConvertAll(records, r =>
+				{
+					data.BaseStream.Position = r * PriceRecordSize;
+					return CobraDate(data.ReadInt32());
+				});
+		}
+
 		/// <summary>A cobra date (int32 yyyyMMdd).</summary>
 		internal static DateTime CobraDate(int yyyymmdd) => new DateTime(yyyymmdd / 10000, yyyymmdd / 100 % 100, yyyymmdd % 100);
 
 		private const string AssetColumns = "SELECT assetid,symbol,name,statuscode,shortname,issuerid,pcode FROM asset ";
 
-		private List<T> ReadAssets<T>(string where, object value = null) where T : AssetInfo, new()
+		/// <summary>A command on core_&lt;db&gt;.ngdb, the values bound to its ? parameters in order.</summary>
+		private SQLiteCommand Command(string sql, object[] values)
 		{
-			var cmd = new SQLiteCommand(AssetColumns + where, GetCoreCon);
-			if (value != null)
-				cmd.Parameters.AddWithValue("@v", value);
-			var list = new List<T>();
-			NGTable t = new NGTable(cmd);
-			while (!t.EOF)
+			var cmd = new SQLiteCommand(sql, GetCoreCon);
+			foreach (var v in values)
+				cmd.Parameters.Add(new SQLiteParameter { Value = v });
+			return cmd;
+		}
+
+		/// <summary>The rows of a query on core_&lt;db&gt;.ngdb (Command), read whole; NULL is DBNull.</summary>
+		private List<object[]> Rows(string sql, params object[] values)
+		{
+			var rows = new List<object[]>();
+			using (var cmd = Command(sql, values))
+			using (var r = cmd.ExecuteReader())
 			{
-				var a = new T { AssetId = t.FieldAsInt64(0), Symbol = t.FieldAsString(1), Name = t.FieldAsString(2), StatusCode = t.FieldAsInteger(3) };
-				if (a is AssetInfoAdv adv)
+				while (r.Read())
 				{
-					adv.ShortName = t.FieldAsString(4);
-					adv.IssuerId = t.FieldAsInteger(5);
-					adv.PCode = t.FieldAsInt64(6);
+					var row = new object[r.FieldCount];
+					r.GetValues(row);
+					rows.Add(row);
 				}
-				list.Add(a);
-				t.Next();
 			}
-			t.Close();
+			return rows;
+		}
+
+		private List<T> ReadAssets<T>(string where, params object[] values) where T : AssetInfo, new()
+		{
+			var list = new List<T>();
+			using (var cmd = Command(AssetColumns + where, values))
+			{
+				NGTable t = new NGTable(cmd);
+				while (!t.EOF)
+				{
+					var a = new T { AssetId = t.FieldAsInt64(0), Symbol = t.FieldAsString(1), Name = t.FieldAsString(2), StatusCode = t.FieldAsInteger(3) };
+					if (a is AssetInfoAdv adv)
+					{
+						adv.ShortName = t.FieldAsString(4);
+						adv.IssuerId = t.FieldAsInteger(5);
+						adv.PCode = t.FieldAsInt64(6);
+					}
+					list.Add(a);
+					t.Next();
+				}
+				t.Close();
+			}
 			return list;
 		}
 
@@ -143,9 +187,9 @@ namespace EllaRel.DataAccess
 
 		internal List<AssetInfoAdv> GetAdvancedAssetList() => ReadAssets<AssetInfoAdv>("ORDER BY assetid");
 
-		internal AssetInfo GetAssetInfo(int assetId) => ReadAssets<AssetInfo>("WHERE assetid=@v", assetId).FirstOrDefault();
+		internal AssetInfo GetAssetInfo(int assetId) => ReadAssets<AssetInfo>("WHERE assetid=?", assetId).FirstOrDefault();
 
-		internal AssetInfo GetAssetInfo(string symbol) => ReadAssets<AssetInfo>("WHERE symbol=@v", symbol).FirstOrDefault();
+		internal AssetInfo GetAssetInfo(string symbol) => ReadAssets<AssetInfo>("WHERE symbol=?", symbol).FirstOrDefault();
 
 		/// <summary>
 		/// Adds the asset's short name, issuer, product bits, asset types and the extent of its
@@ -154,32 +198,26 @@ namespace EllaRel.DataAccess
 		internal void PopulateAssetInfoEx(ref AssetInfoEx info)
 		{
 			int assetId = (int)info.Basic.AssetId;
-			var adv = ReadAssets<AssetInfoAdv>("WHERE assetid=@v", assetId).FirstOrDefault();
+			var adv = ReadAssets<AssetInfoAdv>("WHERE assetid=?", assetId).FirstOrDefault();
 			if (adv == null)
 				return;
 			info.ShortName = adv.ShortName;
 			info.IssuerId = adv.IssuerId;
 			info.PCode = adv.PCode;
 			info.AssetTypes = GetAssetTypeCollection(assetId);
-			using (var bars = ReadCobra("price", assetId, PriceRecordSize, out int count))
-			{
-				info.RecordCount = count;
-				if (count == 0)
-					return;
-				info.FirstDate = CobraDate(bars.ReadInt32());
-				bars.BaseStream.Position = (long)(count - 1) * PriceRecordSize;
-				info.LastDate = CobraDate(bars.ReadInt32());
-			}
+			CobraRange("price", assetId, out int first, out int count);
+			info.RecordCount = count;
+			if (count == 0)
+				return;
+			var dates = PriceDates(first, (long)first + count - 1);
+			info.FirstDate = dates[0];
+			info.LastDate = dates[1];
 		}
 
 		internal AssetTypeCollection GetAssetTypeCollection(int assetId)
 		{
-			var cmd = new SQLiteCommand("SELECT basetype,subtype1,subtype2,subtype3 FROM asset WHERE assetid=@id", GetCoreCon);
-			cmd.Parameters.AddWithValue("@id", assetId);
-			NGTable t = new NGTable(cmd);
-			AssetTypeCollection types = t.EOF ? null : new AssetTypeCollection { BaseType = t.FieldAsInteger(0), Subtype1 = t.FieldAsInteger(1), Subtype2 = t.FieldAsInteger(2), Subtype3 = t.FieldAsInteger(3) };
-			t.Close();
-			return types;
+			var r = Rows("SELECT basetype,subtype1,subtype2,subtype3 FROM asset WHERE assetid=?", assetId).FirstOrDefault();
+			return r == null ? null : new AssetTypeCollection { BaseType = Convert.ToInt32(r[0]), Subtype1 = Convert.ToInt32(r[1]), Subtype2 = Convert.ToInt32(r[2]), Subtype3 = Convert.ToInt32(r[3]) };
 		}
 	}
 }

@@ -136,8 +136,6 @@ namespace EllaRel.WatchListLibrary
 		/// <summary>Deletes the selected list and its text export, unless a combined list includes it.</summary>
 		private void btnDelete_Click(object sender, EventArgs e)
 		{
-			if (lvWatchlists.SelectedItems.Count != 1)
-				return;
 			Watchlist wl = selectedWatchlists()[0];
 			List<string> names = null;
 			var users = FormWatchListManageDefaults.checkForDeleteAffectingCombinedWatchlists(wl.Name, ref names);
