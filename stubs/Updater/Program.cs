@@ -123,7 +123,7 @@ namespace Updater
 				}
 			}
 			WriteCodemap();
-			using (var key = Registry.CurrentUser.CreateSubKey(@"Software\Ndu\alvolix"))
+			using (var key = Registry.CurrentUser.CreateSubKey(EllaRel.DataAccess.NduApiGlobals.NduRegistryHive))
 			{
 				foreach (var v in RegistryValues)
 					key.SetValue(v.Key, v.Value, v.Value is int ? RegistryValueKind.DWord : RegistryValueKind.String);
@@ -201,35 +201,24 @@ namespace Updater
 		}
 
 		/// <summary>
-		/// codemap.cobra from the asset table of every core_&lt;db&gt;.ngdb: uint32 header (0), then per
-		/// asset: symbol, int32 assetId, int64 last update (yyyyMMdd of its last bar, 0 without
-		/// bars), db name, name, short name; strings as uint16 length and ASCII characters.
+		/// codemap.cobra from Assets, by database name and asset id (the order of the core_&lt;db&gt;.ngdb
+		/// files and their asset tables): uint32 header (0), then per asset: symbol, int32 assetId,
+		/// int64 last update (yyyyMMdd of its last bar, 0 without bars), db name, name, short name;
+		/// strings as uint16 length and ASCII characters.
 		/// </summary>
 		private void WriteCodemap()
 		{
 			using (var w = new BinaryWriter(File.Create(Path.Combine(Folder, "codemap.cobra")), Encoding.ASCII))
 			{
 				w.Write(0u);
-				foreach (var file in Directory.GetFiles(Folder, "core_*.ngdb").OrderBy(f => f, StringComparer.Ordinal))
+				foreach (var a in Assets.OrderBy(a => a.Db.ToString(), StringComparer.Ordinal).ThenBy(a => a.Id))
 				{
-					string db = Path.GetFileNameWithoutExtension(file).Substring(5);
-					using (var con = new SQLiteConnection("Data Source=" + file + ";version=3"))
-					{
-						con.Open();
-						using (var r = new SQLiteCommand("SELECT symbol,assetid,name,shortname FROM asset ORDER BY assetid", con).ExecuteReader())
-						{
-							while (r.Read())
-							{
-								int id = r.GetInt32(1);
-								WriteString(w, r.GetString(0));
-								w.Write(id);
-								w.Write(Bars.TryGetValue(id, out var bars) && bars.Count > 0 ? (long)Yyyymmdd(bars[bars.Count - 1].Date) : 0L);
-								WriteString(w, db);
-								WriteString(w, r.GetString(2));
-								WriteString(w, r.GetString(3));
-							}
-						}
-					}
+					WriteString(w, a.Symbol);
+					w.Write(a.Id);
+					w.Write(Bars.TryGetValue(a.Id, out var bars) && bars.Count > 0 ? (long)Yyyymmdd(bars[bars.Count - 1].Date) : 0L);
+					WriteString(w, a.Db.ToString());
+					WriteString(w, a.Name);
+					WriteString(w, a.ShortName);
 				}
 			}
 		}

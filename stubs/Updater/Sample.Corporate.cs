@@ -2,7 +2,6 @@
 // indices (with BLQN's dividends). Symbols, names and values are invented.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using EllaRel.DataAccess;
 using Database = EllaRel.Storage.Base.Enumerations.Database;
 
@@ -68,13 +67,10 @@ namespace Updater
 				new object[] { 1001, "MarketCap", 4.82e9, 20241231 }, new object[] { 1001, "SharesOutstanding", 3e8, 20241101 }, new object[] { 1004, "EPS", 0.85, 20240930 } })
 				Exec(us, "INSERT INTO fundamentals (assetid,field,value,date) VALUES (?,?,?,?)", f);
 
-			if (!Dilutions.TryGetValue(1002, out var blqn))
-				Dilutions[1002] = blqn = new List<Dilution>();
 			Func<int, int, int, double, int, DateTime, Dilution> div = (y, m, d, value, type, pay) => new Dilution { ExDate = new DateTime(y, m, d), Type = type, Value = value, PayDate = pay };
-			blqn.AddRange(new[] { div(2023, 6, 15, 0.25, 1, new DateTime(2023, 7, 6)), div(2023, 12, 15, 0.25, 1, new DateTime(2024, 1, 5)), div(2024, 6, 14, 0.27, 1, new DateTime(2024, 7, 5)),
-				div(2024, 12, 13, 0.27, 1, new DateTime(2025, 1, 3)), div(2024, 12, 13, 0.50, 2, new DateTime(2025, 1, 3)) });
-			blqn.Add(new Dilution { ExDate = DateTime.Today.AddDays(30), Type = 1, Value = 0.27, PayDate = DateTime.Today.AddDays(51) });
-			Dilutions[1002] = blqn.OrderBy(d => d.ExDate).ToList();
+			Dilutions[1002] = new List<Dilution> { div(2023, 6, 15, 0.25, 1, new DateTime(2023, 7, 6)), div(2023, 12, 15, 0.25, 1, new DateTime(2024, 1, 5)), div(2024, 6, 14, 0.27, 1, new DateTime(2024, 7, 5)),
+				div(2024, 12, 13, 0.27, 1, new DateTime(2025, 1, 3)), div(2024, 12, 13, 0.50, 2, new DateTime(2025, 1, 3)),
+				new Dilution { ExDate = DateTime.Today.AddDays(30), Type = 1, Value = 0.27, PayDate = DateTime.Today.AddDays(51) } };
 		}
 	}
 }
