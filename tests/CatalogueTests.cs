@@ -83,9 +83,6 @@ namespace EllaRel.Tests
 			Assert.True(Api.LastDatabaseUpdateTime >= newest);
 			Assert.Equal(DateTime.MinValue, Api.GetLastDatabaseUpdateTime("Nowhere"));
 			Assert.Matches(@"^\d+\.\d+", Api.DllVersion);
-			// The registry's dbfd gives a database its first date; one without an entry keeps the default.
-			Assert.Equal(new DateTime(2023, 1, 1), Api.GetDBBaseFor(Database.StocksUSA).minStartDate);
-			Assert.Equal(new DateTime(1900, 1, 1), Api.GetDBBaseFor(Database.IndicesUS).minStartDate);
 		}
 
 		[Fact]

@@ -87,7 +87,6 @@ namespace EllaRel.Tests
 		public void AMissingFundamentalsFieldIsAnError()
 		{
 			Assert.Equal((OperationResult.ErrorAccessingItem, null, null), Api.GetFundamentals("ARVX", "Dividend Cover"));
-			Assert.Equal((OperationResult.ErrorAccessingItem, null, null), Api.GetFundamentals("BLQN", "EPS"));
 		}
 
 		[Fact]

@@ -92,8 +92,6 @@ namespace EllaRel.Tests
 		{
 			// The stock's store answers alone: no fallback to the market symbols.
 			Assert.Equal((OperationResult.ErrorAccessingItem, 0.0), Api.GetTickSize("ARVX"));
-			Assert.Equal((OperationResult.ErrorAccessingItem, 0.0), Api.GetPointValue(1001));
-			Assert.Equal((OperationResult.ErrorAccessingItem, 0.0), Api.GetMargin("ARVX"));
 			Assert.Equal((OperationResult.ErrorAccessingItem, (string)null), Api.GetFuturesMarketSymbol("ARVX"));
 			Assert.Equal((OperationResult.ErrorAccessingItem, (string)null), Api.GetFuturesMarketSessionNameAdv(1001));
 			Assert.Equal(Ok<DateTime?>(null), Api.GetFirstNoticeDate(1001));

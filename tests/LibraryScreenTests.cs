@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using EllaRel.DataAccess;
 using EllaRel.WatchListLibrary;
 using Xunit;
+using static EllaRel.Tests.Helpers;
 
 namespace EllaRel.Tests
 {
@@ -14,70 +15,28 @@ namespace EllaRel.Tests
 	[Collection("data")]
 	public class LibraryScreenTests
 	{
-		static T Find<T>(Control root, string name) where T : Control => (T)root.Controls.Find(name, true).Single();
-
-		static void Press(Form f, string text) => f.Controls.Cast<Control>().OfType<Button>().Single(b => b.Text.Replace("&", "") == text).PerformClick();
-
 		static string Wl(string file) => Path.Combine(Api.WatchlistPath, file);
 
 		/// <summary>Shows the screen in a form and runs the test on it.</summary>
-		static void OnScreen(Action<Form, WatchlistLibraryUserControl> test)
+		static void OnScreen(Action<WatchlistLibraryUserControl> test)
 		{
 			using (var host = new Form { Width = 500, Height = 500 })
 			{
 				var screen = new WatchlistLibraryUserControl { Dock = DockStyle.Fill };
 				host.Controls.Add(screen);
 				host.Show();
-				test(host, screen);
+				test(screen);
 			}
 		}
 
 		/// <summary>Selects the named rows, then clicks the button and answers each dialog that comes up in turn with the next step.</summary>
-		static void Click(Form host, WatchlistLibraryUserControl screen, string button, string[] select, params Action<Form>[] steps)
+		static void Click(WatchlistLibraryUserControl screen, string button, string[] select, params Action<Form>[] steps)
 		{
 			var lv = Find<ListView>(screen, "lvWatchlists");
 			if (select != null)
 				foreach (ListViewItem item in lv.Items)
 					item.Selected = select.Contains(item.Text);
-			int next = 0;
-			Form last = host;
-			Exception failed = null;
-			int ticks = 0;
-			using (var timer = new Timer { Interval = 100 })
-			{
-				timer.Tick += (s, e) =>
-				{
-					Form top = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible);
-					// A dialog no step answers would block the test: close it after 20 s.
-					if (++ticks > 200 && top != null && top != host)
-					{
-						failed = failed ?? new TimeoutException("Unanswered dialog " + top.Text);
-						top.Close();
-					}
-					if (next < steps.Length && top != null && top != host && top != last)
-					{
-						last = top;
-						var step = steps[next++];
-						top.BeginInvoke((Action)(() =>
-						{
-							try
-							{
-								step(top);
-							}
-							catch (Exception x)
-							{
-								failed = failed ?? x;
-								top.Close();
-							}
-						}));
-					}
-				};
-				timer.Start();
-				Find<Button>(screen, button).PerformClick();
-			}
-			if (failed != null)
-				throw failed;
-			Assert.Equal(steps.Length, next);
+			Answering(() => Find<Button>(screen, button).PerformClick(), steps);
 		}
 
 		static string[] Rows(WatchlistLibraryUserControl screen) =>
@@ -86,28 +45,6 @@ namespace EllaRel.Tests
 		static Watchlist Combined(string name) => new Watchlist(Wl(name + ".wlc"), Watchlist.WLLoadType.Fast);
 
 		static string Members(Watchlist wl) => wl.CombineMethod + ":" + string.Join(",", wl.CombinedWatchlists.Select(c => c.Name + (c.Included ? "+" : "-")));
-
-		static string[] Symbols(string name)
-		{
-			var (rc, wl) = Api.GetWatchlist(name);
-			Assert.Equal(OperationResult.Success, rc);
-			wl.GetSecurityList(out var items);
-			return items.Select(s => s.Symbol).OrderBy(s => s, StringComparer.Ordinal).ToArray();
-		}
-
-		static void Delete(params string[] names)
-		{
-			foreach (string name in names)
-			{
-				File.Delete(Wl(name + ".wlc"));
-				string txt = Path.Combine(Api.WatchlistPath, "txt", name + ".txt");
-				if (File.Exists(txt))
-				{
-					File.SetAttributes(txt, FileAttributes.Normal);
-					File.Delete(txt);
-				}
-			}
-		}
 
 		static void NewSet(Form f) => Press(f, "Set");
 
@@ -120,7 +57,7 @@ namespace EllaRel.Tests
 		[Fact]
 		public void J13_ScreenListsTheWatchlistsAndMakesEditsAndDeletesThem()
 		{
-			OnScreen((host, screen) =>
+			OnScreen(screen =>
 			{
 				try
 				{
@@ -128,13 +65,13 @@ namespace EllaRel.Tests
 					Assert.False(Find<Button>(screen, "btnEdit").Enabled);
 
 					// New, Set: the selected lists become the new combined list's members.
-					Click(host, screen, "btnNew", new[] { "US Tech", "NA Miners" }, NewSet, Name("a8 Set"));
+					Click(screen, "btnNew", new[] { "US Tech", "NA Miners" }, NewSet, Name("a8 Set"));
 					Assert.Contains("a8 Set/Combined/5*", Rows(screen));
 					Assert.Equal("Union:NA Miners+,US Tech+", Members(Combined("a8 Set")));
 
 					// Edit opens the combined editor with the list's name fixed; Cancel changes nothing.
 					string names = null;
-					Click(host, screen, "btnEdit", null, f =>
+					Click(screen, "btnEdit", null, f =>
 					{
 						names = string.Join(",", Find<DataGridView>(f, "dataGridView1").Rows.Cast<DataGridViewRow>().Select(r => r.Cells[0].Value + "/" + r.Cells[1].Value + "/" + r.Cells[2].Value));
 						Assert.False(Find<TextBox>(f, "tbWatchlistName").Enabled);
@@ -145,16 +82,16 @@ namespace EllaRel.Tests
 					Assert.Contains("a8 Set/Combined/5*", Rows(screen));
 
 					// Delete asks first: No keeps the list, Yes deletes it and its text export.
-					Click(host, screen, "btnDelete", null, f => Press(f, "No"));
+					Click(screen, "btnDelete", null, f => Press(f, "No"));
 					Assert.True(File.Exists(Wl("a8 Set.wlc")));
-					Click(host, screen, "btnDelete", null, f => Press(f, "Yes"));
+					Click(screen, "btnDelete", null, f => Press(f, "Yes"));
 					Assert.False(File.Exists(Wl("a8 Set.wlc")));
 					Assert.False(File.Exists(Path.Combine(Api.WatchlistPath, "txt", "a8 Set.txt")));
 					Assert.Equal(7, Rows(screen).Length);
 				}
 				finally
 				{
-					Delete("a8 Set");
+					DeleteWatchlists("a8 Set.wlc");
 				}
 			});
 		}
@@ -162,13 +99,13 @@ namespace EllaRel.Tests
 		[Fact]
 		public void J16_CombinedListIsSavedFromTheEditorsResults()
 		{
-			OnScreen((host, screen) =>
+			OnScreen(screen =>
 			{
 				try
 				{
 					// Core Picks (ARVX CPRZ DWLT TNDR.ca) and US Tech (ARVX DWLT $USXSOFT): 5 in the union, 2 in the intersection.
 					string counts = "";
-					Click(host, screen, "btnNew", new[] { "Core Picks", "US Tech" }, NewSet, f =>
+					Click(screen, "btnNew", new[] { "Core Picks", "US Tech" }, NewSet, f =>
 					{
 						counts = Find<Label>(f, "lblNumConstituents").Text;
 						Find<RadioButton>(f, "rdoIntersection").Checked = true;
@@ -177,22 +114,22 @@ namespace EllaRel.Tests
 					});
 					Assert.Equal("5,2", counts);
 					Assert.Equal("Intersection:Core Picks+,US Tech+", Members(Combined("a8 Both")));
-					Assert.Equal(new[] { "ARVX", "DWLT" }, Symbols("a8 Both"));
+					Assert.Equal(new[] { "ARVX", "DWLT" }, Symbols(Get("a8 Both")));
 
 					// Edit: excluding US Tech leaves Core Picks minus US Tech.
-					Click(host, screen, "btnEdit", null, f =>
+					Click(screen, "btnEdit", null, f =>
 					{
 						Find<DataGridView>(f, "dataGridView1").Rows[1].Cells[2].Value = "Excluded";
 						Assert.False(Find<RadioButton>(f, "rdoIntersection").Enabled);
 						Find<Button>(f, "btnOK").PerformClick();
 					});
 					Assert.Equal("Intersection:Core Picks+,US Tech-", Members(Combined("a8 Both")));
-					Assert.Equal(new[] { "CPRZ", "TNDR.ca" }, Symbols("a8 Both"));
+					Assert.Equal(new[] { "CPRZ", "TNDR.ca" }, Symbols(Get("a8 Both")));
 					Assert.Contains("a8 Both/Combined/2*", Rows(screen));
 				}
 				finally
 				{
-					Delete("a8 Both");
+					DeleteWatchlists("a8 Both.wlc");
 				}
 			});
 		}
@@ -202,7 +139,7 @@ namespace EllaRel.Tests
 		{
 			string au = Wl("AU Stocks.wld"), set = Wl("useralvolixwatchlist.set");
 			byte[] original = File.ReadAllBytes(au);
-			OnScreen((host, screen) =>
+			OnScreen(screen =>
 			{
 				try
 				{
@@ -216,13 +153,13 @@ namespace EllaRel.Tests
 						Find<Button>(f, "btnOK").PerformClick();
 					};
 					// The bundles 4 (US) and 1 (AU) both fit the sample's product bits.
-					Click(host, screen, "btnNew", null, defaults, toggleAu);
+					Click(screen, "btnNew", null, defaults, toggleAu);
 					Assert.Equal("AU Stocks+,Industry Indices+,US Stocks+,US Tech+", shown);
 					Assert.False(File.Exists(au));
 					Assert.DoesNotContain(Rows(screen), r => r.StartsWith("AU Stocks"));
 
 					// The choice is remembered; ticking the list again records it, for the next data update to return it.
-					Click(host, screen, "btnNew", null, defaults, toggleAu);
+					Click(screen, "btnNew", null, defaults, toggleAu);
 					Assert.Equal("AU Stocks-,Industry Indices+,US Stocks+,US Tech+", shown);
 					using (var stream = File.OpenRead(set))
 						Assert.True(((List<EnabledAlvolixWatchlists>)new BinaryFormatter().Deserialize(stream)).Single(w => w.WLName == "AU Stocks").Enabled);
@@ -239,15 +176,15 @@ namespace EllaRel.Tests
 		[Fact]
 		public void ListsThatACombinedListIncludesAreNotDeleted()
 		{
-			OnScreen((host, screen) =>
+			OnScreen(screen =>
 			{
 				string caption = null;
-				Click(host, screen, "btnDelete", new[] { "US Tech" }, f => { caption = f.Text; Press(f, "OK"); });
+				Click(screen, "btnDelete", new[] { "US Tech" }, f => { caption = f.Text; Press(f, "OK"); });
 				Assert.Equal("Unable to delete watchlist", caption);
 				Assert.True(File.Exists(Wl("US Tech.wls")));
 
 				// Nor through the defaults: nothing is deleted and the choice is not saved.
-				Click(host, screen, "btnNew", null, f => Press(f, "Defaults"), f =>
+				Click(screen, "btnNew", null, f => Press(f, "Defaults"), f =>
 				{
 					var clb = Find<CheckedListBox>(f, "clbAlvolixWLs");
 					clb.SetItemChecked(clb.Items.IndexOf("US Tech"), false);
@@ -267,7 +204,7 @@ namespace EllaRel.Tests
 			wl.CombinedWatchlists = new List<WatchListCombineItem> { new WatchListCombineItem("NA Miners", true), new WatchListCombineItem("US Delisted", true) };
 			wl.BuildAssetListFromCombined();
 			Assert.True(wl.Save());
-			OnScreen((host, screen) =>
+			OnScreen(screen =>
 			{
 				try
 				{
@@ -280,7 +217,7 @@ namespace EllaRel.Tests
 						Find<Button>(f, "btnOK").PerformClick();
 					};
 					// Cancel in the warning returns to the editor, and the list is unchanged; OK saves it.
-					Click(host, screen, "btnEdit", new[] { "a8 Empty" }, excludeAllAndOk, f => { warnings.Add(f.Text); Press(f, "Cancel"); },
+					Click(screen, "btnEdit", new[] { "a8 Empty" }, excludeAllAndOk, f => { warnings.Add(f.Text); Press(f, "Cancel"); },
 						f =>
 						{
 							Assert.Equal("Union:NA Miners+,US Delisted+", Members(Combined("a8 Empty")));
@@ -292,7 +229,7 @@ namespace EllaRel.Tests
 				}
 				finally
 				{
-					Delete("a8 Empty");
+					DeleteWatchlists("a8 Empty.wlc");
 				}
 			});
 		}

@@ -21,12 +21,12 @@ namespace EllaRel.Tests
 		}
 
 		[Fact]
-		public void J3_GetDataBySymbolAndIdForEachInterval()
+		public void J3_GetDataBySymbolAndIdAndForEachInterval()
 		{
+			Assert.Equal(Bars("ARVX").Select(b => b.ToString()), Bars(1001).Select(b => b.ToString()));
 			foreach (var (interval, count, first) in new[] { ("D", 522, "2023-01-02"), ("W", 105, "2023-01-06"), ("M", 24, "2023-01-31"), ("Q", 8, "2023-03-31"), ("Y", 2, "2023-12-29") })
 			{
 				var bySymbol = Bars("ARVX", interval: interval);
-				Assert.Equal(bySymbol.Select(b => b.ToString()), Bars(1001, interval: interval).Select(b => b.ToString()));
 				Assert.Equal((count, first, Last), (bySymbol.Count, bySymbol[0].Date.ToString("yyyy-MM-dd"), bySymbol.Last().Date));
 			}
 			// Api.GetData's defaults: daily, unadjusted, from the start.

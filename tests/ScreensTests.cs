@@ -10,6 +10,7 @@ using EllaRel.DataAccess;
 using EllaRel.WatchListLibrary;
 using Microsoft.Win32;
 using Xunit;
+using static EllaRel.Tests.Helpers;
 
 namespace EllaRel.Tests
 {
@@ -30,9 +31,9 @@ namespace EllaRel.Tests
 
 		static void Pump(int ms) => Until(() => false, ms);
 
-		static T Find<T>(Control f, string name) where T : Control => (T)f.Controls.Find(name, true).Single();
-
 		static T[] All<T>(Control c) => c.Controls.Cast<Control>().SelectMany(k => (k is T t ? new[] { t } : new T[0]).Concat(All<T>(k))).ToArray();
+
+		static readonly System.Reflection.MethodInfo KeyUp = typeof(FormWLMaker).GetMethod("tbSearch_KeyUp", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
 
 		static string[] Symbols(ObjectListView lv) => lv.Objects.Cast<Security>().Select(s => s.Symbol).OrderBy(s => s, StringComparer.Ordinal).ToArray();
 
@@ -60,31 +61,6 @@ namespace EllaRel.Tests
 			Pump(100);
 		}
 
-		static void Delete(string file)
-		{
-			File.Delete(Path.Combine(Api.WatchlistPath, file));
-			string txt = Path.Combine(Api.WatchlistPath, "txt", Path.GetFileNameWithoutExtension(file) + ".txt");
-			if (File.Exists(txt))
-			{
-				File.SetAttributes(txt, FileAttributes.Normal);
-				File.Delete(txt);
-			}
-		}
-
-		/// <summary>Answers the next modal dialog, found in Application.OpenForms, with the given action.</summary>
-		static void Answer<T>(Action<T> act, string title = null) where T : Form
-		{
-			var t = new System.Windows.Forms.Timer { Interval = 200 };
-			t.Tick += (s, e) =>
-			{
-				T f = Application.OpenForms.OfType<T>().FirstOrDefault(o => o.Visible && (title == null || o.Text == title));
-				if (f == null) return;
-				t.Dispose();
-				act(f);
-			};
-			t.Start();
-		}
-
 		[Fact]
 		public void J14_StaticEditorMovesSecuritiesAndSavesTheList()
 		{
@@ -105,10 +81,10 @@ namespace EllaRel.Tests
 					search.Focus();
 					Pump(50);
 					search.Text = "W";
-					typeof(FormWLMaker).GetMethod("tbSearch_KeyUp", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(f, new object[] { search, new KeyEventArgs(Keys.W) });
+					KeyUp.Invoke(f, new object[] { search, new KeyEventArgs(Keys.W) });
 					Assert.Equal(new[] { "DWLT" }, Symbols(lv1));
 					search.Text = "";
-					typeof(FormWLMaker).GetMethod("tbSearch_KeyUp", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(f, new object[] { search, new KeyEventArgs(Keys.Back) });
+					KeyUp.Invoke(f, new object[] { search, new KeyEventArgs(Keys.Back) });
 
 					Select(lv1, "ARVX", "DWLT", "EMBQ");
 					Find<Button>(f, "btnAdd").PerformClick();
@@ -140,7 +116,7 @@ namespace EllaRel.Tests
 			}
 			finally
 			{
-				Delete(name + ".wls");
+				DeleteWatchlists(name + ".wls");
 			}
 		}
 
@@ -195,7 +171,7 @@ namespace EllaRel.Tests
 			}
 			finally
 			{
-				Delete(name + ".wld");
+				DeleteWatchlists(name + ".wld");
 			}
 		}
 
@@ -235,7 +211,9 @@ namespace EllaRel.Tests
 					var code = Find<TextBox>(f, "tbPlastUpdate");
 					Assert.Equal("1048575", code.Text);
 					string shown = null;
-					Answer<FormPlastUpdate>(d =>
+					// The Set button sits on the team's hidden debug panel.
+					Find<GroupBox>(f, "gbDebug").Visible = true;
+					Answering(() => Find<Button>(f, "btnSet").PerformClick(), d =>
 					{
 						var lv = Find<ObjectListView>(d, "lv");
 						Assert.Equal(17, lv.CheckedObjects.Count);
@@ -243,9 +221,6 @@ namespace EllaRel.Tests
 						shown = Find<TextBox>(d, "tb").Text;
 						Find<Button>(d, "btnPcodeSave").PerformClick();
 					});
-					// The Set button sits on the team's hidden debug panel.
-					Find<GroupBox>(f, "gbDebug").Visible = true;
-					Find<Button>(f, "btnSet").PerformClick();
 					Assert.Equal("589819", shown); // bits 0-15 and 19, less bit 2
 					Assert.Equal("589819", code.Text);
 					Assert.Equal(589819UL, APIHelper.LastUpdate);
@@ -293,25 +268,22 @@ namespace EllaRel.Tests
 			{
 				var lv2 = Find<ObjectListView>(f, "lv2");
 				var search = Find<TextBox>(f, "tbNameSearch2");
-				var keyUp = typeof(FormWLMaker).GetMethod("tbSearch_KeyUp", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
 				search.Focus();
 				Pump(50);
 				search.Text = "soft";
-				keyUp.Invoke(f, new object[] { search, new KeyEventArgs(Keys.T) });
+				KeyUp.Invoke(f, new object[] { search, new KeyEventArgs(Keys.T) });
 				Assert.Equal(new[] { "$USXSOFT", "DWLT" }, Symbols(lv2));
 				search.Text = "";
-				keyUp.Invoke(f, new object[] { search, new KeyEventArgs(Keys.Back) });
+				KeyUp.Invoke(f, new object[] { search, new KeyEventArgs(Keys.Back) });
 				Assert.Equal(new[] { "$USXSOFT", "ARVX", "DWLT" }, Symbols(lv2));
 
 				Select(lv2, "ARVX");
 				Find<Button>(f, "btnRemove").PerformClick();
 				string asked = null;
-				Answer<Form>(d => { asked = d.Text; All<Button>(d).Single(b => b.Text.Replace("&", "") == "No").PerformClick(); }, "Watchlist Modified");
-				f.Close();
+				Answering(f.Close, d => { asked = d.Text; Press(d, "No"); });
 				Assert.Equal("Watchlist Modified", asked);
 				Assert.True(f.Visible);
-				Answer<Form>(d => All<Button>(d).Single(b => b.Text.Replace("&", "") == "Yes").PerformClick(), "Watchlist Modified");
-				f.Close();
+				Answering(f.Close, d => Press(d, "Yes"));
 				Assert.False(f.Visible);
 			}
 			var (rc, wl) = Api.GetWatchlist("US Tech");

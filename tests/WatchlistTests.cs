@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using EllaRel.DataAccess;
 using Xunit;
+using static EllaRel.Tests.Helpers;
 
 namespace EllaRel.Tests
 {
@@ -11,19 +12,6 @@ namespace EllaRel.Tests
 	[Collection("data")]
 	public class WatchlistTests
 	{
-		static string[] Symbols(Watchlist wl)
-		{
-			Assert.Equal(OperationResult.Success, wl.GetSecurityList(out var items));
-			return items.Select(s => s.Symbol).OrderBy(s => s, StringComparer.Ordinal).ToArray();
-		}
-
-		static Watchlist Get(string name)
-		{
-			var (rc, wl) = Api.GetWatchlist(name);
-			Assert.Equal(OperationResult.Success, rc);
-			return wl;
-		}
-
 		/// <summary>Rebuilds a dynamic list from its nav tree entry and checked filters, as ProcessWatchlist does.</summary>
 		static string[] Rebuilt(Watchlist wl)
 		{
@@ -49,20 +37,6 @@ namespace EllaRel.Tests
 				{
 					w.Write((byte)0);
 					w.Write(schema);
-				}
-			}
-		}
-
-		static void Delete(params string[] names)
-		{
-			foreach (string name in names)
-			{
-				File.Delete(Path.Combine(Api.WatchlistPath, name));
-				string txt = Path.Combine(Api.WatchlistPath, "txt", Path.GetFileNameWithoutExtension(name) + ".txt");
-				if (File.Exists(txt))
-				{
-					File.SetAttributes(txt, FileAttributes.Normal);
-					File.Delete(txt);
 				}
 			}
 		}
@@ -133,7 +107,7 @@ namespace EllaRel.Tests
 			}
 			finally
 			{
-				Delete("t11 Price.wld", "t11 Set.wlc");
+				DeleteWatchlists("t11 Price.wld", "t11 Set.wlc");
 			}
 		}
 
@@ -237,7 +211,7 @@ namespace EllaRel.Tests
 			}
 			finally
 			{
-				Delete("t Old.wld");
+				DeleteWatchlists("t Old.wld");
 			}
 		}
 	}
