@@ -13,7 +13,7 @@ using Database = EllaRel.Storage.Base.Enumerations.Database;
 
 namespace EllaRel.Tests
 {
-	/// <summary>J1 asset mapping, J2 database catalogue, J12 application registration, on the updater's sample.</summary>
+	/// <summary>Symbol and asset mapping (codemap.cobra), the database catalogue and StoreAppFolder's registration, on the updater's sample.</summary>
 	[Collection("data")]
 	public class CatalogueTests
 	{
@@ -25,7 +25,7 @@ namespace EllaRel.Tests
 		}
 
 		[Fact]
-		public void J1_SymbolsNamesAndAssetIdsMapBothWays()
+		public void SymbolsNamesAndAssetIdsMapBothWays()
 		{
 			Assert.Equal((OperationResult.Success, 1001), Api.GetAssetId("ARVX"));
 			Assert.Equal((OperationResult.Success, 1001), Api.GetAssetIdFromSymbol("arvx"));
@@ -55,7 +55,7 @@ namespace EllaRel.Tests
 		}
 
 		[Fact]
-		public void J2_DatabaseCatalogueAndAssetInfo()
+		public void DatabaseCatalogueAndAssetInfo()
 		{
 			Assert.True(Api.DatabasesOpenedOK);
 			var names = Api.GetAllDatabaseNames().Item2;
@@ -134,7 +134,7 @@ namespace EllaRel.Tests
 		}
 
 		[Fact]
-		public void J12_StoreAppFolderRegistersTheProgramAndStartsAreCounted()
+		public void StoreAppFolderRegistersTheProgramAndStartsAreCounted()
 		{
 			Api.StoreAppFolder("EllaRel.Tests");
 			Api.StoreAppFolder("EllaRel.Tests");

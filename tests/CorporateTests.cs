@@ -6,7 +6,7 @@ using Xunit;
 
 namespace EllaRel.Tests
 {
-	/// <summary>J6 corporate actions, J7 classification, J8 fundamentals, J9 index membership and status series, on the updater's sample.</summary>
+	/// <summary>Dividends and capital events, classification, fundamentals, index membership and the status series, on the updater's sample.</summary>
 	[Collection("data")]
 	public class CorporateTests
 	{
@@ -16,7 +16,7 @@ namespace EllaRel.Tests
 		static string Series(List<RecIndicator> s) => string.Join("; ", s);
 
 		[Fact]
-		public void J6_DividendsCapitalEventsAndYield()
+		public void DividendsCapitalEventsAndYield()
 		{
 			var (result, divs) = Api.GetUnadjustedDividendList("ARVX", Always, DateTime.Today, false);
 			Assert.Equal(OperationResult.Success, result);
@@ -34,6 +34,21 @@ namespace EllaRel.Tests
 		}
 
 		[Fact]
+		public void ACapitalEventCountsOnTheFirstBarOnOrAfterItsExDateWhateverTheRangeOrLimit()
+		{
+			// WTLM.au's consolidation of Saturday 2024-08-17 takes effect on Monday 2024-08-19.
+			DateTime from = new DateTime(2024, 8, 1), exDate = new DateTime(2024, 8, 17), monday = new DateTime(2024, 8, 19), to = new DateTime(2024, 8, 30);
+			foreach (var (start, limit) in new[] { (from, -1), (exDate, -1), (from, 10) })
+			{
+				var events = Api.GetCapitalEventTimeSeries("WTLM.AU", start, to, PaddingType.None, limit).data;
+				Assert.Equal(new[] { (monday, 0.5) }, events.Where(e => e.Value != 0).Select(e => (e.Date, e.Value)));
+			}
+			// An event on or before the bar that precedes the range does not count.
+			Assert.All(Api.GetCapitalEventTimeSeries("WTLM.AU", monday.AddDays(1), to).data, e => Assert.Equal(0, e.Value));
+			Assert.All(Api.GetCapitalEventTimeSeries("ARVX", new DateTime(2024, 6, 4), new DateTime(2024, 6, 7)).data, e => Assert.Equal(0, e.Value));
+		}
+
+		[Fact]
 		public void UpcomingDividendsComeOnlyWhenAsked()
 		{
 			var end = DateTime.Today.AddYears(1);
@@ -43,7 +58,7 @@ namespace EllaRel.Tests
 		}
 
 		[Fact]
-		public void J7_ClassificationAndCorrespondingIndustryIndex()
+		public void ClassificationAndCorrespondingIndustryIndex()
 		{
 			Assert.Equal((OperationResult.Success, "10101015"), Api.GetClassification("DWLT", ICB, ClassificationResult.Default));
 			Assert.Equal((OperationResult.Success, "$USXTECH"), Api.GetCorrespondingIndustryIndex("DWLT", "$SPX", 2, "Price"));
@@ -77,7 +92,7 @@ namespace EllaRel.Tests
 		}
 
 		[Fact]
-		public void J8_FundamentalsGiveTheLatestValueAndItsDate()
+		public void FundamentalsGiveTheLatestValueAndItsDate()
 		{
 			Assert.Equal((OperationResult.Success, 1.52, new DateTime(2024, 9, 30)), Api.GetFundamentals("ARVX", "EPS"));
 			Assert.Equal((OperationResult.Success, 4.82e9, new DateTime(2024, 12, 31)), Api.GetFundamentals(1001, "marketcap"));
@@ -90,7 +105,7 @@ namespace EllaRel.Tests
 		}
 
 		[Fact]
-		public void J9_IndexNamesByProductBitsAndStatusSeries()
+		public void IndexNamesByProductBitsAndStatusSeries()
 		{
 			Assert.Contains("SP500", Api.GetAvailableIndexConstituentNames().Item2);
 			ulong bits = APIHelper.LastUpdate;

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace EllaRel.Tests
 {
-	/// <summary>J4 security details, J5 futures details, on the updater's sample.</summary>
+	/// <summary>Security details and futures details, on the updater's sample.</summary>
 	[Collection("data")]
 	public class DetailsTests
 	{
@@ -20,7 +20,7 @@ namespace EllaRel.Tests
 		private static (OperationResult, T) Ok<T>(T value) => (OperationResult.Success, value);
 
 		[Fact]
-		public void J4_SecurityDetails()
+		public void SecurityDetails()
 		{
 			Assert.Equal(Ok("NYSE"), Api.GetExchangeName("ARVX"));
 			Assert.Equal(Ok("New York Stock Exchange"), Api.GetExchangeNameFull(1001));
@@ -39,7 +39,7 @@ namespace EllaRel.Tests
 		}
 
 		[Fact]
-		public void J5_FuturesDetails()
+		public void FuturesDetails()
 		{
 			Assert.Equal((Ok(0.03125), Ok(0.015625), Ok(1000.0), Ok(2100.0), Ok(2100.0)), (Api.GetTickSize("KTNH25"), Api.GetLowestEverTickSize(5001), Api.GetPointValue("KTNM25"), Api.GetMargin(5001), Api.GetFuturesMargin("KTNH25")));
 			Assert.Equal((Ok("KTN"), Ok("Kestrel 10Y Note"), Ok("KTN")), (Api.GetFuturesMarketSymbol("KTNH25"), Api.GetFuturesMarketName(5001), Api.GetFuturesMarketSessionSymbol(5002)));

@@ -11,7 +11,7 @@ using static EllaRel.Tests.Helpers;
 
 namespace EllaRel.Tests
 {
-	/// <summary>J13 the watchlist library screen, J16 combined lists saved from its editor, J17 default watchlists; driven through the screen's buttons on the sample.</summary>
+	/// <summary>WatchlistLibraryUserControl, the combined lists saved from FormWatchListCombineEdit and FormWatchListManageDefaults; driven through the screen's buttons on the sample.</summary>
 	[Collection("data")]
 	public class LibraryScreenTests
 	{
@@ -55,7 +55,7 @@ namespace EllaRel.Tests
 		};
 
 		[Fact]
-		public void J13_ScreenListsTheWatchlistsAndMakesEditsAndDeletesThem()
+		public void ScreenListsTheWatchlistsAndMakesEditsAndDeletesThem()
 		{
 			OnScreen(screen =>
 			{
@@ -97,7 +97,7 @@ namespace EllaRel.Tests
 		}
 
 		[Fact]
-		public void J16_CombinedListIsSavedFromTheEditorsResults()
+		public void CombinedListIsSavedFromTheEditorsResults()
 		{
 			OnScreen(screen =>
 			{
@@ -135,7 +135,7 @@ namespace EllaRel.Tests
 		}
 
 		[Fact]
-		public void J17_DefaultsDeleteUntickedListsAndRememberTheChoice()
+		public void DefaultsDeleteUntickedListsAndRememberTheChoice()
 		{
 			string au = Wl("AU Stocks.wld"), set = Wl("useralvolixwatchlist.set");
 			byte[] original = File.ReadAllBytes(au);

@@ -7,7 +7,7 @@ using Database = EllaRel.Storage.Base.Enumerations.Database;
 
 namespace EllaRel.Tests
 {
-	/// <summary>J3 price history on the updater's sample (ARVX 1001: 522 bars 2023-01-02 .. 2024-12-31, 2-for-1 split on 2024-06-03).</summary>
+	/// <summary>Price history (GetData and the series from its bars) on the updater's sample (ARVX 1001: 522 bars 2023-01-02 .. 2024-12-31, 2-for-1 split on 2024-06-03).</summary>
 	[Collection("data")]
 	public class PricesTests
 	{
@@ -21,7 +21,7 @@ namespace EllaRel.Tests
 		}
 
 		[Fact]
-		public void J3_GetDataBySymbolAndIdAndForEachInterval()
+		public void GetDataBySymbolAndIdAndForEachInterval()
 		{
 			Assert.Equal(Bars("ARVX").Select(b => b.ToString()), Bars(1001).Select(b => b.ToString()));
 			foreach (var (interval, count, first) in new[] { ("D", 522, "2023-01-02"), ("W", 105, "2023-01-06"), ("M", 24, "2023-01-31"), ("Q", 8, "2023-03-31"), ("Y", 2, "2023-12-29") })
@@ -34,7 +34,7 @@ namespace EllaRel.Tests
 		}
 
 		[Fact]
-		public void J3_RecordCountAndExtentAgreeWithTheBars()
+		public void RecordCountAndExtentAgreeWithTheBars()
 		{
 			Assert.Equal((OperationResult.Success, 522), Api.GetRecordCount(1001));
 			Assert.Equal(Bars(1001, Split, Last).Count, Api.GetRecordCount(1001, Split, Last).recordCount);
@@ -43,7 +43,7 @@ namespace EllaRel.Tests
 		}
 
 		[Fact]
-		public void J3_SeriesFromTheBars()
+		public void SeriesFromTheBars()
 		{
 			var from = new DateTime(2024, 5, 27);
 			var close = Api.GetUnadjustedCloseTimeSeries("ARVX", from, Split);
@@ -57,7 +57,7 @@ namespace EllaRel.Tests
 		}
 
 		[Fact]
-		public void J3_QuotedDates()
+		public void QuotedDates()
 		{
 			Assert.Equal((OperationResult.Success, new DateTime(2023, 1, 2)), Api.GetFirstQuotedDate(1001));
 			Assert.Equal((OperationResult.Success, Last), Api.GetLastQuotedDate("ARVX"));
@@ -69,7 +69,7 @@ namespace EllaRel.Tests
 		}
 
 		[Fact]
-		public void J3_FieldDescriptionsAndFuturesPriceFormatting()
+		public void FieldDescriptionsAndFuturesPriceFormatting()
 		{
 			var fields = Api.FieldnameDescriptions("KTNH25").Item2;
 			Assert.Equal(new[] { "Volume", "Delivery Month", "Open Interest", "Unused" }, fields.Select(f => f.DisplayName));
@@ -140,6 +140,10 @@ namespace EllaRel.Tests
 			Assert.Equal(new DateTime(2022, 12, 29), Api.GetFirstQuotedDate("WTLM.AU").data);
 			Assert.Equal(new DateTime(2023, 1, 2), Bars("WTLM.AU", new DateTime(2022, 1, 1))[0].Date);
 			Assert.Equal(522, Api.GetRecordCount(3002).recordCount);
+			var end = new DateTime(2023, 1, 6);
+			Assert.Equal(Api.GetValidDates(3002, toDate: end)._data.Select(v => v.Date), Api.GetDividendYieldTimeSeries("WTLM.AU", new DateTime(2022, 1, 1), end, PaddingType.None).series.Select(y => y.Date));
+			var ex = Api.GetAssetInfoEx(3002);
+			Assert.Equal((new DateTime(2023, 1, 2), Last, 522), (ex.FirstDate, ex.LastDate, ex.RecordCount));
 			// KRBX.au was suspended on 2024-08-14: the previous close carried forward, with an off-market volume.
 			var day = new DateTime(2024, 8, 14);
 			Assert.Equal((1200.0, 0.0), (Bars("KRBX.AU", day, day)[0].Volume, Bars("KRBX.AU", day, day, zeroSuspended: true)[0].Volume));

@@ -8,7 +8,7 @@ using static EllaRel.Tests.Helpers;
 
 namespace EllaRel.Tests
 {
-	/// <summary>J10 watchlists read, J11 watchlist maintenance, on the updater's sample lists and nav tree.</summary>
+	/// <summary>Reading watchlists and UpdateWatchlistConstituents, on the updater's sample lists and nav tree.</summary>
 	[Collection("data")]
 	public class WatchlistTests
 	{
@@ -42,7 +42,7 @@ namespace EllaRel.Tests
 		}
 
 		[Fact]
-		public void J10_ListsOfEachKindGiveTheirSecurities()
+		public void ListsOfEachKindGiveTheirSecurities()
 		{
 			var tech = Get("US Tech");
 			Assert.Equal(WatchListType.Static, tech.WatchListType);
@@ -78,7 +78,7 @@ namespace EllaRel.Tests
 		}
 
 		[Fact]
-		public void J11_RefreshRebuildsDynamicAndCombinedListsAndWritesTheTextFiles()
+		public void RefreshRebuildsDynamicAndCombinedListsAndWritesTheTextFiles()
 		{
 			string txt = Path.Combine(Api.WatchlistPath, "txt");
 			try

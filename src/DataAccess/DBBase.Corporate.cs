@@ -135,21 +135,12 @@ namespace EllaRel.DataAccess
 		{
 			var dilutions = ReadDilutionRecords(assetId);
 			var list = new List<RecIndicator>();
-			using (var r = ReadCobra("price", assetId, PriceRecordSize, out int count))
+			foreach (var b in ReadBars(assetId, startdate, enddate, AdjustmentType.NoAdjustment, false))
 			{
-				for (int i = 0; i < count; i++)
-				{
-					r.BaseStream.Position = (long)i * PriceRecordSize;
-					DateTime date = CobraDate(r.ReadInt32());
-					r.BaseStream.Position += 24;
-					double close = r.ReadDouble();
-					if (date < startdate || date > EndOrMax(enddate))
-						continue;
-					double sum = 0;
-					foreach (var d in dilutions.Where(d => IsDividendRecord(d) && d.ExDate > date.AddYears(-1) && d.ExDate <= date))
-						sum += d.Value / dilutions.Where(c => IsCapitalRecord(c) && c.ExDate > d.ExDate && c.ExDate <= date).Aggregate(1.0, (f, c) => f * c.Value);
-					list.Add(new RecIndicator(date, close == 0 ? 0 : 100 * sum / close));
-				}
+				double sum = 0;
+				foreach (var d in dilutions.Where(d => IsDividendRecord(d) && d.ExDate > b.Date.AddYears(-1) && d.ExDate <= b.Date))
+					sum += d.Value / dilutions.Where(c => IsCapitalRecord(c) && c.ExDate > d.ExDate && c.ExDate <= b.Date).Aggregate(1.0, (f, c) => f * c.Value);
+				list.Add(new RecIndicator(b.Date, b.Close == 0 ? 0 : 100 * sum / b.Close));
 			}
 			return (OperationResult.Success, Last(list, limit));
 		}
@@ -192,15 +183,17 @@ namespace EllaRel.DataAccess
 
 		/// <summary>
 		/// Per valid date the factor of the splits and consolidations (new shares per old) that take
-		/// effect that day, else 0; an event on a day without a bar counts on the next valid date.
+		/// effect that day, else 0; an event on a day without a bar counts on the next bar. An event
+		/// on or before the stored bar that precedes the first valid date does not count.
 		/// </summary>
 		internal (OperationResult, List<RecIndicator>) GetCapitalEventTimeSeries(int assetId, List<RecIndicator> validDates)
 		{
 			var list = validDates.Select(v => new RecIndicator(v.Date, 0)).ToList();
+			DateTime? before = list.Count == 0 ? null : StoredBars(assetId, false).LastOrDefault(b => b.Date < list[0].Date)?.Date;
 			foreach (var c in ReadDilutionRecords(assetId).Where(IsCapitalRecord))
 			{
 				int i = list.FindIndex(v => v.Date >= c.ExDate);
-				if (i > 0 || i == 0 && list[0].Date == c.ExDate)
+				if (i > 0 || i == 0 && (list[0].Date == c.ExDate || c.ExDate > before))
 					list[i].Value = list[i].Value == 0 ? c.Value : list[i].Value * c.Value;
 			}
 			return (OperationResult.Success, list);

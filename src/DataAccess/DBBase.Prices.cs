@@ -24,20 +24,7 @@ namespace EllaRel.DataAccess
 				fromDate = minStartDate;
 			if (toDate == default(DateTime))
 				toDate = DateTime.MaxValue;
-			var bars = new List<RecOHLC>();
-			double previousClose = double.NaN;
-			using (var r = ReadCobra("price", assetId, PriceRecordSize, out int count))
-			{
-				for (int i = 0; i < count; i++)
-				{
-					var b = new RecOHLC { Date = CobraDate(r.ReadInt32()), Open = r.ReadDouble(), High = r.ReadDouble(), Low = r.ReadDouble(), Close = r.ReadDouble(), Volume = r.ReadDouble(), Aux1 = r.ReadDouble(), Aux2 = r.ReadDouble(), Aux3 = r.ReadDouble() };
-					if (zeroSuspended && b.Open == previousClose && b.High == previousClose && b.Low == previousClose && b.Close == previousClose)
-						b.Volume = 0;
-					previousClose = b.Close;
-					if (b.Date >= fromDate && b.Date <= toDate)
-						bars.Add(b);
-				}
-			}
+			var bars = StoredBars(assetId, zeroSuspended).FindAll(b => b.Date >= fromDate && b.Date <= toDate);
 			if (adjustment != AdjustmentType.Capital || bars.Count == 0)
 				return bars;
 			foreach (var c in ReadDilutionRecords(assetId).Where(IsCapitalRecord))
@@ -53,6 +40,25 @@ namespace EllaRel.DataAccess
 					b.Low /= c.Value;
 					b.Close /= c.Value;
 					b.Volume *= c.Value;
+				}
+			}
+			return bars;
+		}
+
+		/// <summary>All the asset's bars as stored, those before minStartDate included.</summary>
+		private List<RecOHLC> StoredBars(int assetId, bool zeroSuspended)
+		{
+			var bars = new List<RecOHLC>();
+			double previousClose = double.NaN;
+			using (var r = ReadCobra("price", assetId, PriceRecordSize, out int count))
+			{
+				for (int i = 0; i < count; i++)
+				{
+					var b = new RecOHLC { Date = CobraDate(r.ReadInt32()), Open = r.ReadDouble(), High = r.ReadDouble(), Low = r.ReadDouble(), Close = r.ReadDouble(), Volume = r.ReadDouble(), Aux1 = r.ReadDouble(), Aux2 = r.ReadDouble(), Aux3 = r.ReadDouble() };
+					if (zeroSuspended && b.Open == previousClose && b.High == previousClose && b.Low == previousClose && b.Close == previousClose)
+						b.Volume = 0;
+					previousClose = b.Close;
+					bars.Add(b);
 				}
 			}
 			return bars;

@@ -192,8 +192,8 @@ namespace EllaRel.DataAccess
 		internal AssetInfo GetAssetInfo(string symbol) => ReadAssets<AssetInfo>("WHERE symbol=?", symbol).FirstOrDefault();
 
 		/// <summary>
-		/// Adds the asset's short name, issuer, product bits, asset types and the extent of its
-		/// price history; info keeps the defaults when the asset is not in this database.
+		/// Adds the asset's short name, issuer, product bits, asset types and the extent of the
+		/// bars GetData returns; info keeps the defaults when the asset is not in this database.
 		/// </summary>
 		internal void PopulateAssetInfoEx(ref AssetInfoEx info)
 		{
@@ -205,13 +205,8 @@ namespace EllaRel.DataAccess
 			info.IssuerId = adv.IssuerId;
 			info.PCode = adv.PCode;
 			info.AssetTypes = GetAssetTypeCollection(assetId);
-			CobraRange("price", assetId, out int first, out int count);
-			info.RecordCount = count;
-			if (count == 0)
-				return;
-			var dates = PriceDates(first, (long)first + count - 1);
-			info.FirstDate = dates[0];
-			info.LastDate = dates[1];
+			GetFirstdateLastdateReccount(assetId, out DateTime firstDate, out DateTime lastDate, out int count, PaddingType.None, AdjustmentType.NoAdjustment);
+			(info.FirstDate, info.LastDate, info.RecordCount) = (firstDate, lastDate, count);
 		}
 
 		internal AssetTypeCollection GetAssetTypeCollection(int assetId)

@@ -12,7 +12,8 @@ namespace Updater
 		/// interest (10000 on the first bar, 25 more each day). KRBX.au (3001) was suspended on
 		/// 2024-08-14: its bar carries the previous close as open, high, low and close, with an
 		/// off-market volume of 1200. WTLM.au (3002) has two bars, 2022-12-29 and 2022-12-30, from
-		/// before StocksAustralia's first date 2023-01-01.
+		/// before StocksAustralia's first date 2023-01-01, and a 2-into-1 consolidation on Saturday
+		/// 2024-08-17.
 		/// </summary>
 		partial void Prices()
 		{
@@ -35,6 +36,7 @@ namespace Updater
 				new Bar { Date = new DateTime(2022, 12, 29), Open = o, High = at(0.2), Low = at(-0.1), Close = at(0.1), Volume = 400000 },
 				new Bar { Date = new DateTime(2022, 12, 30), Open = at(0.1), High = at(0.15), Low = at(-0.2), Close = o, Volume = 350000 },
 			});
+			Dilutions[3002] = new List<Dilution> { new Dilution { ExDate = new DateTime(2024, 8, 17), Type = 11, Value = 0.5 } };
 		}
 	}
 }
