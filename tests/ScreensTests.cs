@@ -14,7 +14,7 @@ using static EllaRel.Tests.Helpers;
 
 namespace EllaRel.Tests
 {
-	/// <summary>J14, J15, J18, J19: the editor, selector and product-code screens, driven through their controls on the sample data.</summary>
+	/// <summary>The watchlist editors, the selector and the product-code screen, driven through their controls on the sample data.</summary>
 	[Collection("data")]
 	public class ScreensTests
 	{
@@ -62,7 +62,7 @@ namespace EllaRel.Tests
 		}
 
 		[Fact]
-		public void J14_StaticEditorMovesSecuritiesAndSavesTheList()
+		public void StaticEditorMovesSecuritiesAndSavesTheList()
 		{
 			const string name = "A7 Test Static";
 			try
@@ -121,7 +121,7 @@ namespace EllaRel.Tests
 		}
 
 		[Fact]
-		public void J15_DynamicEditorFollowsTheFiltersAndSavesTheirState()
+		public void DynamicEditorFollowsTheFiltersAndSavesTheirState()
 		{
 			const string name = "A7 Test Dynamic";
 			try
@@ -176,7 +176,7 @@ namespace EllaRel.Tests
 		}
 
 		[Fact]
-		public void J18_SelectorRaisesOnSelectAssetWithThePickedSecurity()
+		public void SelectorRaisesOnSelectAssetWithThePickedSecurity()
 		{
 			var picked = new List<string>();
 			using (var f = Open(new FormWLSelector()))
@@ -201,7 +201,7 @@ namespace EllaRel.Tests
 		}
 
 		[Fact]
-		public void J19_SetButtonReturnsTheTickedBitsAsTheProductCode()
+		public void SetButtonReturnsTheTickedBitsAsTheProductCode()
 		{
 			ulong before = APIHelper.LastUpdate;
 			try
