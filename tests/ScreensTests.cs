@@ -33,6 +33,17 @@ namespace EllaRel.Tests
 
 		static T[] All<T>(Control c) => c.Controls.Cast<Control>().SelectMany(k => (k is T t ? new[] { t } : new T[0]).Concat(All<T>(k))).ToArray();
 
+		static readonly System.Reflection.MethodInfo OnClick = typeof(Control).GetMethod("OnClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+
+		/// <summary>Focuses the filter button, then clicks it as the mouse does.</summary>
+		static void Click(Control c)
+		{
+			c.Select();
+			Pump(50);
+			OnClick.Invoke(c, new object[] { EventArgs.Empty });
+			Pump(100);
+		}
+
 		static readonly System.Reflection.MethodInfo KeyUp = typeof(FormWLMaker).GetMethod("tbSearch_KeyUp", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
 
 		static string[] Symbols(ObjectListView lv) => lv.Objects.Cast<Security>().Select(s => s.Symbol).OrderBy(s => s, StringComparer.Ordinal).ToArray();
@@ -75,6 +86,14 @@ namespace EllaRel.Tests
 					Assert.Contains(tv.Objects.Cast<NavTreeItem>(), n => n.Description == "US Stocks");
 					Pick(tv, n => n.NavID == 100);
 					Assert.Equal(new[] { "ARVX", "BLQN", "CPRZ", "DWLT", "EMBQ" }, Symbols(lv1));
+
+					// A click on a filter button of another tab: the candidates follow it.
+					var tc = Find<TabControlEx>(f, "tc");
+					tc.SelectedIndex = 2;
+					Pump(200);
+					Click(All<CheckBox>(tc.SelectedTab).Single(c => c.Text == "Energy"));
+					Assert.Equal(new[] { "ARVX", "BLQN", "CPRZ", "DWLT" }, Symbols(lv1));
+					Click(All<CheckBox>(tc.SelectedTab).Single(c => c.Text == "Energy"));
 
 					// The code search narrows the candidates.
 					var search = Find<TextBox>(f, "tbCodeSearch1");
@@ -135,25 +154,21 @@ namespace EllaRel.Tests
 					Assert.Equal(new[] { "All", "Security", "Sector" }, tc.TabPages.Cast<TabPage>().Select(p => p.Text));
 					Assert.Equal(new[] { "Listing status", "Sector", "Materials industry" }, All<GroupBox>(tc.SelectedTab).Select(g => g.Text));
 					Assert.Equal(7, lv2.GetItemCount());
-
-					// Each click rebuilds the buttons, so they are looked up anew.
-					foreach (string off in new[] { "Energy", "Industrials", "Consumer", "Information Technology", "Paper & Forest Products" })
-					{
-						All<CheckBox>(tc.SelectedTab).Single(c => c.Text == off.Replace("&", "&&")).Checked = false;
-						Pump(100);
-					}
-					Assert.Equal(new[] { "CPRZ", "TNDR.ca" }, Symbols(lv2));
 					tc.SelectedIndex = 2;
 					Pump(200);
 					Assert.Equal(new[] { "Sector", "Materials industry" }, All<GroupBox>(tc.SelectedTab).Select(g => g.Text));
+
+					// Each click rebuilds the buttons, so they are looked up anew.
+					foreach (string off in new[] { "Energy", "Industrials", "Consumer", "Information Technology", "Paper & Forest Products" })
+						Click(All<CheckBox>(tc.SelectedTab).Single(c => c.Text == off.Replace("&", "&&")));
+					Assert.Equal(new[] { "CPRZ", "TNDR.ca" }, Symbols(lv2));
 
 					// A radio group: one button checked, the default first.
 					Pick(tv, n => n.NavID == 500);
 					var radios = All<RadioButton>(tc.SelectedTab);
 					Assert.Equal(new[] { "All indices" }, radios.Where(r => r.Checked).Select(r => r.Text));
 					Assert.Equal(7, lv2.GetItemCount());
-					radios.Single(r => r.Text == "Price indices").PerformClick();
-					Pump(100);
+					Click(radios.Single(r => r.Text == "Price indices"));
 					Assert.Equal(new[] { "$USX500" }, Symbols(lv2));
 					Assert.Equal(new[] { "Price indices" }, All<RadioButton>(tc.SelectedTab).Where(r => r.Checked).Select(r => r.Text));
 

@@ -12,11 +12,18 @@ namespace EllaRel.WatchListLibrary
 			DoubleBuffered = true;
 		}
 
-		/// <summary>Mono's TabControl reads SelectedTab on Enter, which throws while it has no pages.</summary>
+		/// <summary>Mono's TabControl reads SelectedTab on Enter, which throws while the selected index is past its pages (none, or some being removed).</summary>
 		protected override void OnEnter(EventArgs e)
 		{
-			if (TabCount > 0)
+			if (SelectedIndex < TabCount)
 				base.OnEnter(e);
+		}
+
+		/// <summary>Mono mends the selected index only after the focus has left a removed page; an Enter handler that pumps messages then (the editor's search boxes do) would paint this control past its pages, which throws: that paint waits for the next.</summary>
+		protected override void WndProc(ref Message m)
+		{
+			if (m.Msg != 0x000F || SelectedIndex < TabCount) // WM_PAINT
+				base.WndProc(ref m);
 		}
 	}
 
