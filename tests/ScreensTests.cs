@@ -143,6 +143,7 @@ namespace EllaRel.Tests
 		public void DynamicEditorFollowsTheFiltersAndSavesTheirState()
 		{
 			const string name = "A7 Test Dynamic";
+			int lhs;
 			try
 			{
 				using (var f = Open(new FormWLMaker(new GlobalsForNavtreeStuff(), WatchListType.Dynamic, "")))
@@ -174,6 +175,15 @@ namespace EllaRel.Tests
 
 					Find<TextBox>(f, "tbWatchlistName").Text = name;
 					Find<Button>(f, "btnSave").PerformClick();
+					f.Size = new System.Drawing.Size(1200, 900); // the user enlarges the window: the splitters part
+					Pump(100);
+					lhs = Find<SplitContainer>(f, "scLHS").SplitterDistance;
+					f.Close();
+				}
+				// The next dynamic editor puts the splitter where this one left it.
+				using (var f = Open(new FormWLMaker(new GlobalsForNavtreeStuff(), WatchListType.Dynamic, name)))
+				{
+					Assert.Equal(lhs, Find<SplitContainer>(f, "scLHS").SplitterDistance);
 					f.Close();
 				}
 				var (rc, wl) = Api.GetWatchlist(name);

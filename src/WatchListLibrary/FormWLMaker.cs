@@ -287,7 +287,7 @@ namespace EllaRel.WatchListLibrary
 
                     if (i > 0)
                         scLHS.SplitterDistance = i;
-                    i = scLHS.SplitterDistance;
+                    i = scRHS.SplitterDistance;
                     try
                     {
                         i = EllaRel.DataAccess.Properties.Settings.Default.DynamicScRhsPos;
@@ -297,7 +297,7 @@ namespace EllaRel.WatchListLibrary
                     }
 
                     if (i > 0)
-                        scLHS.SplitterDistance = i;
+                        scRHS.SplitterDistance = i;
 
                     // Dynamic mode has no candidate pane. The contents panel moves into the lower
                     // left, lv2 shows the rule-based result without checkboxes, and Add/Remove are
