@@ -253,6 +253,13 @@ namespace EllaRel.Tests
 					Assert.Equal(0, Find<ObjectListView>(f, "lv1").GetItemCount());
 					f.Close();
 				}
+				// The next editor reads the code back from the registry: only the roots it selects.
+				using (var f = Open(new FormWLMaker(new GlobalsForNavtreeStuff(), true, "")))
+				{
+					Assert.Equal("589819", Find<TextBox>(f, "tbPlastUpdate").Text);
+					Assert.Equal(new[] { "US History", "Australian Stocks", "Canadian Stocks", "North America", "Futures" }, Find<TreeListView>(f, "tv").Objects.Cast<NavTreeItem>().Select(n => n.Description));
+					f.Close();
+				}
 			}
 			finally
 			{

@@ -87,12 +87,14 @@ namespace Alvolix.Utils
 
 		/// <summary>
 		/// The value item of root\section, or defVal when the key or the value is missing. One read at
-		/// a time: Mono's registry, read from several threads at once, sometimes misses the key.
+		/// a time: Mono's registry, read from several threads at once, sometimes misses the key. The
+		/// section's trailing separator is dropped: Mono keeps that name as another, cached key, apart
+		/// from the one the screens write.
 		/// </summary>
 		public static object readRegValue(Microsoft.Win32.RegistryKey root, string section, string item, object defVal)
 		{
 			lock (regLock)
-			using (var regkey = root.OpenSubKey(section))
+			using (var regkey = root.OpenSubKey(section.TrimEnd('\\')))
 			{
 				return regkey?.GetValue(item, defVal) ?? defVal;
 			}
