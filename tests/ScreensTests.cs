@@ -14,7 +14,7 @@ using static EllaRel.Tests.Helpers;
 
 namespace EllaRel.Tests
 {
-	/// <summary>J14, J15, J18, J19: the editor, selector and product-code screens, driven through their controls on the sample data.</summary>
+	/// <summary>The watchlist editors, the selector and the product-code screen, driven through their controls on the sample data.</summary>
 	[Collection("data")]
 	public class ScreensTests
 	{
@@ -32,6 +32,17 @@ namespace EllaRel.Tests
 		static void Pump(int ms) => Until(() => false, ms);
 
 		static T[] All<T>(Control c) => c.Controls.Cast<Control>().SelectMany(k => (k is T t ? new[] { t } : new T[0]).Concat(All<T>(k))).ToArray();
+
+		static readonly System.Reflection.MethodInfo OnClick = typeof(Control).GetMethod("OnClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+
+		/// <summary>Focuses the filter button, then clicks it as the mouse does.</summary>
+		static void Click(Control c)
+		{
+			c.Select();
+			Pump(50);
+			OnClick.Invoke(c, new object[] { EventArgs.Empty });
+			Pump(100);
+		}
 
 		static readonly System.Reflection.MethodInfo KeyUp = typeof(FormWLMaker).GetMethod("tbSearch_KeyUp", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
 
@@ -62,7 +73,7 @@ namespace EllaRel.Tests
 		}
 
 		[Fact]
-		public void J14_StaticEditorMovesSecuritiesAndSavesTheList()
+		public void StaticEditorMovesSecuritiesAndSavesTheList()
 		{
 			const string name = "A7 Test Static";
 			try
@@ -75,6 +86,14 @@ namespace EllaRel.Tests
 					Assert.Contains(tv.Objects.Cast<NavTreeItem>(), n => n.Description == "US Stocks");
 					Pick(tv, n => n.NavID == 100);
 					Assert.Equal(new[] { "ARVX", "BLQN", "CPRZ", "DWLT", "EMBQ" }, Symbols(lv1));
+
+					// A click on a filter button of another tab: the candidates follow it.
+					var tc = Find<TabControlEx>(f, "tc");
+					tc.SelectedIndex = 2;
+					Pump(200);
+					Click(All<CheckBox>(tc.SelectedTab).Single(c => c.Text == "Energy"));
+					Assert.Equal(new[] { "ARVX", "BLQN", "CPRZ", "DWLT" }, Symbols(lv1));
+					Click(All<CheckBox>(tc.SelectedTab).Single(c => c.Text == "Energy"));
 
 					// The code search narrows the candidates.
 					var search = Find<TextBox>(f, "tbCodeSearch1");
@@ -121,9 +140,10 @@ namespace EllaRel.Tests
 		}
 
 		[Fact]
-		public void J15_DynamicEditorFollowsTheFiltersAndSavesTheirState()
+		public void DynamicEditorFollowsTheFiltersAndSavesTheirState()
 		{
 			const string name = "A7 Test Dynamic";
+			int lhs;
 			try
 			{
 				using (var f = Open(new FormWLMaker(new GlobalsForNavtreeStuff(), WatchListType.Dynamic, "")))
@@ -135,30 +155,35 @@ namespace EllaRel.Tests
 					Assert.Equal(new[] { "All", "Security", "Sector" }, tc.TabPages.Cast<TabPage>().Select(p => p.Text));
 					Assert.Equal(new[] { "Listing status", "Sector", "Materials industry" }, All<GroupBox>(tc.SelectedTab).Select(g => g.Text));
 					Assert.Equal(7, lv2.GetItemCount());
-
-					// Each click rebuilds the buttons, so they are looked up anew.
-					foreach (string off in new[] { "Energy", "Industrials", "Consumer", "Information Technology", "Paper & Forest Products" })
-					{
-						All<CheckBox>(tc.SelectedTab).Single(c => c.Text == off.Replace("&", "&&")).Checked = false;
-						Pump(100);
-					}
-					Assert.Equal(new[] { "CPRZ", "TNDR.ca" }, Symbols(lv2));
 					tc.SelectedIndex = 2;
 					Pump(200);
 					Assert.Equal(new[] { "Sector", "Materials industry" }, All<GroupBox>(tc.SelectedTab).Select(g => g.Text));
+
+					// Each click rebuilds the buttons, so they are looked up anew.
+					foreach (string off in new[] { "Energy", "Industrials", "Consumer", "Information Technology", "Paper & Forest Products" })
+						Click(All<CheckBox>(tc.SelectedTab).Single(c => c.Text == off.Replace("&", "&&")));
+					Assert.Equal(new[] { "CPRZ", "TNDR.ca" }, Symbols(lv2));
 
 					// A radio group: one button checked, the default first.
 					Pick(tv, n => n.NavID == 500);
 					var radios = All<RadioButton>(tc.SelectedTab);
 					Assert.Equal(new[] { "All indices" }, radios.Where(r => r.Checked).Select(r => r.Text));
 					Assert.Equal(7, lv2.GetItemCount());
-					radios.Single(r => r.Text == "Price indices").PerformClick();
-					Pump(100);
+					Click(radios.Single(r => r.Text == "Price indices"));
 					Assert.Equal(new[] { "$USX500" }, Symbols(lv2));
 					Assert.Equal(new[] { "Price indices" }, All<RadioButton>(tc.SelectedTab).Where(r => r.Checked).Select(r => r.Text));
 
 					Find<TextBox>(f, "tbWatchlistName").Text = name;
 					Find<Button>(f, "btnSave").PerformClick();
+					f.Size = new System.Drawing.Size(1200, 900); // the user enlarges the window: the splitters part
+					Pump(100);
+					lhs = Find<SplitContainer>(f, "scLHS").SplitterDistance;
+					f.Close();
+				}
+				// The next dynamic editor puts the splitter where this one left it.
+				using (var f = Open(new FormWLMaker(new GlobalsForNavtreeStuff(), WatchListType.Dynamic, name)))
+				{
+					Assert.Equal(lhs, Find<SplitContainer>(f, "scLHS").SplitterDistance);
 					f.Close();
 				}
 				var (rc, wl) = Api.GetWatchlist(name);
@@ -176,7 +201,7 @@ namespace EllaRel.Tests
 		}
 
 		[Fact]
-		public void J18_SelectorRaisesOnSelectAssetWithThePickedSecurity()
+		public void SelectorRaisesOnSelectAssetWithThePickedSecurity()
 		{
 			var picked = new List<string>();
 			using (var f = Open(new FormWLSelector()))
@@ -201,7 +226,7 @@ namespace EllaRel.Tests
 		}
 
 		[Fact]
-		public void J19_SetButtonReturnsTheTickedBitsAsTheProductCode()
+		public void SetButtonReturnsTheTickedBitsAsTheProductCode()
 		{
 			ulong before = APIHelper.LastUpdate;
 			try
@@ -226,6 +251,13 @@ namespace EllaRel.Tests
 					Assert.Equal(589819UL, APIHelper.LastUpdate);
 					Pick(Find<TreeListView>(f, "tv"), n => n.NavID == 100);
 					Assert.Equal(0, Find<ObjectListView>(f, "lv1").GetItemCount());
+					f.Close();
+				}
+				// The next editor reads the code back from the registry: only the roots it selects.
+				using (var f = Open(new FormWLMaker(new GlobalsForNavtreeStuff(), true, "")))
+				{
+					Assert.Equal("589819", Find<TextBox>(f, "tbPlastUpdate").Text);
+					Assert.Equal(new[] { "US History", "Australian Stocks", "Canadian Stocks", "North America", "Futures" }, Find<TreeListView>(f, "tv").Objects.Cast<NavTreeItem>().Select(n => n.Description));
 					f.Close();
 				}
 			}
