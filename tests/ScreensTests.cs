@@ -163,6 +163,8 @@ namespace EllaRel.Tests
 					foreach (string off in new[] { "Energy", "Industrials", "Consumer", "Information Technology", "Paper & Forest Products" })
 						Click(All<CheckBox>(tc.SelectedTab).Single(c => c.Text == off.Replace("&", "&&")));
 					Assert.Equal(new[] { "CPRZ", "TNDR.ca" }, Symbols(lv2));
+					All<FilterPanel>(f).Single().BuildQuery(out string qs, out _);
+					Assert.Contains("(s1.gicscode/1000000=15)", qs); // the shown Sector group's one checked button
 
 					// A radio group: one button checked, the default first.
 					Pick(tv, n => n.NavID == 500);
@@ -221,6 +223,11 @@ namespace EllaRel.Tests
 				Assert.Contains(tv.Objects.Cast<NavTreeItem>(), n => n.Description == "NA Miners");
 				Pick(tv, n => n.Description == "US Tech");
 				Assert.Equal(new[] { "$USXSOFT", "ARVX", "DWLT" }, Symbols(lv));
+
+				// Back to the category picked before: its securities and filters return.
+				Pick(tv, n => n.NavID == 100);
+				Assert.Equal(new[] { "ARVX", "BLQN", "CPRZ", "DWLT", "EMBQ" }, Symbols(lv));
+				Assert.Contains(All<GroupBox>(f), b => b.Text == "Sector");
 				f.Close();
 			}
 		}

@@ -216,7 +216,9 @@ namespace EllaRel.WatchListLibrary
 
                 // Old group boxes are removed only after the new ones are built, so an exception
                 // while building leaves the previous set on screen.
+                List<Control> old = this.Controls.Cast<Control>().ToList();
                 this.Controls.Clear();
+                old.ForEach(c => c.Dispose());
 
                 foreach (FilterGroupBox gb in gbList)
                 {
@@ -235,8 +237,6 @@ namespace EllaRel.WatchListLibrary
                     start = c.Bottom + 5;
                 }
 
-                // Not reached if an exception is thrown above, so drawing can stay suspended after
-                // a failed rebuild.
                 DrawingControl.ResumeDrawing(gbFilters);
                 DrawingControl.ResumeDrawing(this);
             }
@@ -244,6 +244,8 @@ namespace EllaRel.WatchListLibrary
             {
                 Console.WriteLine("adjustControls() exception");
                 Console.WriteLine(e.ToString());
+                DrawingControl.ResumeDrawing(gbFilters);
+                DrawingControl.ResumeDrawing(this);
             }
         }
 
@@ -329,9 +331,9 @@ namespace EllaRel.WatchListLibrary
                     // this is done to implement the special case of the SLD filter group
 
                     // combine all filter check boxes with OR
-                    if (!fg.ShowGroupOnThisTabPage)
+                    if (fg.ShowGroupOnThisTabPage)
                     {
-                        // Only groups not shown as buttons on tab pages add where clauses here.
+                        // Only groups shown as buttons on tab pages add where clauses here.
                         if (all)
                         {
                             List<string> fgWhere = new List<string>();
@@ -675,7 +677,8 @@ namespace EllaRel.WatchListLibrary
             this.Width = s.Width + 25;
 
             SizeF size;
-            using (Graphics g = Graphics.FromImage(new Bitmap(1, 1)))
+            using (Bitmap b = new Bitmap(1, 1))
+            using (Graphics g = Graphics.FromImage(b))
             {
                 size = g.MeasureString(this.Text, this.Font);
             }

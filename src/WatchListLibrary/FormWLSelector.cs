@@ -704,9 +704,9 @@ namespace EllaRel.WatchListLibrary
 			{
 				HighlightTextRenderer renderer = new HighlightTextRenderer(textMatchFilter)
 				{
-					FramePen = new Pen(Color.RoyalBlue),
-					FillBrush = new SolidBrush(Color.LightSteelBlue),
-					TextBrush = new SolidBrush(Color.White)
+					FramePen = Pens.RoyalBlue,
+					FillBrush = Brushes.LightSteelBlue,
+					TextBrush = Brushes.White
 				};
 				column.Renderer = renderer;
 			}
@@ -799,8 +799,10 @@ namespace EllaRel.WatchListLibrary
 			}
 			if (navTreeItem == null)
 			{
+				processingNavtreeChange = false;
 				return;
 			}
+			bool watchlistShown = g.NavIdSelected == -2;
 			g.NavIdSelected = navTreeItem.NavID;
 
 			// selected nav is actually a WL:
@@ -830,12 +832,13 @@ namespace EllaRel.WatchListLibrary
 						refreshLv2();
 					}
 				}
+				processingNavtreeChange = false;
 				return;
 			}
 
 			// Choosing the node that is already current does nothing beyond clearing the guard
-			// flag.
-			if (navTreeItem.NavID == g.WatchList.NavidSelected)
+			// flag, unless a watchlist is shown in its place.
+			if (navTreeItem.NavID == g.WatchList.NavidSelected && !watchlistShown)
 			{
 				processingNavtreeChange = false;
 				return;
