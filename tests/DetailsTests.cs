@@ -126,5 +126,22 @@ namespace EllaRel.Tests
 			Assert.Equal(OperationResult.AccessDenied, Api.GetFuturesMarketSessionContracts("NOPE").Item1);
 			Assert.Empty(Api.GetRightEdgeSymbolInfo("NOPE"));
 		}
+
+		[Fact]
+		public void KnownSymbolOfADatabaseMissingAFileIsDenied()
+		{
+			string info = Path.Combine(data.Folder, "ETF.databaseinfo.cobra");
+			File.Move(info, info + ".off");
+			try
+			{
+				Api.RefreshDatabaseList();
+				Assert.Empty(Api.GetRightEdgeSymbolInfo("QVTM"));
+			}
+			finally
+			{
+				File.Move(info + ".off", info);
+				Api.RefreshDatabaseList();
+			}
+		}
 	}
 }

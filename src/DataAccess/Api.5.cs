@@ -269,13 +269,17 @@ namespace EllaRel.DataAccess
 
         internal static List<string> GetRightEdgeSymbolInfo(string symbol)
         {
-			// An unknown symbol gives an empty list rather than null, and no OperationResult is
-			// reported.
+			// An unknown symbol, or one whose database is not open, gives an empty list rather
+			// than null, and no OperationResult is reported.
 			assetIdDatabase symAndDb = GetAssetIdAndDatabase(symbol);
 			if (symAndDb == null)
 				return new List<string>();
 
-			return GetDBBaseFor(symAndDb.Db).GetRightEdgeSymbolInfo(symAndDb.assetId, symbol);
+			DBBase d = GetDBBaseFor(symAndDb.Db);
+			if (d == null)
+				return new List<string>();
+
+			return d.GetRightEdgeSymbolInfo(symAndDb.assetId, symbol);
 
 		}
 
