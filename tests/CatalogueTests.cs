@@ -134,6 +134,28 @@ namespace EllaRel.Tests
 		}
 
 		[Fact]
+		public void CoreDatabaseOnlyInTheBinFolderIsOpenedFromThere()
+		{
+			string root = data.Folder + "-bin", bin = Path.Combine(root, "bin");
+			Directory.CreateDirectory(bin);
+			foreach (string file in Directory.GetFiles(data.Folder))
+				File.Copy(file, Path.Combine(bin, Path.GetFileName(file)));
+			// Api starts once per process: its start is run again on the other folder, then on the sample's.
+			var init = typeof(Api).GetMethod("init", BindingFlags.NonPublic | BindingFlags.Static);
+			try
+			{
+				init.Invoke(null, new object[] { root + Path.DirectorySeparatorChar });
+				Assert.Equal((OperationResult.Success, 1001), Api.GetAssetId("ARVX"));
+				Assert.Equal(522, Api.GetRecordCount(1001).recordCount);
+			}
+			finally
+			{
+				init.Invoke(null, new object[] { Api.DatabasePath });
+				Directory.Delete(root, true);
+			}
+		}
+
+		[Fact]
 		public void StoreAppFolderRegistersTheProgramAndStartsAreCounted()
 		{
 			Api.StoreAppFolder("EllaRel.Tests");

@@ -189,9 +189,10 @@ namespace EllaRel.DataAccess
             DBBase dbb = GetDBBaseFor(dbAsset);
             if (dbb != null)
             {
+                SQLiteDataReader rdr = null;
                 try
                 {
-                    SQLiteDataReader rdr = new SQLiteCommand(String.Format("SELECT fractiondisplayid,ticksize FROM futuresmarket fm " +
+                    rdr = new SQLiteCommand(String.Format("SELECT fractiondisplayid,ticksize FROM futuresmarket fm " +
                                                                 "JOIN issuerfuturesdetail ifd ON fm.futuresmarketid = ifd.futuresmarketid " +
                                                                 "JOIN asset a ON a.issuerid = ifd.issuerid " +
                                                                 "WHERE a.assetId = '{0}'", assetId), dbb.GetCoreCon).ExecuteReader();
@@ -208,6 +209,10 @@ namespace EllaRel.DataAccess
                 {
                     rc = false;
                 }
+                finally
+                {
+                    rdr?.Close();
+                }
                 return rc;
             }
             return false;
@@ -220,6 +225,7 @@ namespace EllaRel.DataAccess
         /// </summary>
         public static void StoreAppFolder(string appname)
         {
+            SQLiteConnection ndudb = null;
             try
             {
                 Process myprocess = Process.GetCurrentProcess();
@@ -230,7 +236,7 @@ namespace EllaRel.DataAccess
                 {
                     return;
                 }
-                SQLiteConnection ndudb = new SQLiteConnection(ndu_cs);
+                ndudb = new SQLiteConnection(ndu_cs);
                 ndudb.Open();
                 if (ndudb != null)
                 {
@@ -240,7 +246,7 @@ namespace EllaRel.DataAccess
                         Version myversion = assem.GetName().Version;
                         // this is a backup in case its not currently registered by startup
                         SQLiteCommand insertCmd = new SQLiteCommand("INSERT OR IGNORE INTO applicationpaths (applicationname, applicationpath, installed, pluginversion, statusmsg) " +
-                            "VALUES(@appname, @apppath, @version, 1, '') ", ndudb);
+                            "VALUES(@appname, @apppath, 1, @version, '') ", ndudb);
                         insertCmd.Parameters.AddWithValue("@appname", appname);
                         insertCmd.Parameters.AddWithValue("@apppath", appPath.TrimEnd(new[] { '\\', '/' }));
                         insertCmd.Parameters.AddWithValue("@version", myversion.ToString());
@@ -260,6 +266,10 @@ namespace EllaRel.DataAccess
             catch
             {
             }
+            finally
+            {
+                ndudb?.Close();
+            }
         }
         /// <summary>
         /// Counts runs per executable path in the u2 table, creating the table when needed. All
@@ -267,6 +277,7 @@ namespace EllaRel.DataAccess
         /// </summary>
         private static void LU()
         {
+            SQLiteConnection ndudb = null;
             try
             {
                 string exefilename = Process.GetCurrentProcess().MainModule.FileName;
@@ -280,13 +291,11 @@ namespace EllaRel.DataAccess
                 {
                     return;
                 }
-                SQLiteConnection ndudb = new SQLiteConnection(ndu_cs);
+                ndudb = new SQLiteConnection(ndu_cs);
                 ndudb.Open();
                 if (ndudb != null)
                 {
-                    // Stored as a float, so the OA date loses precision and the time of day is
-                    // only approximate.
-                    float time = (float)DateTime.Now.ToOADate();
+                    double time = DateTime.Now.ToOADate();
                     new SQLiteCommand("CREATE TABLE IF NOT EXISTS u2(e TEXT, p TEXT, f TEXT,i INTEGER,d REAL,PRIMARY KEY (e,p) )", ndudb).ExecuteNonQuery();
                     // The key is (e, p). The insert seeds the counter at 0 only for a new key, and
                     // the update then increments it, so the first run records 1.
@@ -311,6 +320,10 @@ namespace EllaRel.DataAccess
             }
             catch
             {
+            }
+            finally
+            {
+                ndudb?.Close();
             }
         }
         public static (OperationResult, DateTime) GetLastPriceUpdateTime(int AssetId)
@@ -639,7 +652,8 @@ namespace EllaRel.DataAccess
                 ApiUsage x = new ApiUsage();
                 lock (_apiUsageLock)
                 {
-                    _apiAssetIdUsage[assetId] = x;
+                    if (!_apiAssetIdUsage.ContainsKey(assetId))
+                        _apiAssetIdUsage[assetId] = x;
                 }
             }
             if (logAppUsage)
@@ -649,12 +663,17 @@ namespace EllaRel.DataAccess
                     ApiUsage x = new ApiUsage();
                     lock (_apiUsageLock)
                     {
-                        _apiAppUsage[_usageApp] = x;
+                        if (!_apiAppUsage.ContainsKey(_usageApp))
+                            _apiAppUsage[_usageApp] = x;
                     }
                 }
             }
 
-            var thisUsage = _apiAssetIdUsage[assetId];
+            ApiUsage thisUsage;
+            lock (_apiUsageLock)
+            {
+                thisUsage = _apiAssetIdUsage[assetId];
+            }
 
             // Nothing is done inside this lock when the session cutoff has passed, so counts are
             // not reset here.

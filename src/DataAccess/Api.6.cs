@@ -345,6 +345,7 @@ namespace EllaRel.DataAccess {
 				return defVal;
 			} else {
 				object v = regkey.GetValue(item, defVal);
+				regkey.Close();
                 if (v == null)
                 {
                     return defVal;
@@ -604,7 +605,7 @@ namespace EllaRel.DataAccess {
 					}
 					return;
 				}
-				globalNgdbPath = Path.Combine(ngdbPath,"bin");
+				globalNgdbPath = Path.Combine(ngdbPath,"bin") + Path.DirectorySeparatorChar;
             }
             dbCoreCon = new SQLiteConnection("Data Source=" + core + ";version=3");
 
@@ -647,8 +648,7 @@ namespace EllaRel.DataAccess {
 		} 
 
         /// <summary>
-        /// Stops at the first matching edition that is newer than MinValue, so this is the first
-        /// match in collection order, not necessarily the latest.
+        /// The latest update time among the database's editions; MinValue when it has none.
         /// </summary>
         private static DateTime GetLastEdition(String db)
         {
@@ -658,7 +658,6 @@ namespace EllaRel.DataAccess {
                 if(item.DB.ToString()==db && dd < item.ExchangeUpdateTime)
                 {
                     dd = item.ExchangeUpdateTime;
-                    break;
                 }
             }
             return dd;

@@ -257,7 +257,7 @@ namespace EllaRel.DataAccess
 			// One log file per UTC day, named with the yyyyMMdd date. The line prefix shows UTC
 			// first, then local time in brackets.
 			string logfile = System.IO.Path.Combine(logpath, "NduAPI.dotnet." + DateTime.UtcNow.ToString("yyyyMMdd") + ".txt");
-			string datePrefix = DateTime.UtcNow.ToString("yyyyMMdd hh:mm:ss") + " (" + DateTime.Now.ToString("yyyyMMdd hh:mm:ss") + ") ";
+			string datePrefix = DateTime.UtcNow.ToString("yyyyMMdd HH:mm:ss") + " (" + DateTime.Now.ToString("yyyyMMdd HH:mm:ss") + ") ";
 
 			string dotthreads = "";
 			// Passing false skips the thread and process details that are otherwise fetched for

@@ -203,7 +203,7 @@ namespace EllaRel.DataAccess
                     }
 
                 SecurityList securityList;
-                if (!w.GetSecurityList(out securityList).IsSuccess())
+                if (!(opResult = w.GetSecurityList(out securityList)).IsSuccess())
                 {
                     Api.AppendToAPILog("Problem reading securityList "+f.Name+" "+opResult.ErrorMessage, true);
                     return changes;
@@ -282,6 +282,7 @@ namespace EllaRel.DataAccess
                     catch(Exception ex)
                     {
                         Api.AppendToAPILog("RefreshTextFileOnWatchlist exception in moving .new version of watchlist to txt file: "+ex.Message, true);
+                        return changes;
                     }
                     return true;
                 }
