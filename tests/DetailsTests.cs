@@ -136,6 +136,7 @@ namespace EllaRel.Tests
 			{
 				Api.RefreshDatabaseList();
 				Assert.Empty(Api.GetRightEdgeSymbolInfo("QVTM"));
+				Assert.Equal(OperationResult.AccessDenied, Api.GetTickSize("QVTM").Item1);
 			}
 			finally
 			{

@@ -123,6 +123,7 @@ namespace EllaRel.Tests
 			Assert.Equal(Last, Bars(1001, interval: "M", incomplete: false).Last().Date);
 			// A range ending mid-month leaves that month incomplete.
 			Assert.Equal(new DateTime(2024, 5, 31), Bars(1001, to: new DateTime(2024, 6, 12), interval: "M", incomplete: false).Last().Date);
+			Assert.Equal(new DateTime(2024, 6, 7), Api.GetValidDates(1001, Split, new DateTime(2024, 6, 12), interval: "W", showIncompleteBar: false)._data.Last().Date);
 			Assert.Equal(Bars(1001).Skip(512).Select(b => b.ToString()), Bars(1001, limit: 10).Select(b => b.ToString()));
 		}
 

@@ -55,7 +55,7 @@ namespace EllaRel.DataAccess
             {
                 // An asset found in any store is answered by that store alone. The futures
                 // providers are not consulted even if that store returns a failure status.
-                return GetDBBaseFor(tempsymbol.Db).GetTickSize(tempsymbol.assetId);
+                return GetDBBaseFor(tempsymbol.Db)?.GetTickSize(tempsymbol.assetId) ?? (OperationResult.AccessDenied, result);
             }
 
             // Try for a Futures Market provider instead -- symbol is not an asset
@@ -145,7 +145,7 @@ namespace EllaRel.DataAccess
 
             if (tempsymbol != null)
             {
-                return GetDBBaseFor(tempsymbol.Db).GetLowestEverTickSize(tempsymbol.assetId);
+                return GetDBBaseFor(tempsymbol.Db)?.GetLowestEverTickSize(tempsymbol.assetId) ?? (OperationResult.AccessDenied, result);
             }
 
             // Try for a Futures Market provider instead -- symbol is not an asset
@@ -223,7 +223,7 @@ namespace EllaRel.DataAccess
 
             if (tempsymbol != null)
             {
-                return GetDBBaseFor(tempsymbol.Db).GetPointValue(tempsymbol.assetId);
+                return GetDBBaseFor(tempsymbol.Db)?.GetPointValue(tempsymbol.assetId) ?? (OperationResult.AccessDenied, 0.0);
             }
 
             // Try for a Futures Market provider instead -- symbol is not an asset
@@ -296,7 +296,7 @@ namespace EllaRel.DataAccess
 
             if (tempsymbol != null)
             {
-                return GetDBBaseFor(tempsymbol.Db).GetFuturesMargin(tempsymbol.assetId);
+                return GetDBBaseFor(tempsymbol.Db)?.GetFuturesMargin(tempsymbol.assetId) ?? (OperationResult.AccessDenied, 0.0);
             }
 
             // Try for a Futures Market provider instead -- symbol is not an asset
@@ -349,7 +349,7 @@ namespace EllaRel.DataAccess
 
             if (tempsymbol != null)
             {
-                return GetDBBaseFor(tempsymbol.Db).GetFuturesMargin(tempsymbol.assetId);
+                return GetDBBaseFor(tempsymbol.Db)?.GetFuturesMargin(tempsymbol.assetId) ?? (OperationResult.AccessDenied, 0.0);
             }
 
             // Try for a Futures Market provider instead -- symbol is not an asset
@@ -507,7 +507,7 @@ namespace EllaRel.DataAccess
         private static (OperationResult, string) GetFuturesMarketSessionTypeWorker(int assetId)
         {
             SymbolDatabase sdb = GetSymbolAndDatabase(assetId);
-            if (sdb != null) return GetDBBaseFor(sdb.Db).GetSessionType(assetId);
+            if (sdb != null) return GetDBBaseFor(sdb.Db)?.GetSessionType(assetId) ?? (OperationResult.AccessDenied, null);
 
             return (OperationResult.AccessDenied, null);
         }
@@ -533,7 +533,7 @@ namespace EllaRel.DataAccess
                 if (tempsymbol.Db == Enumerations.Database.CSIFuturesData ||
                     tempsymbol.Db == Enumerations.Database.ReutersContinuousFutures)
                 {
-                    return GetDBBaseFor(tempsymbol.Db).GetSessionType(tempsymbol.assetId);
+                    return GetDBBaseFor(tempsymbol.Db)?.GetSessionType(tempsymbol.assetId) ?? (OperationResult.AccessDenied, null);
                 }
             }
 
@@ -587,7 +587,7 @@ namespace EllaRel.DataAccess
                 if (tempsymbol.Db == Enumerations.Database.CSIFuturesData ||
                     tempsymbol.Db == Enumerations.Database.ReutersContinuousFutures)
                 {
-                    return GetDBBaseFor(tempsymbol.Db).GetFuturesMarketName(tempsymbol.assetId);
+                    return GetDBBaseFor(tempsymbol.Db)?.GetFuturesMarketName(tempsymbol.assetId) ?? (OperationResult.AccessDenied, null);
                 }
             }
 
@@ -662,7 +662,7 @@ namespace EllaRel.DataAccess
                 if (tempsymbol.Db == Enumerations.Database.CSIFuturesData ||
                     tempsymbol.Db == Enumerations.Database.ReutersContinuousFutures)
                 {
-                    return GetDBBaseFor(tempsymbol.Db).GetFuturesMarketSessionName(tempsymbol.assetId);
+                    return GetDBBaseFor(tempsymbol.Db)?.GetFuturesMarketSessionName(tempsymbol.assetId) ?? (OperationResult.AccessDenied, null);
                 }
             }
 

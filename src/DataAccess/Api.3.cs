@@ -738,8 +738,7 @@ namespace EllaRel.DataAccess
                 if (!InitAPI()) { return (OperationResult.EllaRelInitFailed, -1); }
             }
 
-            // showIncompleteBar is always passed as true, whatever the caller supplied.
-            return GetRecordCountWorker(assetId, fromDate, toDate, paddingSetting, true);
+            return GetRecordCountWorker(assetId, fromDate, toDate, paddingSetting, showIncompleteBar);
         }
     }
 }

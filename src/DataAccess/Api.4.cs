@@ -49,7 +49,7 @@ namespace EllaRel.DataAccess
                     return (OperationResult.EllaRelInitFailed, null);
                 }
             }
-            return GetUnadjustedCloseTimeSeriesWorker(symbol, fromDate, toDate, paddingSetting, limit, interval);
+            return GetUnadjustedCloseTimeSeriesWorker(symbol, fromDate, toDate, paddingSetting, limit, interval, showIncompleteBar);
         }
 
 
@@ -65,7 +65,7 @@ namespace EllaRel.DataAccess
 
             // The string overload delegates to the asset id overload, so both paths share one set
             // of conversion and limit rules.
-            return GetUnadjustedCloseTimeSeriesWorker(assetId.assetId, fromDate, toDate, paddingSetting, limit, interval);
+            return GetUnadjustedCloseTimeSeriesWorker(assetId.assetId, fromDate, toDate, paddingSetting, limit, interval, showIncompleteBar);
         }
 
         public static (OperationResult result, List<RecIndicator> data) GetUnadjustedCloseTimeSeries(int assetId, DateTime fromDate = default(DateTime), DateTime toDate = default(DateTime), PaddingType paddingSetting = PaddingType.None, int limit = -1, string interval = "D", bool showIncompleteBar = true)
@@ -77,7 +77,7 @@ namespace EllaRel.DataAccess
                     return (OperationResult.EllaRelInitFailed, null);
                 }
             }
-            return GetUnadjustedCloseTimeSeriesWorker(assetId, fromDate, toDate, paddingSetting, limit, interval);
+            return GetUnadjustedCloseTimeSeriesWorker(assetId, fromDate, toDate, paddingSetting, limit, interval, showIncompleteBar);
         }
 
 
@@ -85,7 +85,7 @@ namespace EllaRel.DataAccess
         {
             // AdjustmentType.NoAdjustment is what makes this series unadjusted. Changing it would
             // turn the close values into adjusted prices under the same method name.
-            var rv = GetData(assetId, fromDate: fromDate, toDate: toDate, paddingSetting: paddingSetting, stockPriceVolumeAdjustmentSetting: AdjustmentType.NoAdjustment, limit: limit, interval: interval);
+            var rv = GetData(assetId, fromDate: fromDate, toDate: toDate, paddingSetting: paddingSetting, stockPriceVolumeAdjustmentSetting: AdjustmentType.NoAdjustment, limit: limit, interval: interval, showIncompleteBar: showIncompleteBar);
             var res = rv.Item1;
             var r = rv.Item2;
             // Capacity is set to the source count, because at most one output row is produced per
@@ -187,14 +187,14 @@ namespace EllaRel.DataAccess
                     return (OperationResult.EllaRelInitFailed, null);
                 }
             }
-            return GetValidDatesWorker(assetId, fromDate, toDate, paddingSetting, limit, interval);
+            return GetValidDatesWorker(assetId, fromDate, toDate, paddingSetting, limit, interval, showIncompleteBar);
         }
 
         private static (OperationResult result, List<RecIndicator> data) GetValidDatesWorker(int assetId, DateTime fromDate = default(DateTime), DateTime toDate = default(DateTime), PaddingType paddingSetting = PaddingType.None, int limit = -1, string interval = "D", bool showIncompleteBar = true)
         {
             // Dates come from the unadjusted OHLC series, so valid dates are exactly the bars that
             // GetData returns for the given range, padding and interval.
-            var rv = GetData(assetId, fromDate: fromDate, toDate: toDate, paddingSetting: paddingSetting, stockPriceVolumeAdjustmentSetting: AdjustmentType.NoAdjustment, limit: limit, interval: interval);
+            var rv = GetData(assetId, fromDate: fromDate, toDate: toDate, paddingSetting: paddingSetting, stockPriceVolumeAdjustmentSetting: AdjustmentType.NoAdjustment, limit: limit, interval: interval, showIncompleteBar: showIncompleteBar);
             var res = rv.Item1;
             var rx = rv.Item2;
             // On failure the data is an empty list rather than null, and the failing result code

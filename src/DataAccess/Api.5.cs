@@ -430,7 +430,7 @@ namespace EllaRel.DataAccess
 				if (!InitAPI())
 					return (OperationResult.EllaRelInitFailed, null);
 
-			return GetPaddingStatusTimeSeriesWorker(symbol, fromDate, toDate, paddingSetting, limit, showIncompleteBar: true);
+			return GetPaddingStatusTimeSeriesWorker(symbol, fromDate, toDate, paddingSetting, limit, showIncompleteBar);
 
 		}
 
@@ -445,7 +445,7 @@ namespace EllaRel.DataAccess
 				if (!InitAPI())
 					return (OperationResult.EllaRelInitFailed, null);
 
-			return GetPaddingStatusTimeSeriesWorker(assetId, fromDate, toDate, paddingSetting, limit, showIncompleteBar: true);
+			return GetPaddingStatusTimeSeriesWorker(assetId, fromDate, toDate, paddingSetting, limit, showIncompleteBar);
 
 		}
 		private static (OperationResult _result, List<RecIndicator> data) GetPaddingStatusTimeSeriesWorker(string symbol,
@@ -456,7 +456,7 @@ namespace EllaRel.DataAccess
 				return (OperationResult.AccessDenied, null);
 
 			return GetPaddingStatusTimeSeriesWorker(symbolToassetIdDatabase[symbol].assetId,
-													fromDate, toDate, paddingSetting, limit, showIncompleteBar: true);
+													fromDate, toDate, paddingSetting, limit, showIncompleteBar);
 		}
 
 		private static (OperationResult _result, List<RecIndicator> data) GetPaddingStatusTimeSeriesWorker(int assetId,
@@ -470,7 +470,7 @@ namespace EllaRel.DataAccess
 
 			Database db = assetIdToSymbolDatabase[assetId].Db;
 
-			var xx = GetValidDates(assetId, fromDate, toDate, paddingSetting, limit, "D", true);
+			var xx = GetValidDates(assetId, fromDate, toDate, paddingSetting, limit, "D", showIncompleteBar);
 			OperationResult result = xx._result; recIndicatorsWithValidDataRange = xx._data;
 			if (!result.IsSuccess())
 				return (result, null);
