@@ -121,7 +121,12 @@ namespace EllaRel.Tests
 					Find<TextBox>(f, "tbWatchlistName").Text = name;
 					Assert.True(save.Enabled);
 					save.PerformClick();
-					f.Close();
+
+					// An edit after saving asks again before closing.
+					lv2.Focus();
+					Select(lv2, "DWLT");
+					Find<Button>(f, "btnRemove").PerformClick();
+					Answering(f.Close, d => Press(d, "Yes"));
 				}
 				Assert.True(File.Exists(Path.Combine(Api.WatchlistPath, name + ".wls")));
 				Assert.Equal(new[] { "$USXSOFT", "ARVX", "DWLT" }, File.ReadAllLines(Path.Combine(Api.WatchlistPath, "txt", name + ".txt")).OrderBy(s => s, StringComparer.Ordinal));

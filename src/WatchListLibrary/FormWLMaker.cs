@@ -1122,9 +1122,9 @@ namespace EllaRel.WatchListLibrary
             }
             g.WatchList.AssetIdList = assetids;
             g.WatchList.FilterCheckedStateSave();
-            saved = true;
             if (g.WatchList.Save())
             {
+                modified = false;
                 UpdateWatchlistConstituents.RefreshTextfiles(WlName);
             }
             btnSave.Enabled = true;
@@ -1325,8 +1325,8 @@ namespace EllaRel.WatchListLibrary
         }
 
         /// <summary>
-        /// Asks before closing only when the user closes the window, something changed, nothing was
-        /// saved, and the contents list is not empty.
+        /// Asks before closing only when the user closes the window, something changed since the last
+        /// successful save, and the contents list is not empty.
         /// </summary>
         private void FormWLMaker_FormClosing(object sender, FormClosingEventArgs e)
         {
