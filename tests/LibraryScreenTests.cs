@@ -6,6 +6,7 @@ using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows.Forms;
 using EllaRel.DataAccess;
 using EllaRel.WatchListLibrary;
+using Microsoft.Win32;
 using Xunit;
 using static EllaRel.Tests.Helpers;
 
@@ -139,6 +140,8 @@ namespace EllaRel.Tests
 		{
 			string au = Wl("AU Stocks.wld"), set = Wl("useralvolixwatchlist.set");
 			byte[] original = File.ReadAllBytes(au);
+			var key = Registry.CurrentUser.CreateSubKey(@"Software\NDU\alvolix");
+			object install = key.GetValue("InstallPath");
 			OnScreen(screen =>
 			{
 				try
@@ -152,7 +155,8 @@ namespace EllaRel.Tests
 						clb.SetItemChecked(clb.Items.IndexOf("AU Stocks"), !clb.GetItemChecked(clb.Items.IndexOf("AU Stocks")));
 						Find<Button>(f, "btnOK").PerformClick();
 					};
-					// The bundles 4 (US) and 1 (AU) both fit the sample's product bits.
+					// The bundles 4 (US) and 1 (AU) both fit the sample's product bits; a corrupt saved choice counts as none.
+					File.WriteAllText(set, "not a list");
 					Click(screen, "btnNew", null, defaults, toggleAu);
 					Assert.Equal("AU Stocks+,Industry Indices+,US Stocks+,US Tech+", shown);
 					Assert.False(File.Exists(au));
@@ -163,9 +167,15 @@ namespace EllaRel.Tests
 					Assert.Equal("AU Stocks-,Industry Indices+,US Stocks+,US Tech+", shown);
 					using (var stream = File.OpenRead(set))
 						Assert.True(((List<EnabledAlvolixWatchlists>)new BinaryFormatter().Deserialize(stream)).Single(w => w.WLName == "AU Stocks").Enabled);
+
+					// Without the bundles' folder the dialog still opens, with no lists.
+					key.SetValue("InstallPath", Api.WatchlistPath);
+					Click(screen, "btnNew", null, defaults, f => { shown = Find<CheckedListBox>(f, "clbAlvolixWLs").Items.Count.ToString(); Press(f, "Cancel"); });
+					Assert.Equal("0", shown);
 				}
 				finally
 				{
+					key.SetValue("InstallPath", install);
 					if (!File.Exists(au))
 						File.WriteAllBytes(au, original);
 					File.Delete(set);

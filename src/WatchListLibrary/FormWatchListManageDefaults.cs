@@ -114,11 +114,32 @@ namespace EllaRel.WatchListLibrary
             if (File.Exists(userWL))
             {
                 Console.WriteLine("Reading saved file");
-                Stream openFileStream = File.OpenRead(userWL);
-                BinaryFormatter deserializer = new BinaryFormatter();
-                deserializer.Binder = new UserWatchlistSettingsBinder();
-                userEnabledWL = (List<EnabledAlvolixWatchlists>)deserializer.Deserialize(openFileStream);
-                openFileStream.Close();
+                Stream openFileStream = null;
+                try
+                {
+                    openFileStream = File.OpenRead(userWL);
+                    BinaryFormatter deserializer = new BinaryFormatter();
+                    deserializer.Binder = new UserWatchlistSettingsBinder();
+                    userEnabledWL = (List<EnabledAlvolixWatchlists>)deserializer.Deserialize(openFileStream);
+                }
+                catch (Exception x)
+                {
+                    // An unreadable file counts as no saved choice, so every list starts ticked.
+                    Console.WriteLine(x.ToString());
+                }
+                finally
+                {
+                    if (openFileStream != null)
+                    {
+                        openFileStream.Close();
+                    }
+                }
+            }
+
+            // A missing bundles folder, like a zero last-update value, leaves the list empty.
+            if (!Directory.Exists(Path.Combine(installpath, "bin")))
+            {
+                return;
             }
 
             foreach (string file in Directory.GetFiles(Path.Combine(installpath, "bin"), "AlvolixWatchlists.*.zip"))
@@ -170,10 +191,11 @@ namespace EllaRel.WatchListLibrary
             { return retFileNames; }
 
             ZipFile zFile = null;
+            FileStream fs = null;
 
             try
             {
-                FileStream fs = File.OpenRead(filename);
+                fs = File.OpenRead(filename);
                 // Zip entry names are decoded with code page 437, the zip format's legacy default.
                 // This setting is static, so it applies to every later SharpZipLib read in the
                 // process.
@@ -205,6 +227,10 @@ namespace EllaRel.WatchListLibrary
                     // IsStreamOwner makes Close also close fs.
                     zFile.IsStreamOwner = true;
                     zFile.Close();
+                }
+                else if (fs != null)
+                {
+                    fs.Close();
                 }
             }
             return retFileNames;
@@ -406,8 +432,9 @@ namespace EllaRel.WatchListLibrary
 
 
                     }
-                    catch
+                    catch (Exception x)
                     {
+                        MessageBox.Show(x.Message, "Unable to delete watchlist", MessageBoxButtons.OK, MessageBoxIcon.Stop);
                     }
                 }
 
@@ -444,6 +471,7 @@ namespace EllaRel.WatchListLibrary
             catch (Exception exp)
             {
                 Console.WriteLine(exp.ToString());
+                MessageBox.Show(exp.Message, "Unable to save watchlist choices", MessageBoxButtons.OK, MessageBoxIcon.Stop);
             }
 
 
