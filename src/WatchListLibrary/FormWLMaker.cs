@@ -912,9 +912,9 @@ namespace EllaRel.WatchListLibrary
             if (!searchText.Equals("Search"))
             {
                 var renderer = new HighlightTextRenderer(filter);
-                renderer.FramePen = new Pen(Color.RoyalBlue);
-                renderer.FillBrush = new SolidBrush(Color.LightSteelBlue);
-                renderer.TextBrush = new SolidBrush(Color.White);
+                renderer.FramePen = Pens.RoyalBlue;
+                renderer.FillBrush = Brushes.LightSteelBlue;
+                renderer.TextBrush = Brushes.White;
                 c.Renderer = renderer;
             }
         }
