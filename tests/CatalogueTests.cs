@@ -41,6 +41,21 @@ namespace EllaRel.Tests
 			Assert.Equal(OperationResult.AccessDenied, Api.GetSymbol(1).Item1);
 			Assert.Equal(OperationResult.AccessDenied, Api.GetSymbolAndName(1).Item1);
 			Assert.False(Api.IsValidTicker(1));
+
+			// A reload while the updater holds the codemap's lock (its second byte) keeps the mapping it had.
+			string codemapLock = Path.Combine(data.Folder, "codemap.lock");
+			byte[] free = File.ReadAllBytes(codemapLock);
+			File.WriteAllBytes(codemapLock, new byte[] { 0, 1, 0, free[3] });
+			try
+			{
+				Api.RefreshDatabaseList();
+				Assert.Equal((OperationResult.Success, 1001), Api.GetAssetId("ARVX"));
+			}
+			finally
+			{
+				File.WriteAllBytes(codemapLock, free);
+				Api.RefreshDatabaseList();
+			}
 		}
 
 		[Fact]
@@ -78,6 +93,11 @@ namespace EllaRel.Tests
 			Assert.Equal(14, Api.GetAssetTypeCollection("QVTM").Subtype1);
 			Assert.Equal("Exchange Traded Fund", Api.GetAssetTypeList().Single(t => t.AssetTypeId == 14).AssetTypeName);
 			Assert.Equal(2, Api.GetDividendTypeList().Count);
+			// Reading the dilution types leaves another reader's count in the core lock file alone.
+			string coreLock = Path.Combine(data.Folder, "core.lock");
+			File.WriteAllBytes(coreLock, new byte[] { 1 });
+			Assert.Equal(4, Api.GetDilutionTypeListRestricted().Count);
+			Assert.Equal(new byte[] { 1 }, File.ReadAllBytes(coreLock));
 			var newest = File.GetLastWriteTime(Path.Combine(data.Folder, "StocksUSA.price.data.cobra"));
 			Assert.True(Api.GetLastDatabaseUpdateTime("US Stocks") >= newest);
 			Assert.True(Api.LastDatabaseUpdateTime >= newest);

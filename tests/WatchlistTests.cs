@@ -5,6 +5,7 @@ using System.Linq;
 using EllaRel.DataAccess;
 using Xunit;
 using static EllaRel.Tests.Helpers;
+using Database = EllaRel.Storage.Base.Enumerations.Database;
 
 namespace EllaRel.Tests
 {
@@ -57,6 +58,12 @@ namespace EllaRel.Tests
 			Assert.Equal(new[] { "$USXENGY", "$USXENGYTR", "$USXSOFT", "$USXSOFTTR", "$USXTECH", "$USXTECHTR" }, Rebuilt(Get("Industry Indices")));
 			Assert.Equal(new[] { "GLVD" }, Rebuilt(Get("US Delisted")));
 			Assert.Equal(new[] { "ARVX", "BLQN", "CPRZ", "DWLT", "EMBQ" }, Rebuilt(Get("US Stocks")));
+			// A database whose query fails (here one not installed) is passed over, and the next one still answers.
+			var dbs = new List<Database> { Database.StocksUK, Database.IndicesUS };
+			Api.GetSecList2(dbs, "SELECT a1.assetid FROM asset a1", null, out var found);
+			Assert.Contains(found, s => s.Symbol == "$USX500");
+			Api.GetSecList3(dbs, "SELECT a1.assetid FROM asset a1", out found);
+			Assert.Contains(found, s => s.Symbol == "$USX500");
 
 			var picks = Get("Core Picks");
 			Assert.Equal(WatchListType.Set, picks.WatchListType);
@@ -126,6 +133,8 @@ namespace EllaRel.Tests
 			Assert.Equal("BLQN,CPRZ,EMBQ", Join(Combine(WatchListCombineType.Union, ("US Stocks", true), ("US Tech", false))));
 			Assert.Equal("ARVX,DWLT", Join(Combine(WatchListCombineType.Intersection, ("US Stocks", true), ("US Tech", true))));
 			Assert.Equal("CPRZ", Join(Combine(WatchListCombineType.Intersection, ("US Stocks", true), ("Core Picks", true), ("US Tech", false))));
+			// CPRZ is in two of the three lists only.
+			Assert.Equal("ARVX,DWLT", Join(Combine(WatchListCombineType.Intersection, ("US Stocks", true), ("Core Picks", true), ("US Tech", true))));
 			// One included member: the intersection is that member's list.
 			Assert.Equal("ARVX,DWLT,$USXSOFT", Join(Combine(WatchListCombineType.Intersection, ("US Tech", true), ("NA Miners", false))));
 			// A missing member adds nothing.

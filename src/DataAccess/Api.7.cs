@@ -28,6 +28,22 @@ namespace EllaRel.DataAccess
 
                 try
                 {
+                    var dbfilename = ngdbPath + @"codemap.cobra";
+                    //read all into lists as codemap is relatively small to hold in memory
+                    DateTime codeMapTime = DateTime.MinValue;
+
+                    // get a lock on the codemap
+                    if (!getASharedLockOnCodemap())
+                    {
+                        // This returns while codeMapLock is still held, before the maps are
+                        // cleared, so they keep what they hold. The shared codemap lock was never
+                        // taken, so it is not released here either.
+                        string lockMessage = "Could not obtain a read lock on codemap during database init";
+                        AppendToAPILog(lockMessage, true);
+                        OnError?.Invoke(lockMessage);
+                        return;
+                    }
+
                     //clear the structure
                     symbolToassetIdDatabase.Clear();
                     // All six maps and vdb are cleared before the file is read. If the file is
@@ -39,21 +55,6 @@ namespace EllaRel.DataAccess
                     assetIdToSecurityName.Clear();
                     assetIdToSecurityNameShort.Clear();
                     vdb.Clear();
-                    var dbfilename = ngdbPath + @"codemap.cobra";
-                    //read all into lists as codemap is relatively small to hold in memory
-                    DateTime codeMapTime = DateTime.MinValue;
-
-                    // get a lock on the codemap
-                    if (!getASharedLockOnCodemap())
-                    {
-                        // This returns while codeMapLock is still held, but after the maps were
-                        // cleared. The shared codemap lock was never taken, so it is not released
-                        // here either.
-                        string lockMessage = "Could not obtain a read lock on codemap during database init";
-                        AppendToAPILog(lockMessage, true);
-                        OnError?.Invoke(lockMessage);
-                        return;
-                    }
 
                     // check the fle exists, just in case
                     if (File.Exists(dbfilename))
@@ -859,14 +860,20 @@ namespace EllaRel.DataAccess
             string qs = string.Format("SELECT description,navid,clientdbs FROM predefinedwatchlists WHERE recordstatus=1 AND pcode & {0} > 0 ORDER BY description;", pcode);
             List<RecWatchlist> filters = new List<RecWatchlist>();
             NGTable t = new NGTable(dbCoreCon, qs);
-            while (!t.EOF)
+            try
             {
-                // The clientdbs text is parsed case-insensitively into Database. A value that does
-                // not parse throws out of this method, and the table is then not closed.
-                filters.Add(new RecWatchlist(t.FieldAsString(0), t.FieldAsInteger(1), (Database)Enum.Parse(typeof(Database), t.FieldAsString(2), true)));
-                t.Next();
+                while (!t.EOF)
+                {
+                    // The clientdbs text is parsed case-insensitively into Database. A value that does
+                    // not parse throws out of this method, after the table is closed.
+                    filters.Add(new RecWatchlist(t.FieldAsString(0), t.FieldAsInteger(1), (Database)Enum.Parse(typeof(Database), t.FieldAsString(2), true)));
+                    t.Next();
+                }
             }
-            t.Close();
+            finally
+            {
+                t.Close();
+            }
             return filters;
         }
 
@@ -972,15 +979,18 @@ namespace EllaRel.DataAccess
         /// <returns>the asset class list</returns>
         public static AssetTypeCollection GetAssetTypeCollection(string symbol)
         {
-            // This reads the map without refreshing it or taking codeMapLock. An unknown symbol
+            // This reads the map under codeMapLock without refreshing it. An unknown symbol
             // falls through to assetId -1, which GetSymbolAndDatabase maps to null.
-            if (!symbolToassetIdDatabase.ContainsKey(symbol))
+            lock (codeMapLock)
             {
-                return GetAssetTypeCollection(-1);
-            }
-            else
-            {
-                return GetAssetTypeCollection(symbolToassetIdDatabase[symbol].assetId);
+                if (!symbolToassetIdDatabase.ContainsKey(symbol))
+                {
+                    return GetAssetTypeCollection(-1);
+                }
+                else
+                {
+                    return GetAssetTypeCollection(symbolToassetIdDatabase[symbol].assetId);
+                }
             }
         }
 
@@ -1121,18 +1131,24 @@ namespace EllaRel.DataAccess
             var icodeType = ICodeType.GICS;
             List<ICode> allGics = new List<ICode>();
             NGTable t = new NGTable(dbCoreCon, qs);
-            while (!t.EOF)
+            try
             {
-                int gicscode = t.FieldAsInteger(0);
-                int prefix = t.FieldAsInteger(1);
-                int level = t.FieldAsInteger(2);
-                string description = t.FieldNAsString(3);
-                string definition = t.FieldNAsString(4);
+                while (!t.EOF)
+                {
+                    int gicscode = t.FieldAsInteger(0);
+                    int prefix = t.FieldAsInteger(1);
+                    int level = t.FieldAsInteger(2);
+                    string description = t.FieldNAsString(3);
+                    string definition = t.FieldNAsString(4);
 
-                allGics.Add(new ICode(icodeType, gicscode, prefix, level, description, definition));
-                t.Next();
+                    allGics.Add(new ICode(icodeType, gicscode, prefix, level, description, definition));
+                    t.Next();
+                }
             }
-            t.Close();
+            finally
+            {
+                t.Close();
+            }
             return allGics;
         }
 
@@ -1144,9 +1160,8 @@ namespace EllaRel.DataAccess
                 string dbname = "core";
                 lockFile = File.Open(globalNgdbPath + dbname + ".lock", FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
                 // The lock file's first byte is a shared counter that is decremented here and
-                // never goes below 0. On an empty file, ReadByte returns -1, which stays -1 and is
-                // written back as byte 255.
-                int lockCnt = lockFile.ReadByte();
+                // never goes below 0. On an empty file, ReadByte returns -1, which counts as 0.
+                int lockCnt = Math.Max(lockFile.ReadByte(), 0);
                 if (lockCnt > 0)
                     lockCnt--;
                 lockFile.Position = 0;
@@ -1259,8 +1274,6 @@ namespace EllaRel.DataAccess
                 Console.WriteLine(message);
                 dilutiontypes = null;
             }
-            // The core lock counter is decremented even though this method never incremented it.
-            releaseLock();
             return dilutiontypes;
         }
 
@@ -1342,8 +1355,14 @@ namespace EllaRel.DataAccess
                     {
                         if (dbList[d] != null)
                         {
-                            dbList[d].Close();
-                            dbList[d] = null;
+                            try
+                            {
+                                dbList[d].Close();
+                                dbList[d] = null;
+                            }
+                            catch
+                            {
+                            }
                         }
                     }
                 }
@@ -1377,14 +1396,17 @@ namespace EllaRel.DataAccess
         internal static void GetSecList2(HashSet<int> aids, out SecurityList items)
         {
             items = new SecurityList();
-            foreach (Int32 aid in aids)
+            lock (codeMapLock)
             {
-                // Each id is looked up in both assetIdToSymbolDatabase and assetIdToSecurityName.
-                // The loader fills the two maps together, so a hit in the first implies an entry
-                // in the second. No refresh or lock is taken here.
-                if (assetIdToSymbolDatabase.ContainsKey(aid))
+                foreach (Int32 aid in aids)
                 {
-                    items.Add(new Security(aid, assetIdToSymbolDatabase[aid].Symbol, assetIdToSecurityName[aid]));
+                    // Each id is looked up in both assetIdToSymbolDatabase and assetIdToSecurityName.
+                    // The loader fills the two maps together, so a hit in the first implies an entry
+                    // in the second. No refresh is taken here.
+                    if (assetIdToSymbolDatabase.ContainsKey(aid))
+                    {
+                        items.Add(new Security(aid, assetIdToSymbolDatabase[aid].Symbol, assetIdToSecurityName[aid]));
+                    }
                 }
             }
  
@@ -1452,7 +1474,7 @@ namespace EllaRel.DataAccess
                     // The sql can include the substitute: alvolixdbfd
                     if (thisqs.Contains("alvolixdbfd"))
                     {
-                        thisqs = thisqs.Replace("alvolixdbfd", GetDBBaseFor(db).minStartDate.ToOADate().ToString());
+                        thisqs = thisqs.Replace("alvolixdbfd", GetDBBaseFor(db).minStartDate.ToOADate().ToString(System.Globalization.CultureInfo.InvariantCulture));
                     }
                     NGTable t = new NGTable(new SQLiteCommand(thisqs, thiscon));
                     while (!t.EOF)
@@ -1498,7 +1520,7 @@ namespace EllaRel.DataAccess
                 }
                 catch (Exception e)
                 {
-                    System.Console.WriteLine("GetFilterCandidateList Exception {" + e.Message + "}  {0}  {1}", assetId, symbol);
+                    System.Console.WriteLine("GetFilterCandidateList Exception {{{0}}}  {1}  {2}", e.Message, assetId, symbol);
                     if (WriteError != null)
                     {
                         WriteError(1, "GetFilterCandidateList Exception {" + e.Message + "}");

@@ -46,6 +46,7 @@ namespace EllaRel.DataAccess
 				if ( this . symbol == value )
 					return ;
 				this . symbol = value ;
+				OnPropertyChanged ( "Symbol" ) ;
 				}
 			}
 		public string Name

@@ -330,6 +330,7 @@ namespace EllaRel.DataAccess
             // Get each stock/index from all available databases
             foreach (Database db in dbList)
             {
+                Nis.Tools.NGTable table = null;
                 try
                 {
                     sw1.Restart(); 
@@ -338,9 +339,9 @@ namespace EllaRel.DataAccess
                     qptime = qptime + sw1.ElapsedMilliseconds;
 
                     // Replace date with a query specific DB start date for those DBs with a date type primary key
-                    string replacedQS = qs; if (replacedQS.Contains("alvolixdbfd")) replacedQS = replacedQS.Replace("alvolixdbfd", Api.GetDBBaseFor(db).minStartDate.ToOADate().ToString());
+                    string replacedQS = qs; if (replacedQS.Contains("alvolixdbfd")) replacedQS = replacedQS.Replace("alvolixdbfd", Api.GetDBBaseFor(db).minStartDate.ToOADate().ToString(System.Globalization.CultureInfo.InvariantCulture));
 
-                    Nis.Tools.NGTable table = new Nis.Tools.NGTable(new SQLiteCommand(replacedQS, con));
+                    table = new Nis.Tools.NGTable(new SQLiteCommand(replacedQS, con));
                     while (table.EOF == false)
                     {
                         assetId = (int)table.FieldAsInteger(0);
@@ -363,7 +364,8 @@ namespace EllaRel.DataAccess
                 }
                 catch (Exception ex)
                 {
-                    Console.WriteLine("GetSecList3 Exception {" + ex.Message + "}" + "  {0}  {1}", assetId, symbol);
+                    table?.Close();
+                    Console.WriteLine("GetSecList3 Exception {{{0}}}  {1}  {2}", ex.Message, assetId, symbol);
                     if (WriteError != null) { WriteError.Invoke(1, "GetSecList3 Exception {" + ex.Message + "}"); }
                 }
             }
@@ -599,10 +601,11 @@ namespace EllaRel.DataAccess
         /// </summary>
         public NavtreeList(SQLiteConnection con, ulong lastUpdate)
         {
+            Nis.Tools.NGTable table = null;
             try
             {
                 string qs = String.Format("SELECT navid,description,dbs,parentnavid,tables,tableswhere,subsetspresent FROM navtree WHERE pcode&{0}>0 and recordstatus=1 ORDER BY parentnavid,printorder,description", lastUpdate);
-                Nis.Tools.NGTable table = new Nis.Tools.NGTable(con, qs);
+                table = new Nis.Tools.NGTable(con, qs);
                 while (table.EOF == false)
                 {
                     int navid = table.FieldAsInteger(0);
@@ -615,6 +618,7 @@ namespace EllaRel.DataAccess
             }
             catch (Exception ex)
             {
+                table?.Close();
                 Console.WriteLine("GetNavTreeList Exception {" + ex.Message + "}");
             }
         }
@@ -737,6 +741,7 @@ namespace EllaRel.DataAccess
     {
         public NavTreeFilterList(SQLiteConnection con, ulong lastupdate)
         {
+            Nis.Tools.NGTable table = null;
             try
             {
                 string qs = "SELECT n1.filterid,n1.filtergroupid,n1.filterdependency,filtername,n1.description,tables,joinwhere,filterwhere,n1.printorder,n2.filtergrouptype,n1.navids,n1.filtergroupdependency,n2.defaultfilterid ";
@@ -745,7 +750,7 @@ namespace EllaRel.DataAccess
                 qs += "ORDER BY n1.printorder,n1.filtername";
 
                 qs = String.Format(qs, lastupdate);
-                Nis.Tools.NGTable table = new Nis.Tools.NGTable(con, qs);
+                table = new Nis.Tools.NGTable(con, qs);
                 while (table.EOF == false)
                 {
                     FilterDependencyList fDependency = null;
@@ -786,6 +791,7 @@ namespace EllaRel.DataAccess
             }
             catch (Exception ex)
             {
+                table?.Close();
                 Console.WriteLine("GetNavTreeList Exception {" + ex.Message + "}");
             }
         }
@@ -899,13 +905,14 @@ namespace EllaRel.DataAccess
             Dependency = dependency;
             DefaultFilterId = defFilterId;
 
+            Nis.Tools.NGTable table = null;
             try
             {
                 // Each group reads its own navids with a further query, in the same
                 // comma-and-range form as filter navids. A read error is logged and leaves
                 // IncludedNavids as far as it got.
                 string qs = String.Format("SELECT navids FROM navtreefiltergroup WHERE recordstatus=1 AND filtergroupid={0};", id);
-                Nis.Tools.NGTable table = new Nis.Tools.NGTable(con, qs);
+                table = new Nis.Tools.NGTable(con, qs);
                 while (table.EOF == false)
                 {
                     string[] ids = table.FieldAsString(0).Split(',');
@@ -932,6 +939,7 @@ namespace EllaRel.DataAccess
             }
             catch (Exception ex)
             {
+                table?.Close();
                 Console.WriteLine("GetNavTreeList Exception {" + ex.Message + "}");
             }
         }
@@ -1069,7 +1077,8 @@ namespace EllaRel.DataAccess
         /// <param name="existingList">The source list using IList</param>
         public SecurityList(IList existingList)
         {
-            AddRange((SecurityList)existingList);
+            foreach (Security s in existingList)
+                Add(s);
         }
 
         /// <summary>

@@ -461,7 +461,7 @@ namespace EllaRel.DataAccess
                 // stored CombineMethod.
                 WatchListCombineType combinemethod = CombineMethod;
 
-                int numberIncluded = 0;
+                int numberIncluded = 0, numberRead = 0;
                 foreach (WatchListCombineItem x in CombinedWatchlists)
                 {
                     if (x.Included) numberIncluded++;
@@ -508,6 +508,13 @@ namespace EllaRel.DataAccess
                             {
                                 if (wl.GetSecurityList(out SecurityList results) ==  OperationResult.Success)
                                 {
+                                    // From the third list on, the intersection so far stands for the
+                                    // items seen, so only those in it are kept.
+                                    if (inUnionButNotIntersection != null && numberRead++ >= 2)
+                                    {
+                                        inUnionButNotIntersection = items;
+                                        items = new SecurityList();
+                                    }
                                     foreach (Security assetSymbol in results)
                                     {
                                         if (combinemethod == WatchListCombineType.Union)
@@ -1157,8 +1164,10 @@ namespace EllaRel.DataAccess
 			if (WatchListType != WatchListType.Dynamic)
 				return;
 
-			// Replaces the set outright; ConstituentCount is not updated until the next Save.
-			ReturnDynamicSecList(out AssetIdList);
+			// Replaces the set outright; ConstituentCount is not updated until the next Save. If the
+			// query fails, ReturnDynamicSecList throws and the set stays as it was.
+			ReturnDynamicSecList(out var ids);
+			AssetIdList = ids;
 			
 		}
 
@@ -1330,7 +1339,7 @@ namespace EllaRel.DataAccess
                     {
                         if (FilterList[f].FiltDependency.Count > 0)
                         {
-                            filtersCorrect = ChkFilterDependency(f);
+                            filtersCorrect &= ChkFilterDependency(f);
                         }
 
                         if (FilterList[f].IsActiveFilter)
@@ -1343,11 +1352,7 @@ namespace EllaRel.DataAccess
                     {
                         // A missing filter counts as unchecked, so a dependency that requires it
                         // checked fails.
-                        if (!depList[f])
-                        {
-                            filtersCorrect = true;
-                        }
-                        else
+                        if (depList[f])
                         {
                             filtersCorrect = false;
                         }
