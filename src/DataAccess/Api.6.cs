@@ -742,9 +742,9 @@ namespace EllaRel.DataAccess {
 				// The lock path is the NGDB path with "codemap.lock" appended directly, so the
 				// NGDB path must end with a separator.
 				stream = System.IO.File.Open(globalNgdbPath + path + ".lock", System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.ReadWrite, System.IO.FileShare.ReadWrite);
-				int val = stream.ReadByte();
-				// ReadByte returns -1 on an empty file; only positive counts are decremented, and
-				// a -1 is written back as byte 255.
+				// ReadByte returns -1 on an empty file, which counts as 0; only positive counts are
+				// decremented.
+				int val = Math.Max(stream.ReadByte(), 0);
 				if (val > 0) {
 					val -= 1;
 				}
