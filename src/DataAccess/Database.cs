@@ -1,4 +1,4 @@
-// Api.2.cs names the enum Enumerations.Database; every other file names it Database, through this
+// Api.Futures.cs names the enum Enumerations.Database; every other file names it Database, through this
 // global alias.
 global using Database = EllaRel.Storage.Base.Enumerations.Database;
 using System.ComponentModel;
