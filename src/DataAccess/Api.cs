@@ -153,12 +153,12 @@ namespace EllaRel.DataAccess
 				//refresh cache
 				APIHelper.RefreshPlastupdate();
 
-				DBBase new1 = null;
+				DBBase dbBase = null;
 				// globalNgdbPath is the base path the database files are loaded from.
-				LoadDB(globalNgdbPath,db, ref new1);
+				LoadDB(globalNgdbPath,db, ref dbBase);
 				// On failure nothing is stored and the entry stays null, so the next call tries to
 				// open it again.
-				if (new1 == null || !new1.databaseIsValid)
+				if (dbBase == null || !dbBase.databaseIsValid)
 					return null;
 
 				Dictionary<string, CobraDateTimeRecordstatus> dbfd = new Dictionary<string, CobraDateTimeRecordstatus>();
@@ -171,7 +171,7 @@ namespace EllaRel.DataAccess
 					// set. The exception is swallowed so the open still succeeds.
 					try
 					{
-						new1.minStartDate = dbfd[db.ToString()].DateTime;
+						dbBase.minStartDate = dbfd[db.ToString()].DateTime;
 					}
 					catch
 					{
@@ -180,10 +180,10 @@ namespace EllaRel.DataAccess
 
 				// A database that reports NothingLoaded is logged but not stored, so the return
 				// below yields null and a later call retries.
-				if (new1.DBLoaded != TypeOfPriceDatabase.NothingLoaded)
+				if (dbBase.DBLoaded != TypeOfPriceDatabase.NothingLoaded)
 				{
 					AppendToAPILog($"Opened {db.ToString()}");
-					dbList[db] = new1;
+					dbList[db] = dbBase;
 				}
 				else
 				{
@@ -209,25 +209,25 @@ namespace EllaRel.DataAccess
 
 			//add the databases the updater knows about
 			//Engine=281|US Equities=20140114,1971CL=20180329
-			var arr = val.Split(',');
+			var items = val.Split(',');
 			// Clear runs only after a non-empty value was read, so an empty registry value leaves
 			// the caller's dictionary as it was.
 			dbfd.Clear();
-			foreach (var item in arr)
+			foreach (var item in items)
 			{
 				// Only items with exactly one '=' are kept. "1971CL=20180329" gives key "1971CL"
 				// and an 8-character date. An item with two '=' splits into three parts and is
 				// skipped.
-				var arr2 = item.Split('=');
-				if (arr2.Length == 2)
+				var keyAndDate = item.Split('=');
+				if (keyAndDate.Length == 2)
 				{
-					var ds = arr2[1];
+					var ds = keyAndDate[1];
 					// Only an 8-character date string is parsed; any other length maps to
 					// DateTime.MinValue. A name that appears twice keeps its last value.
 					if (ds.Length == 8)
-						dbfd[arr2[0]] = new CobraDateTimeRecordstatus(ds);
+						dbfd[keyAndDate[0]] = new CobraDateTimeRecordstatus(ds);
 					else
-						dbfd[arr2[0]] = new CobraDateTimeRecordstatus(DateTime.MinValue);
+						dbfd[keyAndDate[0]] = new CobraDateTimeRecordstatus(DateTime.MinValue);
 				}
 			}
 		}
@@ -259,13 +259,13 @@ namespace EllaRel.DataAccess
 			string logfile = System.IO.Path.Combine(logpath, "NduAPI.dotnet." + DateTime.UtcNow.ToString("yyyyMMdd") + ".txt");
 			string datePrefix = DateTime.UtcNow.ToString("yyyyMMdd HH:mm:ss") + " (" + DateTime.Now.ToString("yyyyMMdd HH:mm:ss") + ") ";
 
-			string dotthreads = "";
+			string threadInfo = "";
 			// Passing false skips the thread and process details that are otherwise fetched for
 			// every line.
 			if (dothreadinfo)
-				dotthreads = $" ThreadID: {Thread.CurrentThread.ManagedThreadId} Processid: {Process.GetCurrentProcess().Id} Process: { Process.GetCurrentProcess().ProcessName} AppDomain: { AppDomain.CurrentDomain.Id}";
+				threadInfo = $" ThreadID: {Thread.CurrentThread.ManagedThreadId} Processid: {Process.GetCurrentProcess().Id} Process: { Process.GetCurrentProcess().ProcessName} AppDomain: { AppDomain.CurrentDomain.Id}";
 
-			NgUtils.LogToFileWithLocking(logfile, datePrefix + line + dotthreads);
+			NgUtils.LogToFileWithLocking(logfile, datePrefix + line + threadInfo);
 		}
 
 
