@@ -315,15 +315,15 @@ namespace EllaRel.DataAccess
 			ClassificationResult res)
 		{
 			// An unknown symbol and a database that cannot be opened both report AccessDenied.
-			var xx = GetAssetIdAndDatabase(symbol);
-			if (xx == null)
+			var asset = GetAssetIdAndDatabase(symbol);
+			if (asset == null)
 				return (OperationResult.AccessDenied, null);
 
-			var yy = GetDBBaseFor(xx.Db);
-			if (yy == null)
+			var dbBase = GetDBBaseFor(asset.Db);
+			if (dbBase == null)
 				return (OperationResult.AccessDenied, null);
 
-			return yy.GetClassification(xx.assetId, cs, res);
+			return dbBase.GetClassification(asset.assetId, cs, res);
 		}
 
 		public static (OperationResult result, string classificationvalue) GetClassification(int assetId, ClassificationScheme cs,
@@ -340,11 +340,11 @@ namespace EllaRel.DataAccess
 		private static (OperationResult result, string classificationvalue) GetClassificationWorker(int assetId, ClassificationScheme cs,
 			ClassificationResult res)
 		{
-			var dd = GetSymbolAndDatabase(assetId);
-			if (dd == null)
+			var symbolDatabase = GetSymbolAndDatabase(assetId);
+			if (symbolDatabase == null)
 				return (OperationResult.AccessDenied, null);
 
-			var dbBase = GetDBBaseFor(dd.Db);
+			var dbBase = GetDBBaseFor(symbolDatabase.Db);
 			if (dbBase == null)
 				return (OperationResult.AccessDenied, null);
 
@@ -354,11 +354,11 @@ namespace EllaRel.DataAccess
 		internal static string GetClassificationAdv(int assetId, ClassificationScheme cs,
 			ClassificationResult res, bool doRefresh = false)
 		{
-			var dd = GetSymbolAndDatabase(assetId);
-			if (dd == null)
+			var symbolDatabase = GetSymbolAndDatabase(assetId);
+			if (symbolDatabase == null)
 				return "";
 
-			var dbBase = GetDBBaseFor(dd.Db);
+			var dbBase = GetDBBaseFor(symbolDatabase.Db);
 			if (dbBase == null)
 				return "";
 
@@ -381,15 +381,15 @@ namespace EllaRel.DataAccess
 		private static (OperationResult result, string classificationvalue) GetClassificationAtLevelWorker(string symbol, ClassificationScheme cs,
 			ClassificationResult res, int level)
 		{
-			var xx = GetAssetIdAndDatabase(symbol);
-			if (xx == null)
+			var asset = GetAssetIdAndDatabase(symbol);
+			if (asset == null)
 				return (OperationResult.AccessDenied, null);
 
-			var yy = GetDBBaseFor(xx.Db);
-			if (yy == null)
+			var dbBase = GetDBBaseFor(asset.Db);
+			if (dbBase == null)
 				return (OperationResult.AccessDenied, null);
 
-			return yy.GetClassificationAtLevel(xx.assetId, cs, res, level);
+			return dbBase.GetClassificationAtLevel(asset.assetId, cs, res, level);
 		}
 
 		public static (OperationResult result, string classificationvalue) GetClassificationAtLevel(int assetId, ClassificationScheme cs,
@@ -405,15 +405,15 @@ namespace EllaRel.DataAccess
 		private static (OperationResult result, string classificationvalue) GetClassificationAtLevelWorker(int assetId, ClassificationScheme cs,
 			ClassificationResult res, int level)
 		{
-			var dd = GetSymbolAndDatabase(assetId);
-			if (dd == null)
+			var symbolDatabase = GetSymbolAndDatabase(assetId);
+			if (symbolDatabase == null)
 				return (OperationResult.AccessDenied, null);
 
-			var yy = GetDBBaseFor(dd.Db);
-			if (yy == null)
+			var dbBase = GetDBBaseFor(symbolDatabase.Db);
+			if (dbBase == null)
 				return (OperationResult.AccessDenied, null);
 
-			return yy.GetClassificationAtLevel(assetId, cs, res, level);
+			return dbBase.GetClassificationAtLevel(assetId, cs, res, level);
 		}
 
 		//btw we will allow .ca and .au index combinations as some (api reference) sample code uses this - but we will remove in the future
@@ -567,14 +567,14 @@ namespace EllaRel.DataAccess
 			}
 			//now take the corresponding index asset id and make a modified class value based on which flavour we want (price index of TR index)
 
-			var yy = GetSymbolAndDatabase(requestedIndex);
-			if (yy == null)
+			var symbolDatabase = GetSymbolAndDatabase(requestedIndex);
+			if (symbolDatabase == null)
 			{
 				result = OperationResult.AccessDenied;
 				return (result, null);
 			}
 
-			var dbBase = GetDBBaseFor(yy.Db);
+			var dbBase = GetDBBaseFor(symbolDatabase.Db);
 			if (dbBase == null)
 			{
 				result = OperationResult.AccessDenied;
@@ -605,20 +605,20 @@ namespace EllaRel.DataAccess
 		//internal use only, not advertised in api specification
 		private static (OperationResult result, List<AggregatedDividendInfo> dividends) GetAggregatedUnadjustedDividendListWorker(string symbol)
 		{
-			var xx = GetAssetIdAndDatabase(symbol);
-			if (xx == null)
+			var asset = GetAssetIdAndDatabase(symbol);
+			if (asset == null)
 				return (OperationResult.AccessDenied, null);
 
-			return GetAggregatedUnadjustedDividendListWorker(xx.assetId);
+			return GetAggregatedUnadjustedDividendListWorker(asset.assetId);
 		}
 		//internal use only, not advertised in api specification
 		private static (OperationResult result, List<AggregatedDividendInfo> dividends) GetAggregatedUnadjustedDividendListWorker(int assetId)
 		{
-			var yy = GetSymbolAndDatabase(assetId);
-			if (yy == null)
+			var symbolDatabase = GetSymbolAndDatabase(assetId);
+			if (symbolDatabase == null)
 				return (OperationResult.AccessDenied, null);
 
-			var dbBase = GetDBBaseFor(yy.Db);
+			var dbBase = GetDBBaseFor(symbolDatabase.Db);
 			if (dbBase == null)
 				return (OperationResult.AccessDenied, null);
 
@@ -649,21 +649,21 @@ namespace EllaRel.DataAccess
 				return (OperationResult.AccessDenied, null);
 			}
 
-			var val = GetAssetIdAndDatabase(symbol);
-			var dbBase = GetDBBaseFor(val.Db);
+			var asset = GetAssetIdAndDatabase(symbol);
+			var dbBase = GetDBBaseFor(asset.Db);
 			if (dbBase == null)
 				return (OperationResult.AccessDenied, null);
 
-			return GetDividendTimeSeriesWorker(val.assetId, startDate, endDate);
+			return GetDividendTimeSeriesWorker(asset.assetId, startDate, endDate);
 		}
 
 		private static (OperationResult result, List<RecIndicator> series) GetDividendTimeSeriesWorker(int assetId, DateTime startDate, DateTime endDate)
 		{
-			var yy = GetSymbolAndDatabase(assetId);
-			if (yy == null)
+			var symbolDatabase = GetSymbolAndDatabase(assetId);
+			if (symbolDatabase == null)
 				return (OperationResult.AccessDenied, null);
 
-			var dbBase = GetDBBaseFor(yy.Db);
+			var dbBase = GetDBBaseFor(symbolDatabase.Db);
 			if (dbBase == null)
 				return (OperationResult.AccessDenied, null);
 
@@ -717,8 +717,8 @@ namespace EllaRel.DataAccess
 				return (OperationResult.AccessDenied, null);
 			}
 
-			var val = GetAssetIdAndDatabase(symbol);
-			return GetUnadjustedDividendListWorker(val.assetId, startDate, endDate, showUpcomingDividends);
+			var asset = GetAssetIdAndDatabase(symbol);
+			return GetUnadjustedDividendListWorker(asset.assetId, startDate, endDate, showUpcomingDividends);
 		}
 
 		private static (OperationResult result, List<DividendInfo> dividends) GetUnadjustedDividendListWorker(int assetId, DateTime startDate = new DateTime(),
@@ -736,9 +736,9 @@ namespace EllaRel.DataAccess
 			{
 				return (OperationResult.AccessDenied, null);
 			}
-			var yy = GetSymbolAndDatabase(assetId);
+			var symbolDatabase = GetSymbolAndDatabase(assetId);
 
-			var dbBase = GetDBBaseFor(yy.Db);
+			var dbBase = GetDBBaseFor(symbolDatabase.Db);
 			if (dbBase == null)
 				return (OperationResult.AccessDenied, null);
 
@@ -749,11 +749,11 @@ namespace EllaRel.DataAccess
 		/// </summary>
 		internal static (OperationResult result, List<DilutionInfo> dilutions) GetDilutionInfo(int assetId)
 		{
-			var yy = GetSymbolAndDatabase(assetId);
-			if (yy == null)
+			var symbolDatabase = GetSymbolAndDatabase(assetId);
+			if (symbolDatabase == null)
 				return (OperationResult.AccessDenied, null);
 
-			var dbBase = GetDBBaseFor(yy.Db);
+			var dbBase = GetDBBaseFor(symbolDatabase.Db);
 			if (dbBase == null)
 				return (OperationResult.AccessDenied, null);
 
@@ -766,17 +766,17 @@ namespace EllaRel.DataAccess
 				return (OperationResult.AccessDenied, null);
 			}
 
-			var val = GetAssetIdAndDatabase(symbol);
-			return GetDilutionInfo(val.assetId);
+			var asset = GetAssetIdAndDatabase(symbol);
+			return GetDilutionInfo(asset.assetId);
 		}
 
 		internal static (OperationResult result, List<DividendInfo> dividends) GetRealTestD2(int assetId)
 		{
-			var yy = GetSymbolAndDatabase(assetId);
-			if (yy == null)
+			var symbolDatabase = GetSymbolAndDatabase(assetId);
+			if (symbolDatabase == null)
 				return (OperationResult.AccessDenied, null);
 
-			var dbBase = GetDBBaseFor(yy.Db);
+			var dbBase = GetDBBaseFor(symbolDatabase.Db);
 			if (dbBase == null)
 				return (OperationResult.AccessDenied, null);
 
@@ -841,15 +841,15 @@ namespace EllaRel.DataAccess
 
 		private static (OperationResult result, double? value, DateTime? ddate) GetFundamentalsWorker(string symbol, string field)
 		{
-			var xx = GetAssetIdAndDatabase(symbol);
-			if (xx == null)
+			var asset = GetAssetIdAndDatabase(symbol);
+			if (asset == null)
 				return (OperationResult.AccessDenied, null, null);
 
-			var dbBase = GetDBBaseFor(xx.Db);
+			var dbBase = GetDBBaseFor(asset.Db);
 			if (dbBase == null)
 				return (OperationResult.AccessDenied, null, null);
 
-			return dbBase.GetFundamentalsData(xx.assetId, field);
+			return dbBase.GetFundamentalsData(asset.assetId, field);
 		}
 
 		public static (OperationResult result, double? value, DateTime? ddate) GetFundamentals(int assetId, string field)
