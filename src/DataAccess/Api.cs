@@ -441,8 +441,6 @@ namespace EllaRel.DataAccess
 				return (result, null);
 			}
 
-			string retval = null;
-
 			//determine calssification - assume icb for now
 			ClassificationScheme scheme = ClassificationScheme.INDUSTRY_q1icb19_01Jan10;
 			// Used only to find which database holds the index family.
@@ -458,7 +456,7 @@ namespace EllaRel.DataAccess
 			{
 				result = OperationResult.Warning;
 				result.ErrorMessage = $"{symbol} has no classification - cannot determine corresponding";
-				return (result, retval);
+				return (result, null);
 			}
 
 			//best effort...
@@ -508,7 +506,7 @@ namespace EllaRel.DataAccess
 				// Any family code not listed above ends here with a null index value.
 				result = OperationResult.ErrorAccessingItem;
 				result.ErrorMessage = $"{indexfamilycode} is not unknown/not supported";
-				return (result, retval);
+				return (result, null);
 			}
 
 			//($Total Return); //default ttn type (ttntr type = $SP500TR); ttntr=2
