@@ -49,13 +49,13 @@ namespace EllaRel.DataAccess
         private static (OperationResult, double) GetTickSizeWorker(string symbol)
         {
             var result = 0.0;
-            var tempsymbol = GetAssetIdAndDatabase(symbol);
+            var asset = GetAssetIdAndDatabase(symbol);
 
-            if (tempsymbol != null)
+            if (asset != null)
             {
                 // An asset found in any store is answered by that store alone. The futures
                 // providers are not consulted even if that store returns a failure status.
-                return GetDBBaseFor(tempsymbol.Db)?.GetTickSize(tempsymbol.assetId) ?? (OperationResult.AccessDenied, result);
+                return GetDBBaseFor(asset.Db)?.GetTickSize(asset.assetId) ?? (OperationResult.AccessDenied, result);
             }
 
             // Try for a Futures Market provider instead -- symbol is not an asset
@@ -141,11 +141,11 @@ namespace EllaRel.DataAccess
         {
             double result = 0.0;
 
-            var tempsymbol = GetAssetIdAndDatabase(symbol);
+            var asset = GetAssetIdAndDatabase(symbol);
 
-            if (tempsymbol != null)
+            if (asset != null)
             {
-                return GetDBBaseFor(tempsymbol.Db)?.GetLowestEverTickSize(tempsymbol.assetId) ?? (OperationResult.AccessDenied, result);
+                return GetDBBaseFor(asset.Db)?.GetLowestEverTickSize(asset.assetId) ?? (OperationResult.AccessDenied, result);
             }
 
             // Try for a Futures Market provider instead -- symbol is not an asset
@@ -219,11 +219,11 @@ namespace EllaRel.DataAccess
         /// </summary>
         private static (OperationResult, double) GetPointValueWorker(string symbol)
         {
-            var tempsymbol = GetAssetIdAndDatabase(symbol);
+            var asset = GetAssetIdAndDatabase(symbol);
 
-            if (tempsymbol != null)
+            if (asset != null)
             {
-                return GetDBBaseFor(tempsymbol.Db)?.GetPointValue(tempsymbol.assetId) ?? (OperationResult.AccessDenied, 0.0);
+                return GetDBBaseFor(asset.Db)?.GetPointValue(asset.assetId) ?? (OperationResult.AccessDenied, 0.0);
             }
 
             // Try for a Futures Market provider instead -- symbol is not an asset
@@ -292,11 +292,11 @@ namespace EllaRel.DataAccess
         /// </summary>
         private static (OperationResult, double) GetMarginWorker(string symbol)
         {
-            var tempsymbol = GetAssetIdAndDatabase(symbol);
+            var asset = GetAssetIdAndDatabase(symbol);
 
-            if (tempsymbol != null)
+            if (asset != null)
             {
-                return GetDBBaseFor(tempsymbol.Db)?.GetFuturesMargin(tempsymbol.assetId) ?? (OperationResult.AccessDenied, 0.0);
+                return GetDBBaseFor(asset.Db)?.GetFuturesMargin(asset.assetId) ?? (OperationResult.AccessDenied, 0.0);
             }
 
             // Try for a Futures Market provider instead -- symbol is not an asset
@@ -345,11 +345,11 @@ namespace EllaRel.DataAccess
 
         public static (OperationResult, double) GetFuturesMarginWorker(string symbol)
         {
-            var tempsymbol = GetAssetIdAndDatabase(symbol);
+            var asset = GetAssetIdAndDatabase(symbol);
 
-            if (tempsymbol != null)
+            if (asset != null)
             {
-                return GetDBBaseFor(tempsymbol.Db)?.GetFuturesMargin(tempsymbol.assetId) ?? (OperationResult.AccessDenied, 0.0);
+                return GetDBBaseFor(asset.Db)?.GetFuturesMargin(asset.assetId) ?? (OperationResult.AccessDenied, 0.0);
             }
 
             // Try for a Futures Market provider instead -- symbol is not an asset
@@ -436,18 +436,18 @@ namespace EllaRel.DataAccess
         /// </summary>
         private static (OperationResult, string) GetFuturesMarketSymbolWorker(string symbol)
         {
-            var tempsymbol = GetAssetIdAndDatabase(symbol);
-            if (tempsymbol == null)
+            var asset = GetAssetIdAndDatabase(symbol);
+            if (asset == null)
             {
                 return (OperationResult.AccessDenied, null);
             }
             
-            DBBase db = GetDBBaseFor(tempsymbol.Db);
+            DBBase db = GetDBBaseFor(asset.Db);
             if (db == null)
             {
                 return (OperationResult.AccessDenied, null);
             }
-            return db.GetFuturesMarketSymbol(tempsymbol.assetId);
+            return db.GetFuturesMarketSymbol(asset.assetId);
         }
 
         public static (OperationResult, string) GetFuturesMarketSessionSymbol(int assetId)
@@ -478,20 +478,20 @@ namespace EllaRel.DataAccess
         /// </summary>
         private static (OperationResult, string) GetFuturesMarketSessionSymbolWorker(string symbol)
         {
-            var tempsymbol = GetAssetIdAndDatabase(symbol);
+            var asset = GetAssetIdAndDatabase(symbol);
 
-            if (tempsymbol == null)
+            if (asset == null)
             {
                 return (OperationResult.AccessDenied, null);
             }
 
-            DBBase db = GetDBBaseFor(tempsymbol.Db);
+            DBBase db = GetDBBaseFor(asset.Db);
             if (db == null)
             {
                 return (OperationResult.AccessDenied, null);
             }
 
-            return db.GetFuturesMarketSessionSymbol(tempsymbol.assetId);
+            return db.GetFuturesMarketSessionSymbol(asset.assetId);
         }
 
         public static (OperationResult, string) GetFuturesMarketSessionType(int assetId)
@@ -525,15 +525,15 @@ namespace EllaRel.DataAccess
         private static (OperationResult, string) GetFuturesMarketSessionTypeWorker(string symbol)
         {
             // Try for an actual asset first
-            var tempsymbol = GetAssetIdAndDatabase(symbol);
-            if (tempsymbol != null)
+            var asset = GetAssetIdAndDatabase(symbol);
+            if (asset != null)
             {
                 // An asset found in any other store is not rejected. It falls through, and its
                 // symbol text is then looked up as a futures market symbol in the providers.
-                if (tempsymbol.Db == Enumerations.Database.CSIFuturesData ||
-                    tempsymbol.Db == Enumerations.Database.ReutersContinuousFutures)
+                if (asset.Db == Enumerations.Database.CSIFuturesData ||
+                    asset.Db == Enumerations.Database.ReutersContinuousFutures)
                 {
-                    return GetDBBaseFor(tempsymbol.Db)?.GetSessionType(tempsymbol.assetId) ?? (OperationResult.AccessDenied, null);
+                    return GetDBBaseFor(asset.Db)?.GetSessionType(asset.assetId) ?? (OperationResult.AccessDenied, null);
                 }
             }
 
@@ -581,13 +581,13 @@ namespace EllaRel.DataAccess
         private static (OperationResult, string) GetFuturesMarketNameWorker(string symbol)
         {
             // Try for an actaul asset first
-            var tempsymbol = GetAssetIdAndDatabase(symbol);
-            if (tempsymbol != null)
+            var asset = GetAssetIdAndDatabase(symbol);
+            if (asset != null)
             {
-                if (tempsymbol.Db == Enumerations.Database.CSIFuturesData ||
-                    tempsymbol.Db == Enumerations.Database.ReutersContinuousFutures)
+                if (asset.Db == Enumerations.Database.CSIFuturesData ||
+                    asset.Db == Enumerations.Database.ReutersContinuousFutures)
                 {
-                    return GetDBBaseFor(tempsymbol.Db)?.GetFuturesMarketName(tempsymbol.assetId) ?? (OperationResult.AccessDenied, null);
+                    return GetDBBaseFor(asset.Db)?.GetFuturesMarketName(asset.assetId) ?? (OperationResult.AccessDenied, null);
                 }
             }
 
@@ -656,13 +656,13 @@ namespace EllaRel.DataAccess
         private static (OperationResult, string) GetFuturesMarketSessionNameWorker(string symbol)
         {
             // Try for an actaul asset first
-            var tempsymbol = GetAssetIdAndDatabase(symbol);
-            if (tempsymbol != null)
+            var asset = GetAssetIdAndDatabase(symbol);
+            if (asset != null)
             {
-                if (tempsymbol.Db == Enumerations.Database.CSIFuturesData ||
-                    tempsymbol.Db == Enumerations.Database.ReutersContinuousFutures)
+                if (asset.Db == Enumerations.Database.CSIFuturesData ||
+                    asset.Db == Enumerations.Database.ReutersContinuousFutures)
                 {
-                    return GetDBBaseFor(tempsymbol.Db)?.GetFuturesMarketSessionName(tempsymbol.assetId) ?? (OperationResult.AccessDenied, null);
+                    return GetDBBaseFor(asset.Db)?.GetFuturesMarketSessionName(asset.assetId) ?? (OperationResult.AccessDenied, null);
                 }
             }
 
