@@ -48,14 +48,13 @@ namespace EllaRel.DataAccess
         /// </summary>
         private static (OperationResult, double) GetTickSizeWorker(string symbol)
         {
-            var result = 0.0;
             var asset = GetAssetIdAndDatabase(symbol);
 
             if (asset != null)
             {
                 // An asset found in any store is answered by that store alone. The futures
                 // providers are not consulted even if that store returns a failure status.
-                return GetDBBaseFor(asset.Db)?.GetTickSize(asset.assetId) ?? (OperationResult.AccessDenied, result);
+                return GetDBBaseFor(asset.Db)?.GetTickSize(asset.assetId) ?? (OperationResult.AccessDenied, 0.0);
             }
 
             // Try for a Futures Market provider instead -- symbol is not an asset
@@ -71,7 +70,7 @@ namespace EllaRel.DataAccess
 
             // None of the stores matched and neither futures provider is loaded. The 0.0 is a
             // placeholder and must not be used as a real tick size.
-            return (OperationResult.AccessDenied, result);
+            return (OperationResult.AccessDenied, 0.0);
         }
 
         public static (OperationResult, double) GetFuturesMarketTickSize(string futuresmarketsymbol)
@@ -87,8 +86,6 @@ namespace EllaRel.DataAccess
         /// </summary>
         private static (OperationResult, double) GetFuturesMarketTickSizeWorker(string futuresmarketsymbol)
         {
-            var result = 0.0;
-
             if (dbList.ContainsKey(Enumerations.Database.CSIFuturesData))
             {
                 return GetDBBaseFor(Enumerations.Database.CSIFuturesData).GetFuturesMarketTickSize(futuresmarketsymbol);
@@ -99,7 +96,7 @@ namespace EllaRel.DataAccess
                 return GetDBBaseFor(Enumerations.Database.ReutersContinuousFutures).GetFuturesMarketTickSize(futuresmarketsymbol);
             }
 
-            return (OperationResult.AccessDenied, result);
+            return (OperationResult.AccessDenied, 0.0);
         }
 
 
@@ -115,13 +112,11 @@ namespace EllaRel.DataAccess
         /// </summary>
         private static (OperationResult, double) GetTickSizeWorker(int assetId)
         {
-            double result = 0.0;
-
             SymbolDatabase sdb = GetSymbolAndDatabase(assetId);
-            if (sdb == null) return (OperationResult.AccessDenied, result);
+            if (sdb == null) return (OperationResult.AccessDenied, 0.0);
 
             DBBase db = GetDBBaseFor(sdb.Db);
-            if (db == null) return (OperationResult.AccessDenied, result);
+            if (db == null) return (OperationResult.AccessDenied, 0.0);
 
             return db.GetTickSize(assetId);
         }
@@ -139,13 +134,11 @@ namespace EllaRel.DataAccess
         /// </summary>
         private static (OperationResult, double) GetLowestEverTickSizeWorker(string symbol)
         {
-            double result = 0.0;
-
             var asset = GetAssetIdAndDatabase(symbol);
 
             if (asset != null)
             {
-                return GetDBBaseFor(asset.Db)?.GetLowestEverTickSize(asset.assetId) ?? (OperationResult.AccessDenied, result);
+                return GetDBBaseFor(asset.Db)?.GetLowestEverTickSize(asset.assetId) ?? (OperationResult.AccessDenied, 0.0);
             }
 
             // Try for a Futures Market provider instead -- symbol is not an asset
@@ -159,7 +152,7 @@ namespace EllaRel.DataAccess
                 return GetDBBaseFor(Enumerations.Database.ReutersContinuousFutures).GetFuturesMarketLowestEverTickSize(symbol);
             }
 
-            return (OperationResult.AccessDenied, result);
+            return (OperationResult.AccessDenied, 0.0);
         }
 
         public static (OperationResult, double) GetFuturesMarketLowestEverTickSize(string futuresmarketsymbol)
@@ -195,13 +188,11 @@ namespace EllaRel.DataAccess
 
         private static (OperationResult, double) GetLowestEverTickSizeWorker(int assetId)
         {
-            var result = 0.0;
-
             SymbolDatabase sdb = GetSymbolAndDatabase(assetId);
-            if (sdb == null) return (OperationResult.AccessDenied, result);
+            if (sdb == null) return (OperationResult.AccessDenied, 0.0);
 
             DBBase db = GetDBBaseFor(sdb.Db);
-            if (db == null) return (OperationResult.AccessDenied, result);
+            if (db == null) return (OperationResult.AccessDenied, 0.0);
 
             return db.GetLowestEverTickSize(assetId);
         }
@@ -378,13 +369,11 @@ namespace EllaRel.DataAccess
         /// </summary>
         public static (OperationResult, double) GetMarginWorker(int assetId)
         {
-            var result = 0.0;
-
             SymbolDatabase sdb = GetSymbolAndDatabase(assetId);
-            if (sdb == null) return (OperationResult.AccessDenied, result);
+            if (sdb == null) return (OperationResult.AccessDenied, 0.0);
 
             DBBase db = GetDBBaseFor(sdb.Db);
-            if (db == null) return (OperationResult.AccessDenied, result);
+            if (db == null) return (OperationResult.AccessDenied, 0.0);
 
             return db.GetFuturesMargin(assetId);
         }
@@ -397,13 +386,11 @@ namespace EllaRel.DataAccess
 
         public static (OperationResult, double) GetFuturesMarginWorker(int assetId)
         {
-            var result = 0.0;
-
             SymbolDatabase sdb = GetSymbolAndDatabase(assetId);
-            if (sdb == null) return (OperationResult.AccessDenied, result);
+            if (sdb == null) return (OperationResult.AccessDenied, 0.0);
 
             DBBase db = GetDBBaseFor(sdb.Db);
-            if (db == null) return (OperationResult.AccessDenied, result);
+            if (db == null) return (OperationResult.AccessDenied, 0.0);
 
             return db.GetFuturesMargin(assetId);
         }
