@@ -118,10 +118,10 @@ namespace EllaRel.DataAccess
         /// </summary>
         public static (OperationResult, FieldnameDescriptionList) FieldnameDescriptions(string symbol)
         {
-            var chk = GetAssetIdAndDatabase(symbol);
-            if (chk == null) return (OperationResult.AccessDenied, null);
+            var asset = GetAssetIdAndDatabase(symbol);
+            if (asset == null) return (OperationResult.AccessDenied, null);
 
-            return FieldnameDescriptions(chk.assetId);
+            return FieldnameDescriptions(asset.assetId);
         }
 
         // Creates a controller specific for an asset e.g. vertical price/fractional
@@ -326,9 +326,9 @@ namespace EllaRel.DataAccess
                 ndudb?.Close();
             }
         }
-        public static (OperationResult, DateTime) GetLastPriceUpdateTime(int AssetId)
+        public static (OperationResult, DateTime) GetLastPriceUpdateTime(int assetId)
         {
-            SymbolDatabase symbolDatabase = GetSymbolAndDatabase(AssetId);
+            SymbolDatabase symbolDatabase = GetSymbolAndDatabase(assetId);
             if (symbolDatabase == null)
             {
                 return (OperationResult.AccessDenied, DateTime.MinValue);
@@ -338,7 +338,7 @@ namespace EllaRel.DataAccess
             {
                 return (OperationResult.AccessDenied, DateTime.MinValue);
             }
-            return db.GetPriceLastUpdated(AssetId);
+            return db.GetPriceLastUpdated(assetId);
         }
 
         /// <summary>
@@ -649,22 +649,22 @@ namespace EllaRel.DataAccess
             // stats recording
             if (!_apiAssetIdUsage.ContainsKey(assetId))
             {
-                ApiUsage x = new ApiUsage();
+                ApiUsage usage = new ApiUsage();
                 lock (_apiUsageLock)
                 {
                     if (!_apiAssetIdUsage.ContainsKey(assetId))
-                        _apiAssetIdUsage[assetId] = x;
+                        _apiAssetIdUsage[assetId] = usage;
                 }
             }
             if (logAppUsage)
             {
                 if (!_apiAppUsage.ContainsKey(_usageApp))
                 {
-                    ApiUsage x = new ApiUsage();
+                    ApiUsage usage = new ApiUsage();
                     lock (_apiUsageLock)
                     {
                         if (!_apiAppUsage.ContainsKey(_usageApp))
-                            _apiAppUsage[_usageApp] = x;
+                            _apiAppUsage[_usageApp] = usage;
                     }
                 }
             }
