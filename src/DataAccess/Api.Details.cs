@@ -57,15 +57,15 @@ namespace EllaRel.DataAccess
         {
             // The symbol is resolved to an asset id and database together. A null resolution means
             // the symbol is unknown or not accessible.
-            var assetId = GetAssetIdAndDatabase(symbol);
+            var symAndDb = GetAssetIdAndDatabase(symbol);
             // An unknown symbol yields AccessDenied with an empty list, keeping the
             // no-null-on-lookup-failure rule of this series.
-            if (assetId == null)
+            if (symAndDb == null)
                 return (OperationResult.AccessDenied, new List<RecIndicator>());
 
             // The string overload delegates to the asset id overload, so both paths share one set
             // of conversion and limit rules.
-            return GetUnadjustedCloseTimeSeriesWorker(assetId.assetId, fromDate, toDate, paddingSetting, limit, interval, showIncompleteBar);
+            return GetUnadjustedCloseTimeSeriesWorker(symAndDb.assetId, fromDate, toDate, paddingSetting, limit, interval, showIncompleteBar);
         }
 
         public static (OperationResult result, List<RecIndicator> data) GetUnadjustedCloseTimeSeries(int assetId, DateTime fromDate = default(DateTime), DateTime toDate = default(DateTime), PaddingType paddingSetting = PaddingType.None, int limit = -1, string interval = "D", bool showIncompleteBar = true)
@@ -255,17 +255,17 @@ namespace EllaRel.DataAccess
         {
             // Both failure steps map to AccessDenied: an unresolved symbol and a database that
             // cannot be found for it.
-            var assetId = GetAssetIdAndDatabase(symbol);
-            if (assetId == null)
+            var symAndDb = GetAssetIdAndDatabase(symbol);
+            if (symAndDb == null)
                 return (OperationResult.AccessDenied, null);
 
-            DBBase db = GetDBBaseFor(assetId.Db);
+            DBBase db = GetDBBaseFor(symAndDb.Db);
             if (db == null)
                 return (OperationResult.AccessDenied, null);
 
             // The result code and the name come from the database layer as they are. Its null or
             // empty conventions pass straight through to the caller.
-            return db.GetExchangeName(assetId.assetId);
+            return db.GetExchangeName(symAndDb.assetId);
         }
 
         public static (OperationResult result, string data) GetExchangeNameFull(string symbol)
@@ -282,15 +282,15 @@ namespace EllaRel.DataAccess
 
         private static (OperationResult result, string data) GetExchangeNameFullWorker(string symbol)
         {
-            var assetId = GetAssetIdAndDatabase(symbol);
-            if (assetId == null)
+            var symAndDb = GetAssetIdAndDatabase(symbol);
+            if (symAndDb == null)
                 return (OperationResult.AccessDenied, null);
 
-            DBBase db = GetDBBaseFor(assetId.Db);
+            DBBase db = GetDBBaseFor(symAndDb.Db);
             if (db == null)
                 return (OperationResult.AccessDenied, null);
 
-            return db.GetExchangeNameFull(assetId.assetId);
+            return db.GetExchangeNameFull(symAndDb.assetId);
         }
 
         /// <summary>
@@ -432,15 +432,15 @@ namespace EllaRel.DataAccess
         /// </summary>
         private static (OperationResult result, string data) GetCurrencyWorker(string symbol)
         {
-            var assetId = GetAssetIdAndDatabase(symbol);
-            if (assetId == null)
+            var symAndDb = GetAssetIdAndDatabase(symbol);
+            if (symAndDb == null)
                 return (OperationResult.AccessDenied, null);
 
-            DBBase db = GetDBBaseFor(assetId.Db);
+            DBBase db = GetDBBaseFor(symAndDb.Db);
             if (db == null)
                 return (OperationResult.AccessDenied, null);
 
-            return db.GetCurrency(assetId.assetId);
+            return db.GetCurrency(symAndDb.assetId);
         }
 
         /// <summary>
@@ -510,15 +510,15 @@ namespace EllaRel.DataAccess
         /// </summary>
         private static (OperationResult result, string data) GetListingTypeWorker(string symbol)
         {
-            var assetId = GetAssetIdAndDatabase(symbol);
-            if (assetId == null)
+            var symAndDb = GetAssetIdAndDatabase(symbol);
+            if (symAndDb == null)
                 return (OperationResult.AccessDenied, null);
 
-            DBBase db = GetDBBaseFor(assetId.Db);
+            DBBase db = GetDBBaseFor(symAndDb.Db);
             if (db == null)
                 return (OperationResult.AccessDenied, null);
 
-            return db.GetListingType(assetId.assetId);
+            return db.GetListingType(symAndDb.assetId);
         }
 
         private static (OperationResult result, string data) GetListingTypeAbbrWorker(int assetId)
@@ -564,15 +564,15 @@ namespace EllaRel.DataAccess
 
         private static (OperationResult result, string data) GetEquityTypeWorker(string symbol)
         {
-            var assetId = GetAssetIdAndDatabase(symbol);
-            if (assetId == null)
+            var symAndDb = GetAssetIdAndDatabase(symbol);
+            if (symAndDb == null)
                 return (OperationResult.AccessDenied, null);
 
-            DBBase db = GetDBBaseFor(assetId.Db);
+            DBBase db = GetDBBaseFor(symAndDb.Db);
             if (db == null)
                 return (OperationResult.AccessDenied, null);
 
-            return db.GetEquityType(assetId.assetId);
+            return db.GetEquityType(symAndDb.assetId);
         }
 
         private static (OperationResult result, string data) GetEquityTypeWorker(int assetId)
@@ -605,15 +605,15 @@ namespace EllaRel.DataAccess
 
         private static (OperationResult result, string data) GetReportingCurrencyWorker(string symbol)
         {
-            var assetId = GetAssetIdAndDatabase(symbol);
-            if (assetId == null)
+            var symAndDb = GetAssetIdAndDatabase(symbol);
+            if (symAndDb == null)
                 return (OperationResult.AccessDenied, null);
 
-            DBBase db = GetDBBaseFor(assetId.Db);
+            DBBase db = GetDBBaseFor(symAndDb.Db);
             if (db == null)
                 return (OperationResult.AccessDenied, null);
 
-            return db.GetReportingCurrency(assetId.assetId);
+            return db.GetReportingCurrency(symAndDb.assetId);
         }
 
         /// <summary>
@@ -634,15 +634,15 @@ namespace EllaRel.DataAccess
 
         private static (OperationResult result, string data) GetBaseTypeWorker(string symbol)
         {
-            var assetId = GetAssetIdAndDatabase(symbol);
-            if (assetId == null)
+            var symAndDb = GetAssetIdAndDatabase(symbol);
+            if (symAndDb == null)
                 return (OperationResult.AccessDenied, null);
 
-            DBBase db = GetDBBaseFor(assetId.Db);
+            DBBase db = GetDBBaseFor(symAndDb.Db);
             if (db == null)
                 return (OperationResult.AccessDenied, null);
 
-            return db.GetBaseType(assetId.assetId);
+            return db.GetBaseType(symAndDb.assetId);
         }
 
         public static (OperationResult result, string data) GetBaseType(int assetId)
@@ -706,15 +706,15 @@ namespace EllaRel.DataAccess
 
         private static (OperationResult result, string data) GetSubType1Worker(string symbol)
         {
-            var assetId = GetAssetIdAndDatabase(symbol);
-            if (assetId == null)
+            var symAndDb = GetAssetIdAndDatabase(symbol);
+            if (symAndDb == null)
                 return (OperationResult.AccessDenied, null);
 
-            DBBase db = GetDBBaseFor(assetId.Db);
+            DBBase db = GetDBBaseFor(symAndDb.Db);
             if (db == null)
                 return (OperationResult.AccessDenied, null);
 
-            return db.GetSubType1(assetId.assetId);
+            return db.GetSubType1(symAndDb.assetId);
         }
 
         /// <summary>
@@ -768,15 +768,15 @@ namespace EllaRel.DataAccess
         /// </summary>
         private static (OperationResult result, string data) GetSubType2Worker(string symbol)
         {
-            var assetId = GetAssetIdAndDatabase(symbol);
-            if (assetId == null)
+            var symAndDb = GetAssetIdAndDatabase(symbol);
+            if (symAndDb == null)
                 return (OperationResult.AccessDenied, null);
 
-            DBBase db = GetDBBaseFor(assetId.Db);
+            DBBase db = GetDBBaseFor(symAndDb.Db);
             if (db == null)
                 return (OperationResult.AccessDenied, null);
 
-            return db.GetSubType2(assetId.assetId);
+            return db.GetSubType2(symAndDb.assetId);
         }
 
         /// <summary>
@@ -830,15 +830,15 @@ namespace EllaRel.DataAccess
 
         private static (OperationResult result, string data) GetSubType3Worker(string symbol)
         {
-            var assetId = GetAssetIdAndDatabase(symbol);
-            if (assetId == null)
+            var symAndDb = GetAssetIdAndDatabase(symbol);
+            if (symAndDb == null)
                 return (OperationResult.AccessDenied, null);
 
-            DBBase db = GetDBBaseFor(assetId.Db);
+            DBBase db = GetDBBaseFor(symAndDb.Db);
             if (db == null)
                 return (OperationResult.AccessDenied, null);
 
-            return db.GetSubType3(assetId.assetId);
+            return db.GetSubType3(symAndDb.assetId);
         }
 
         private static (OperationResult result, string data) GetSubType3Worker(int assetId)
@@ -886,15 +886,15 @@ namespace EllaRel.DataAccess
 
         private static (OperationResult result, DateTime data) GetSecondLastQuotedDateWorker(string symbol)
         {
-            var assetId = GetAssetIdAndDatabase(symbol);
-            if (assetId == null)
+            var symAndDb = GetAssetIdAndDatabase(symbol);
+            if (symAndDb == null)
                 return (OperationResult.AccessDenied, DateTime.MaxValue);
 
-            DBBase db = GetDBBaseFor(assetId.Db);
+            DBBase db = GetDBBaseFor(symAndDb.Db);
             if (db == null)
                 return (OperationResult.AccessDenied, DateTime.MaxValue);
 
-            return db.GetSecondLastQuotedDate(assetId.assetId);
+            return db.GetSecondLastQuotedDate(symAndDb.assetId);
         }
 
         /// <summary>
@@ -946,15 +946,15 @@ namespace EllaRel.DataAccess
 
         private static (OperationResult result, DateTime data) GetLastQuotedDateWorker(string symbol)
         {
-            var assetId = GetAssetIdAndDatabase(symbol);
-            if (assetId == null)
+            var symAndDb = GetAssetIdAndDatabase(symbol);
+            if (symAndDb == null)
                 return (OperationResult.AccessDenied, DateTime.MaxValue);
 
-            DBBase db = GetDBBaseFor(assetId.Db);
+            DBBase db = GetDBBaseFor(symAndDb.Db);
             if (db == null)
                 return (OperationResult.AccessDenied, DateTime.MaxValue);
 
-            return db.GetLastQuotedDate(assetId.assetId);
+            return db.GetLastQuotedDate(symAndDb.assetId);
         }
 
         /// <summary>
