@@ -87,22 +87,22 @@ namespace EllaRel.DataAccess
             // turn the close values into adjusted prices under the same method name.
             var rv = GetData(assetId, fromDate: fromDate, toDate: toDate, paddingSetting: paddingSetting, stockPriceVolumeAdjustmentSetting: AdjustmentType.NoAdjustment, limit: limit, interval: interval, showIncompleteBar: showIncompleteBar);
             var res = rv.Item1;
-            var r = rv.Item2;
+            var bars = rv.Item2;
             // Capacity is set to the source count, because at most one output row is produced per
             // input bar.
-            var r2 = new List<RecIndicator>(r?.Count ?? 0);
+            var closes = new List<RecIndicator>(bars?.Count ?? 0);
             if (res.IsSuccess())
             {
                 // Each element is cast to RecOHLC, and only Date and Close are kept. Open, high,
                 // low and any other fields are discarded.
-                foreach (RecOHLC ri in r)
+                foreach (RecOHLC ri in bars)
                 {
-                    r2.Add(new RecIndicator(ri.Date, ri.Close));
+                    closes.Add(new RecIndicator(ri.Date, ri.Close));
                 }
             }
             // On failure the list is empty but not null, so callers can always enumerate it. The
             // public wrapper returns null data only when initialisation fails.
-            return (res, r2);
+            return (res, closes);
         }
 
         /// <summary>
@@ -196,43 +196,42 @@ namespace EllaRel.DataAccess
             // GetData returns for the given range, padding and interval.
             var rv = GetData(assetId, fromDate: fromDate, toDate: toDate, paddingSetting: paddingSetting, stockPriceVolumeAdjustmentSetting: AdjustmentType.NoAdjustment, limit: limit, interval: interval, showIncompleteBar: showIncompleteBar);
             var res = rv.Item1;
-            var rx = rv.Item2;
+            var bars = rv.Item2;
             // On failure the data is an empty list rather than null, and the failing result code
             // is passed through unchanged.
             if (!res.IsSuccess())
             {
                 return (res, new List<RecIndicator>());
             }
-            var r = new List<RecIndicator>();
+            var dates = new List<RecIndicator>();
             // An empty series from a successful read gives Success with an empty list, never null.
-            if (rx.Count > 0)
+            if (bars.Count > 0)
             {
-                foreach (var ri in rx)
+                foreach (var ri in bars)
                 {
                     // Only the date carries meaning in this result. Value is always 0, so callers
                     // must not read it as a price.
-                    var x = new RecIndicator
+                    dates.Add(new RecIndicator
                     {
                         Date = ri.Date,
                         Value = 0
-                    };
-                    r.Add(x);
+                    });
                 }
                 // Trimming happens here as well as in GetData, which already received the same
                 // limit. If GetData returns more rows than asked for, the caller still gets at
                 // most limit dates.
-                if ((limit != -1) && (r.Count > limit))
+                if ((limit != -1) && (dates.Count > limit))
                 {
                     // RemoveRange from index 0 drops the leading entries, so only the last limit
                     // entries remain. For example, 250 dates with limit 100 removes 150 entries
                     // and keeps those at positions 150 to 249. A limit of -1 means no trimming,
                     // and a list already at or under the limit is left alone.
-                    r.RemoveRange(0, r.Count - limit);
+                    dates.RemoveRange(0, dates.Count - limit);
                 }
             }
             // Any result that IsSuccess accepts is reported here as plain Success. A success
             // variant returned by GetData is not passed on to the caller.
-            return (OperationResult.Success, r);
+            return (OperationResult.Success, dates);
         }
 
 
