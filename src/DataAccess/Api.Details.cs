@@ -487,9 +487,7 @@ namespace EllaRel.DataAccess
                     return (OperationResult.EllaRelInitFailed, null);
                 }
             }
-            // The asset id overload goes through GetListingTypeAbbrWorker, which calls the same
-            // db.GetListingType as the symbol path.
-            return GetListingTypeAbbrWorker(assetId);
+            return GetListingTypeWorker(assetId);
         }
 
         public static (OperationResult result, string data) GetListingType(string symbol)
@@ -520,7 +518,7 @@ namespace EllaRel.DataAccess
             return db.GetListingType(symAndDb.assetId);
         }
 
-        private static (OperationResult result, string data) GetListingTypeAbbrWorker(int assetId)
+        private static (OperationResult result, string data) GetListingTypeWorker(int assetId)
         {
             var sd = GetSymbolAndDatabase(assetId);
             if (sd == null)
