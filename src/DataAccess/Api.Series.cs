@@ -340,8 +340,8 @@ namespace EllaRel.DataAccess
 			// The valid dates are the daily bars in range after padding and limit are applied.
 			// Each series value is produced per entry of this list, so the output length matches
 			// it.
-			var xx = GetValidDates(assetId, fromDate, toDate, paddingSetting, limit, "D", true);
-			OperationResult result = xx._result; recIndicatorsWithValidDataRange = xx._data;
+			var validDates = GetValidDates(assetId, fromDate, toDate, paddingSetting, limit, "D", true);
+			OperationResult result = validDates._result; recIndicatorsWithValidDataRange = validDates._data;
 			if (!result.IsSuccess())
 				return (result, null);
 
@@ -404,8 +404,8 @@ namespace EllaRel.DataAccess
 
 			Database db = assetIdToSymbolDatabase[assetId].Db;
 
-			var xx = GetValidDates(assetId, fromDate, toDate, paddingSetting, limit, "D", true);
-			OperationResult result = xx._result; recIndicatorsWithValidDataRange = xx._data;
+			var validDates = GetValidDates(assetId, fromDate, toDate, paddingSetting, limit, "D", true);
+			OperationResult result = validDates._result; recIndicatorsWithValidDataRange = validDates._data;
 			if (!result.IsSuccess())
 				return (result, null);
 
@@ -470,8 +470,8 @@ namespace EllaRel.DataAccess
 
 			Database db = assetIdToSymbolDatabase[assetId].Db;
 
-			var xx = GetValidDates(assetId, fromDate, toDate, paddingSetting, limit, "D", showIncompleteBar);
-			OperationResult result = xx._result; recIndicatorsWithValidDataRange = xx._data;
+			var validDates = GetValidDates(assetId, fromDate, toDate, paddingSetting, limit, "D", showIncompleteBar);
+			OperationResult result = validDates._result; recIndicatorsWithValidDataRange = validDates._data;
 			if (!result.IsSuccess())
 				return (result, null);
 
@@ -552,8 +552,8 @@ namespace EllaRel.DataAccess
 
 			// The index name is passed through without checking it. Names valid for the installed
 			// databases are listed by GetAvailableIndexConstituentNames.
-			var xx = GetValidDates(assetId, fromDate, toDate, paddingSetting, limit, "D", true);
-			OperationResult result = xx._result; recIndicatorsWithValidDataRange = xx._data;
+			var validDates = GetValidDates(assetId, fromDate, toDate, paddingSetting, limit, "D", true);
+			OperationResult result = validDates._result; recIndicatorsWithValidDataRange = validDates._data;
 			if (!result.IsSuccess())
 				return (result, null);
 
@@ -613,8 +613,8 @@ namespace EllaRel.DataAccess
 
 			Database db = assetIdToSymbolDatabase[assetId].Db;
 
-			var xx = GetValidDates(assetId, fromDate, toDate, paddingSetting, limit, "D", true);
-			OperationResult result = xx._result; recIndicatorsWithValidDataRange = xx._data;
+			var validDates = GetValidDates(assetId, fromDate, toDate, paddingSetting, limit, "D", true);
+			OperationResult result = validDates._result; recIndicatorsWithValidDataRange = validDates._data;
 			if (!result.IsSuccess())
 				return (result, null);
 
