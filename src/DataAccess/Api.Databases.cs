@@ -152,10 +152,10 @@ namespace EllaRel.DataAccess {
 			init(globalNgdbPath = DatabasePath);
 			LU();
 			// Statistics are written once, when the process exits.
-			AppDomain.CurrentDomain.ProcessExit += new EventHandler(ApiFinalizaer);
+			AppDomain.CurrentDomain.ProcessExit += new EventHandler(ApiFinalizer);
 		}
 
-		private static void ApiFinalizaer(object sender, EventArgs e)
+		private static void ApiFinalizer(object sender, EventArgs e)
 		{
 			PrintStatsToLogFiles();
 		}
