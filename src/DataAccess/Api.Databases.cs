@@ -235,12 +235,12 @@ namespace EllaRel.DataAccess {
 		public static (OperationResult,List<String>) GetAllWatchlistNames()
 		{
 
-			List<String> wlls = new List<String>();
+			List<String> watchlistNames = new List<String>();
 			if (!DatabasesOpenedOK) {
-				return (OperationResult.DatabaseNotAvailable, wlls);
+				return (OperationResult.DatabaseNotAvailable, watchlistNames);
 			}
 			if (!Directory.Exists(WatchlistPath)) {
-				return (OperationResult.DatabaseCorruption, wlls);
+				return (OperationResult.DatabaseCorruption, watchlistNames);
 			}
 			var di = new DirectoryInfo(WatchlistPath);
 			if (!di.Exists) {
@@ -255,7 +255,7 @@ namespace EllaRel.DataAccess {
 					if (!f.FullName.EndsWith("wlh")) {
 						Watchlist wl = new Watchlist(f.FullName);
 						if (wl.Found) {
-							wlls.Add(wl.Name);
+							watchlistNames.Add(wl.Name);
 						}
 					}
 				} catch (Exception ex) {
@@ -265,9 +265,9 @@ namespace EllaRel.DataAccess {
 				}
 			}
 			if (errorloading) {
-				return (OperationResult.ErrorAccessingItem, wlls);
+				return (OperationResult.ErrorAccessingItem, watchlistNames);
 			}
-			return (OperationResult.Success, wlls);
+			return (OperationResult.Success, watchlistNames);
 		}
 
 		static void WriteToEventLog(String message, EventLogEntryType etype)
@@ -293,13 +293,13 @@ namespace EllaRel.DataAccess {
 				if (d == null) {
 					return rv;
 				}
-                var basicass = d.GetAssetList();
-                foreach (var asset in basicass)
+                var assets = d.GetAssetList();
+                foreach (var asset in assets)
                 {
-                    var x =  GetSymbolAndDatabase((Int32)asset.AssetId);
+                    var symDb =  GetSymbolAndDatabase((Int32)asset.AssetId);
                     // Keeps only assets whose symbol map entry points back to the requested
                     // database.
-                    if (x!=null && x.Db==db) {
+                    if (symDb!=null && symDb.Db==db) {
                         rv.Add(asset);
                     }
                 }
@@ -322,11 +322,11 @@ namespace EllaRel.DataAccess {
 				if (d == null) {
 					return null;
 				}
-                var advass = d.GetAdvancedAssetList();
-                foreach (var asset in advass)
+                var advancedAssets = d.GetAdvancedAssetList();
+                foreach (var asset in advancedAssets)
                 {
-                    var x = GetSymbolAndDatabase((Int32)((AssetInfo)asset).AssetId);
-                    if (x != null && x.Db==db) {
+                    var symDb = GetSymbolAndDatabase((Int32)asset.AssetId);
+                    if (symDb != null && symDb.Db==db) {
                         rv.Add(asset);
                     }
                 }
