@@ -365,11 +365,9 @@ namespace EllaRel.DataAccess {
 		[Obsolete("This function will remain active for the forseeable future but it is recommended you use the Tuple variant -  public static (OperationResult, List<string>) GetAllDatabaseNames()")]
 		public static OperationResult GetAllDatabaseNames(out List<String> databaseNames)
 		{
-			var a = GetAllDatabaseNames();
-			var b = a.Item2;
-			var c = a.Item1;
-			databaseNames = b;
-			return c;
+			var result = GetAllDatabaseNames();
+			databaseNames = result.Item2;
+			return result.Item1;
 		}
 
 		/// <summary>
@@ -449,11 +447,9 @@ namespace EllaRel.DataAccess {
 		[Obsolete("This function will remain active for the forseeable future but it is recommended you use the Tuple variant -  public static (OperationResult, List<string>) GetDatabaseSymbols(string databaseName)")]
 		public static OperationResult GetDatabaseSymbols(String databaseName, out List<String> databasesymbols)
 		{
-			var a = GetDatabaseSymbols(databaseName);
-			var b = a.Item2;
-			var c = a.Item1;
-			databasesymbols = b;
-			return c;
+			var result = GetDatabaseSymbols(databaseName);
+			databasesymbols = result.Item2;
+			return result.Item1;
 		}
 		public static (OperationResult, List<string>) GetDatabaseSymbols(String databaseName)
 		{
