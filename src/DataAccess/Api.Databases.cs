@@ -385,7 +385,7 @@ namespace EllaRel.DataAccess {
 
 			bool aunonlisted = false;
 			bool canonlisted = false;
-			bool unonlisted = false;
+			bool usnonlisted = false;
 
 			try {
 				String[] vals=((string)readRegValue(Registry.CurrentUser, @"Software\NDU\alvolix", "historyextentdisplay", "")).Split(new char[]{ ','});
@@ -399,7 +399,7 @@ namespace EllaRel.DataAccess {
 						else if (jj[0] == "cadelisted") {
 							canonlisted = true;
 						} else if (jj[0] == "usdelisted") {
-								unonlisted = true;
+								usnonlisted = true;
 						}
 
 					}
@@ -417,7 +417,7 @@ namespace EllaRel.DataAccess {
 					if (i == Database.canadahistorix && canonlisted) {
 						databaseNames.Add(GetEnumDesc(Database.candelisted));
 					}
-					if (i == Database.ushistorix && unonlisted) {
+					if (i == Database.ushistorix && usnonlisted) {
 						databaseNames.Add(GetEnumDesc(Database.usdelisted));
 					}
                 }
@@ -432,11 +432,11 @@ namespace EllaRel.DataAccess {
 		/// Matches the exact Description text, case-sensitive; an unknown name gives
 		/// UndefinedDatabase.
 		/// </summary>
-		internal static Database GetDatabaseFromName(String s)
+		internal static Database GetDatabaseFromName(String name)
 		{
             foreach (Database i in Enum.GetValues(typeof(Database)))
             {
-                if (GetEnumDesc(i) == s)
+                if (GetEnumDesc(i) == name)
                 {
                     return i;
                 }
@@ -490,12 +490,12 @@ namespace EllaRel.DataAccess {
 
             var assets = GetAssetList(i);
 
-            foreach(var ass in assets){
+            foreach(var asset in assets){
                 // The combined databases return every asset regardless of status code.
-                if ((i == Database.ca_all || i == Database.auall || i == Database.continousfutures || i == Database.uall) || (onlydelistedint==true && ass.StatusCode>=100) || (onlydelistedint==false && ass.StatusCode<100)) {
-                    var x = GetSymbol((int)ass.AssetId);
-                    if (x.Item1.IsSuccess()) {
-                        theSymbols.Add(x.Item2);
+                if ((i == Database.ca_all || i == Database.auall || i == Database.continousfutures || i == Database.uall) || (onlydelistedint==true && asset.StatusCode>=100) || (onlydelistedint==false && asset.StatusCode<100)) {
+                    var symbolResult = GetSymbol((int)asset.AssetId);
+                    if (symbolResult.Item1.IsSuccess()) {
+                        theSymbols.Add(symbolResult.Item2);
                     }
                 }
             }
@@ -545,11 +545,11 @@ namespace EllaRel.DataAccess {
 
             var assets = GetAssetList(i);
 
-            foreach (var ass in assets)
+            foreach (var asset in assets)
             {
-                if ((i == Database.ca_all || i == Database.auall || i == Database.continousfutures || i == Database.uall) || (onlydelistedint == true && ass.StatusCode >= 100) || (onlydelistedint == false && ass.StatusCode < 100))
+                if ((i == Database.ca_all || i == Database.auall || i == Database.continousfutures || i == Database.uall) || (onlydelistedint == true && asset.StatusCode >= 100) || (onlydelistedint == false && asset.StatusCode < 100))
                 {
-                        Assetids.Add((int)ass.AssetId);
+                        Assetids.Add((int)asset.AssetId);
                     }
                 }
             Assetids.Sort();
