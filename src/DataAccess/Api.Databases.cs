@@ -648,15 +648,15 @@ namespace EllaRel.DataAccess {
         /// </summary>
         private static DateTime GetLastEdition(String db)
         {
-            var dd = DateTime.MinValue;
+            var latest = DateTime.MinValue;
             foreach(var item in Editions)
             {
-                if(item.DB.ToString()==db && dd < item.ExchangeUpdateTime)
+                if(item.DB.ToString()==db && latest < item.ExchangeUpdateTime)
                 {
-                    dd = item.ExchangeUpdateTime;
+                    latest = item.ExchangeUpdateTime;
                 }
             }
-            return dd;
+            return latest;
         }
 
 		/// <summary>
@@ -770,7 +770,7 @@ namespace EllaRel.DataAccess {
 			int cnt = 0;
 			String path = "codemap";
 			FileStream stream = null;
-			bool wearecool = false;
+			bool lockObtained = false;
 			try {
 				stream = System.IO.File.Open(globalNgdbPath + path + ".lock", System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.ReadWrite, System.IO.FileShare.ReadWrite);
 				// A file shorter than 3 bytes is treated as new and padded to four zero bytes, so
@@ -804,17 +804,17 @@ namespace EllaRel.DataAccess {
 						// The shared count is one byte; writing it back as a byte wraps 255 to 0.
 						val++;
 						stream.Position = 3;
-						int codeMapNewItemsToAdd = stream.ReadByte();
+						int editionId = stream.ReadByte();
 						// Any change of the edition byte since the last acquire marks the loaded
 						// codemap dirty; the flag is only set here, never cleared.
-						if (codeMapNewItemsToAdd != codemaploadedEditionID) {
+						if (editionId != codemaploadedEditionID) {
 							codemapIsDirty = true; //yep we are dirty
 						}
-						codemaploadedEditionID = codeMapNewItemsToAdd;
+						codemaploadedEditionID = editionId;
 						stream.Position = 0;
 						stream.WriteByte((byte)val);
 						stream.Flush();
-						wearecool = true;
+						lockObtained = true;
 						break;
 					} else {
 						cnt++;
@@ -823,7 +823,7 @@ namespace EllaRel.DataAccess {
 				}
 			} catch {
 				AppendToAPILog("Could not obtain lock on codemap", true);
-				wearecool = false;
+				lockObtained = false;
 			} finally {
 				if (stream != null) {
 					stream.Close();
@@ -831,7 +831,7 @@ namespace EllaRel.DataAccess {
 			}
 			// Set whether or not the wait succeeded, including after the 3000 tries run out.
 			codemapalreadyHasALock = true;
-			return wearecool;
+			return lockObtained;
 		}
 
 		private static void CheckAndRefreshAssetMapping(String ngdbPath)
