@@ -510,10 +510,10 @@ namespace EllaRel.DataAccess {
 		/// </summary>
 		public static (OperationResult, List<int>) GetDatabaseAssetIds(String databaseName)
 		{
-			var Assetids= new List<int>();
+			var assetIds= new List<int>();
 
 			if (!DatabasesOpenedOK) {
-				return (OperationResult.DatabaseNotAvailable, Assetids);
+				return (OperationResult.DatabaseNotAvailable, assetIds);
 			}
 
             if (databaseName == "Futures Continuous")
@@ -525,7 +525,7 @@ namespace EllaRel.DataAccess {
 
             if (i == Database.UndefinedDatabase)
             {
-                return (OperationResult.DatabaseNotAvailable, Assetids);
+                return (OperationResult.DatabaseNotAvailable, assetIds);
             }
             if (i == Database.audelisted)
             {
@@ -549,11 +549,11 @@ namespace EllaRel.DataAccess {
             {
                 if ((i == Database.ca_all || i == Database.auall || i == Database.continousfutures || i == Database.uall) || (onlydelistedint == true && asset.StatusCode >= 100) || (onlydelistedint == false && asset.StatusCode < 100))
                 {
-                        Assetids.Add((int)asset.AssetId);
+                        assetIds.Add((int)asset.AssetId);
                     }
                 }
-            Assetids.Sort();
-			return (OperationResult.Success, Assetids);
+            assetIds.Sort();
+			return (OperationResult.Success, assetIds);
 		}
 
         public static event ApiConnected OnConnected;
