@@ -152,10 +152,10 @@ namespace EllaRel.DataAccess {
 			init(globalNgdbPath = DatabasePath);
 			LU();
 			// Statistics are written once, when the process exits.
-			AppDomain.CurrentDomain.ProcessExit += new EventHandler(ApiFinalizaer);
+			AppDomain.CurrentDomain.ProcessExit += new EventHandler(ApiFinalizer);
 		}
 
-		private static void ApiFinalizaer(object sender, EventArgs e)
+		private static void ApiFinalizer(object sender, EventArgs e)
 		{
 			PrintStatsToLogFiles();
 		}
@@ -235,12 +235,12 @@ namespace EllaRel.DataAccess {
 		public static (OperationResult,List<String>) GetAllWatchlistNames()
 		{
 
-			List<String> wlls = new List<String>();
+			List<String> watchlistNames = new List<String>();
 			if (!DatabasesOpenedOK) {
-				return (OperationResult.DatabaseNotAvailable, wlls);
+				return (OperationResult.DatabaseNotAvailable, watchlistNames);
 			}
 			if (!Directory.Exists(WatchlistPath)) {
-				return (OperationResult.DatabaseCorruption, wlls);
+				return (OperationResult.DatabaseCorruption, watchlistNames);
 			}
 			var di = new DirectoryInfo(WatchlistPath);
 			if (!di.Exists) {
@@ -255,7 +255,7 @@ namespace EllaRel.DataAccess {
 					if (!f.FullName.EndsWith("wlh")) {
 						Watchlist wl = new Watchlist(f.FullName);
 						if (wl.Found) {
-							wlls.Add(wl.Name);
+							watchlistNames.Add(wl.Name);
 						}
 					}
 				} catch (Exception ex) {
@@ -265,9 +265,9 @@ namespace EllaRel.DataAccess {
 				}
 			}
 			if (errorloading) {
-				return (OperationResult.ErrorAccessingItem, wlls);
+				return (OperationResult.ErrorAccessingItem, watchlistNames);
 			}
-			return (OperationResult.Success, wlls);
+			return (OperationResult.Success, watchlistNames);
 		}
 
 		static void WriteToEventLog(String message, EventLogEntryType etype)
@@ -293,13 +293,13 @@ namespace EllaRel.DataAccess {
 				if (d == null) {
 					return rv;
 				}
-                var basicass = d.GetAssetList();
-                foreach (var asset in basicass)
+                var assets = d.GetAssetList();
+                foreach (var asset in assets)
                 {
-                    var x =  GetSymbolAndDatabase((Int32)asset.AssetId);
+                    var symDb =  GetSymbolAndDatabase((Int32)asset.AssetId);
                     // Keeps only assets whose symbol map entry points back to the requested
                     // database.
-                    if (x!=null && x.Db==db) {
+                    if (symDb!=null && symDb.Db==db) {
                         rv.Add(asset);
                     }
                 }
@@ -322,11 +322,11 @@ namespace EllaRel.DataAccess {
 				if (d == null) {
 					return null;
 				}
-                var advass = d.GetAdvancedAssetList();
-                foreach (var asset in advass)
+                var advancedAssets = d.GetAdvancedAssetList();
+                foreach (var asset in advancedAssets)
                 {
-                    var x = GetSymbolAndDatabase((Int32)((AssetInfo)asset).AssetId);
-                    if (x != null && x.Db==db) {
+                    var symDb = GetSymbolAndDatabase((Int32)asset.AssetId);
+                    if (symDb != null && symDb.Db==db) {
                         rv.Add(asset);
                     }
                 }
@@ -365,11 +365,9 @@ namespace EllaRel.DataAccess {
 		[Obsolete("This function will remain active for the forseeable future but it is recommended you use the Tuple variant -  public static (OperationResult, List<string>) GetAllDatabaseNames()")]
 		public static OperationResult GetAllDatabaseNames(out List<String> databaseNames)
 		{
-			var a = GetAllDatabaseNames();
-			var b = a.Item2;
-			var c = a.Item1;
-			databaseNames = b;
-			return c;
+			var result = GetAllDatabaseNames();
+			databaseNames = result.Item2;
+			return result.Item1;
 		}
 
 		/// <summary>
@@ -387,7 +385,7 @@ namespace EllaRel.DataAccess {
 
 			bool aunonlisted = false;
 			bool canonlisted = false;
-			bool unonlisted = false;
+			bool usnonlisted = false;
 
 			try {
 				String[] vals=((string)readRegValue(Registry.CurrentUser, @"Software\NDU\alvolix", "historyextentdisplay", "")).Split(new char[]{ ','});
@@ -401,7 +399,7 @@ namespace EllaRel.DataAccess {
 						else if (jj[0] == "cadelisted") {
 							canonlisted = true;
 						} else if (jj[0] == "usdelisted") {
-								unonlisted = true;
+								usnonlisted = true;
 						}
 
 					}
@@ -419,7 +417,7 @@ namespace EllaRel.DataAccess {
 					if (i == Database.canadahistorix && canonlisted) {
 						databaseNames.Add(GetEnumDesc(Database.candelisted));
 					}
-					if (i == Database.ushistorix && unonlisted) {
+					if (i == Database.ushistorix && usnonlisted) {
 						databaseNames.Add(GetEnumDesc(Database.usdelisted));
 					}
                 }
@@ -434,11 +432,11 @@ namespace EllaRel.DataAccess {
 		/// Matches the exact Description text, case-sensitive; an unknown name gives
 		/// UndefinedDatabase.
 		/// </summary>
-		internal static Database GetDatabaseFromName(String s)
+		internal static Database GetDatabaseFromName(String name)
 		{
             foreach (Database i in Enum.GetValues(typeof(Database)))
             {
-                if (GetEnumDesc(i) == s)
+                if (GetEnumDesc(i) == name)
                 {
                     return i;
                 }
@@ -449,11 +447,9 @@ namespace EllaRel.DataAccess {
 		[Obsolete("This function will remain active for the forseeable future but it is recommended you use the Tuple variant -  public static (OperationResult, List<string>) GetDatabaseSymbols(string databaseName)")]
 		public static OperationResult GetDatabaseSymbols(String databaseName, out List<String> databasesymbols)
 		{
-			var a = GetDatabaseSymbols(databaseName);
-			var b = a.Item2;
-			var c = a.Item1;
-			databasesymbols = b;
-			return c;
+			var result = GetDatabaseSymbols(databaseName);
+			databasesymbols = result.Item2;
+			return result.Item1;
 		}
 		public static (OperationResult, List<string>) GetDatabaseSymbols(String databaseName)
 		{
@@ -494,12 +490,12 @@ namespace EllaRel.DataAccess {
 
             var assets = GetAssetList(i);
 
-            foreach(var ass in assets){
+            foreach(var asset in assets){
                 // The combined databases return every asset regardless of status code.
-                if ((i == Database.ca_all || i == Database.auall || i == Database.continousfutures || i == Database.uall) || (onlydelistedint==true && ass.StatusCode>=100) || (onlydelistedint==false && ass.StatusCode<100)) {
-                    var x = GetSymbol((int)ass.AssetId);
-                    if (x.Item1.IsSuccess()) {
-                        theSymbols.Add(x.Item2);
+                if ((i == Database.ca_all || i == Database.auall || i == Database.continousfutures || i == Database.uall) || (onlydelistedint==true && asset.StatusCode>=100) || (onlydelistedint==false && asset.StatusCode<100)) {
+                    var symbolResult = GetSymbol((int)asset.AssetId);
+                    if (symbolResult.Item1.IsSuccess()) {
+                        theSymbols.Add(symbolResult.Item2);
                     }
                 }
             }
@@ -514,10 +510,10 @@ namespace EllaRel.DataAccess {
 		/// </summary>
 		public static (OperationResult, List<int>) GetDatabaseAssetIds(String databaseName)
 		{
-			var Assetids= new List<int>();
+			var assetIds= new List<int>();
 
 			if (!DatabasesOpenedOK) {
-				return (OperationResult.DatabaseNotAvailable, Assetids);
+				return (OperationResult.DatabaseNotAvailable, assetIds);
 			}
 
             if (databaseName == "Futures Continuous")
@@ -529,7 +525,7 @@ namespace EllaRel.DataAccess {
 
             if (i == Database.UndefinedDatabase)
             {
-                return (OperationResult.DatabaseNotAvailable, Assetids);
+                return (OperationResult.DatabaseNotAvailable, assetIds);
             }
             if (i == Database.audelisted)
             {
@@ -549,15 +545,15 @@ namespace EllaRel.DataAccess {
 
             var assets = GetAssetList(i);
 
-            foreach (var ass in assets)
+            foreach (var asset in assets)
             {
-                if ((i == Database.ca_all || i == Database.auall || i == Database.continousfutures || i == Database.uall) || (onlydelistedint == true && ass.StatusCode >= 100) || (onlydelistedint == false && ass.StatusCode < 100))
+                if ((i == Database.ca_all || i == Database.auall || i == Database.continousfutures || i == Database.uall) || (onlydelistedint == true && asset.StatusCode >= 100) || (onlydelistedint == false && asset.StatusCode < 100))
                 {
-                        Assetids.Add((int)ass.AssetId);
+                        assetIds.Add((int)asset.AssetId);
                     }
                 }
-            Assetids.Sort();
-			return (OperationResult.Success, Assetids);
+            assetIds.Sort();
+			return (OperationResult.Success, assetIds);
 		}
 
         public static event ApiConnected OnConnected;
@@ -652,15 +648,15 @@ namespace EllaRel.DataAccess {
         /// </summary>
         private static DateTime GetLastEdition(String db)
         {
-            var dd = DateTime.MinValue;
+            var latest = DateTime.MinValue;
             foreach(var item in Editions)
             {
-                if(item.DB.ToString()==db && dd < item.ExchangeUpdateTime)
+                if(item.DB.ToString()==db && latest < item.ExchangeUpdateTime)
                 {
-                    dd = item.ExchangeUpdateTime;
+                    latest = item.ExchangeUpdateTime;
                 }
             }
-            return dd;
+            return latest;
         }
 
 		/// <summary>
@@ -774,7 +770,7 @@ namespace EllaRel.DataAccess {
 			int cnt = 0;
 			String path = "codemap";
 			FileStream stream = null;
-			bool wearecool = false;
+			bool lockObtained = false;
 			try {
 				stream = System.IO.File.Open(globalNgdbPath + path + ".lock", System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.ReadWrite, System.IO.FileShare.ReadWrite);
 				// A file shorter than 3 bytes is treated as new and padded to four zero bytes, so
@@ -808,17 +804,17 @@ namespace EllaRel.DataAccess {
 						// The shared count is one byte; writing it back as a byte wraps 255 to 0.
 						val++;
 						stream.Position = 3;
-						int codeMapNewItemsToAdd = stream.ReadByte();
+						int editionId = stream.ReadByte();
 						// Any change of the edition byte since the last acquire marks the loaded
 						// codemap dirty; the flag is only set here, never cleared.
-						if (codeMapNewItemsToAdd != codemaploadedEditionID) {
+						if (editionId != codemaploadedEditionID) {
 							codemapIsDirty = true; //yep we are dirty
 						}
-						codemaploadedEditionID = codeMapNewItemsToAdd;
+						codemaploadedEditionID = editionId;
 						stream.Position = 0;
 						stream.WriteByte((byte)val);
 						stream.Flush();
-						wearecool = true;
+						lockObtained = true;
 						break;
 					} else {
 						cnt++;
@@ -827,7 +823,7 @@ namespace EllaRel.DataAccess {
 				}
 			} catch {
 				AppendToAPILog("Could not obtain lock on codemap", true);
-				wearecool = false;
+				lockObtained = false;
 			} finally {
 				if (stream != null) {
 					stream.Close();
@@ -835,7 +831,7 @@ namespace EllaRel.DataAccess {
 			}
 			// Set whether or not the wait succeeded, including after the 3000 tries run out.
 			codemapalreadyHasALock = true;
-			return wearecool;
+			return lockObtained;
 		}
 
 		private static void CheckAndRefreshAssetMapping(String ngdbPath)

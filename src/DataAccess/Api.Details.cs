@@ -57,15 +57,15 @@ namespace EllaRel.DataAccess
         {
             // The symbol is resolved to an asset id and database together. A null resolution means
             // the symbol is unknown or not accessible.
-            var assetId = GetAssetIdAndDatabase(symbol);
+            var symAndDb = GetAssetIdAndDatabase(symbol);
             // An unknown symbol yields AccessDenied with an empty list, keeping the
             // no-null-on-lookup-failure rule of this series.
-            if (assetId == null)
+            if (symAndDb == null)
                 return (OperationResult.AccessDenied, new List<RecIndicator>());
 
             // The string overload delegates to the asset id overload, so both paths share one set
             // of conversion and limit rules.
-            return GetUnadjustedCloseTimeSeriesWorker(assetId.assetId, fromDate, toDate, paddingSetting, limit, interval, showIncompleteBar);
+            return GetUnadjustedCloseTimeSeriesWorker(symAndDb.assetId, fromDate, toDate, paddingSetting, limit, interval, showIncompleteBar);
         }
 
         public static (OperationResult result, List<RecIndicator> data) GetUnadjustedCloseTimeSeries(int assetId, DateTime fromDate = default(DateTime), DateTime toDate = default(DateTime), PaddingType paddingSetting = PaddingType.None, int limit = -1, string interval = "D", bool showIncompleteBar = true)
@@ -87,22 +87,22 @@ namespace EllaRel.DataAccess
             // turn the close values into adjusted prices under the same method name.
             var rv = GetData(assetId, fromDate: fromDate, toDate: toDate, paddingSetting: paddingSetting, stockPriceVolumeAdjustmentSetting: AdjustmentType.NoAdjustment, limit: limit, interval: interval, showIncompleteBar: showIncompleteBar);
             var res = rv.Item1;
-            var r = rv.Item2;
+            var bars = rv.Item2;
             // Capacity is set to the source count, because at most one output row is produced per
             // input bar.
-            var r2 = new List<RecIndicator>(r?.Count ?? 0);
+            var closes = new List<RecIndicator>(bars?.Count ?? 0);
             if (res.IsSuccess())
             {
                 // Each element is cast to RecOHLC, and only Date and Close are kept. Open, high,
                 // low and any other fields are discarded.
-                foreach (RecOHLC ri in r)
+                foreach (RecOHLC ri in bars)
                 {
-                    r2.Add(new RecIndicator(ri.Date, ri.Close));
+                    closes.Add(new RecIndicator(ri.Date, ri.Close));
                 }
             }
             // On failure the list is empty but not null, so callers can always enumerate it. The
             // public wrapper returns null data only when initialisation fails.
-            return (res, r2);
+            return (res, closes);
         }
 
         /// <summary>
@@ -196,43 +196,42 @@ namespace EllaRel.DataAccess
             // GetData returns for the given range, padding and interval.
             var rv = GetData(assetId, fromDate: fromDate, toDate: toDate, paddingSetting: paddingSetting, stockPriceVolumeAdjustmentSetting: AdjustmentType.NoAdjustment, limit: limit, interval: interval, showIncompleteBar: showIncompleteBar);
             var res = rv.Item1;
-            var rx = rv.Item2;
+            var bars = rv.Item2;
             // On failure the data is an empty list rather than null, and the failing result code
             // is passed through unchanged.
             if (!res.IsSuccess())
             {
                 return (res, new List<RecIndicator>());
             }
-            var r = new List<RecIndicator>();
+            var dates = new List<RecIndicator>();
             // An empty series from a successful read gives Success with an empty list, never null.
-            if (rx.Count > 0)
+            if (bars.Count > 0)
             {
-                foreach (var ri in rx)
+                foreach (var ri in bars)
                 {
                     // Only the date carries meaning in this result. Value is always 0, so callers
                     // must not read it as a price.
-                    var x = new RecIndicator
+                    dates.Add(new RecIndicator
                     {
                         Date = ri.Date,
                         Value = 0
-                    };
-                    r.Add(x);
+                    });
                 }
                 // Trimming happens here as well as in GetData, which already received the same
                 // limit. If GetData returns more rows than asked for, the caller still gets at
                 // most limit dates.
-                if ((limit != -1) && (r.Count > limit))
+                if ((limit != -1) && (dates.Count > limit))
                 {
                     // RemoveRange from index 0 drops the leading entries, so only the last limit
                     // entries remain. For example, 250 dates with limit 100 removes 150 entries
                     // and keeps those at positions 150 to 249. A limit of -1 means no trimming,
                     // and a list already at or under the limit is left alone.
-                    r.RemoveRange(0, r.Count - limit);
+                    dates.RemoveRange(0, dates.Count - limit);
                 }
             }
             // Any result that IsSuccess accepts is reported here as plain Success. A success
             // variant returned by GetData is not passed on to the caller.
-            return (OperationResult.Success, r);
+            return (OperationResult.Success, dates);
         }
 
 
@@ -255,17 +254,17 @@ namespace EllaRel.DataAccess
         {
             // Both failure steps map to AccessDenied: an unresolved symbol and a database that
             // cannot be found for it.
-            var assetId = GetAssetIdAndDatabase(symbol);
-            if (assetId == null)
+            var symAndDb = GetAssetIdAndDatabase(symbol);
+            if (symAndDb == null)
                 return (OperationResult.AccessDenied, null);
 
-            DBBase db = GetDBBaseFor(assetId.Db);
+            DBBase db = GetDBBaseFor(symAndDb.Db);
             if (db == null)
                 return (OperationResult.AccessDenied, null);
 
             // The result code and the name come from the database layer as they are. Its null or
             // empty conventions pass straight through to the caller.
-            return db.GetExchangeName(assetId.assetId);
+            return db.GetExchangeName(symAndDb.assetId);
         }
 
         public static (OperationResult result, string data) GetExchangeNameFull(string symbol)
@@ -282,15 +281,15 @@ namespace EllaRel.DataAccess
 
         private static (OperationResult result, string data) GetExchangeNameFullWorker(string symbol)
         {
-            var assetId = GetAssetIdAndDatabase(symbol);
-            if (assetId == null)
+            var symAndDb = GetAssetIdAndDatabase(symbol);
+            if (symAndDb == null)
                 return (OperationResult.AccessDenied, null);
 
-            DBBase db = GetDBBaseFor(assetId.Db);
+            DBBase db = GetDBBaseFor(symAndDb.Db);
             if (db == null)
                 return (OperationResult.AccessDenied, null);
 
-            return db.GetExchangeNameFull(assetId.assetId);
+            return db.GetExchangeNameFull(symAndDb.assetId);
         }
 
         /// <summary>
@@ -432,15 +431,15 @@ namespace EllaRel.DataAccess
         /// </summary>
         private static (OperationResult result, string data) GetCurrencyWorker(string symbol)
         {
-            var assetId = GetAssetIdAndDatabase(symbol);
-            if (assetId == null)
+            var symAndDb = GetAssetIdAndDatabase(symbol);
+            if (symAndDb == null)
                 return (OperationResult.AccessDenied, null);
 
-            DBBase db = GetDBBaseFor(assetId.Db);
+            DBBase db = GetDBBaseFor(symAndDb.Db);
             if (db == null)
                 return (OperationResult.AccessDenied, null);
 
-            return db.GetCurrency(assetId.assetId);
+            return db.GetCurrency(symAndDb.assetId);
         }
 
         /// <summary>
@@ -488,9 +487,7 @@ namespace EllaRel.DataAccess
                     return (OperationResult.EllaRelInitFailed, null);
                 }
             }
-            // The asset id overload goes through GetListingTypeAbbrWorker, which calls the same
-            // db.GetListingType as the symbol path.
-            return GetListingTypeAbbrWorker(assetId);
+            return GetListingTypeWorker(assetId);
         }
 
         public static (OperationResult result, string data) GetListingType(string symbol)
@@ -510,18 +507,18 @@ namespace EllaRel.DataAccess
         /// </summary>
         private static (OperationResult result, string data) GetListingTypeWorker(string symbol)
         {
-            var assetId = GetAssetIdAndDatabase(symbol);
-            if (assetId == null)
+            var symAndDb = GetAssetIdAndDatabase(symbol);
+            if (symAndDb == null)
                 return (OperationResult.AccessDenied, null);
 
-            DBBase db = GetDBBaseFor(assetId.Db);
+            DBBase db = GetDBBaseFor(symAndDb.Db);
             if (db == null)
                 return (OperationResult.AccessDenied, null);
 
-            return db.GetListingType(assetId.assetId);
+            return db.GetListingType(symAndDb.assetId);
         }
 
-        private static (OperationResult result, string data) GetListingTypeAbbrWorker(int assetId)
+        private static (OperationResult result, string data) GetListingTypeWorker(int assetId)
         {
             var sd = GetSymbolAndDatabase(assetId);
             if (sd == null)
@@ -564,15 +561,15 @@ namespace EllaRel.DataAccess
 
         private static (OperationResult result, string data) GetEquityTypeWorker(string symbol)
         {
-            var assetId = GetAssetIdAndDatabase(symbol);
-            if (assetId == null)
+            var symAndDb = GetAssetIdAndDatabase(symbol);
+            if (symAndDb == null)
                 return (OperationResult.AccessDenied, null);
 
-            DBBase db = GetDBBaseFor(assetId.Db);
+            DBBase db = GetDBBaseFor(symAndDb.Db);
             if (db == null)
                 return (OperationResult.AccessDenied, null);
 
-            return db.GetEquityType(assetId.assetId);
+            return db.GetEquityType(symAndDb.assetId);
         }
 
         private static (OperationResult result, string data) GetEquityTypeWorker(int assetId)
@@ -605,15 +602,15 @@ namespace EllaRel.DataAccess
 
         private static (OperationResult result, string data) GetReportingCurrencyWorker(string symbol)
         {
-            var assetId = GetAssetIdAndDatabase(symbol);
-            if (assetId == null)
+            var symAndDb = GetAssetIdAndDatabase(symbol);
+            if (symAndDb == null)
                 return (OperationResult.AccessDenied, null);
 
-            DBBase db = GetDBBaseFor(assetId.Db);
+            DBBase db = GetDBBaseFor(symAndDb.Db);
             if (db == null)
                 return (OperationResult.AccessDenied, null);
 
-            return db.GetReportingCurrency(assetId.assetId);
+            return db.GetReportingCurrency(symAndDb.assetId);
         }
 
         /// <summary>
@@ -634,15 +631,15 @@ namespace EllaRel.DataAccess
 
         private static (OperationResult result, string data) GetBaseTypeWorker(string symbol)
         {
-            var assetId = GetAssetIdAndDatabase(symbol);
-            if (assetId == null)
+            var symAndDb = GetAssetIdAndDatabase(symbol);
+            if (symAndDb == null)
                 return (OperationResult.AccessDenied, null);
 
-            DBBase db = GetDBBaseFor(assetId.Db);
+            DBBase db = GetDBBaseFor(symAndDb.Db);
             if (db == null)
                 return (OperationResult.AccessDenied, null);
 
-            return db.GetBaseType(assetId.assetId);
+            return db.GetBaseType(symAndDb.assetId);
         }
 
         public static (OperationResult result, string data) GetBaseType(int assetId)
@@ -706,15 +703,15 @@ namespace EllaRel.DataAccess
 
         private static (OperationResult result, string data) GetSubType1Worker(string symbol)
         {
-            var assetId = GetAssetIdAndDatabase(symbol);
-            if (assetId == null)
+            var symAndDb = GetAssetIdAndDatabase(symbol);
+            if (symAndDb == null)
                 return (OperationResult.AccessDenied, null);
 
-            DBBase db = GetDBBaseFor(assetId.Db);
+            DBBase db = GetDBBaseFor(symAndDb.Db);
             if (db == null)
                 return (OperationResult.AccessDenied, null);
 
-            return db.GetSubType1(assetId.assetId);
+            return db.GetSubType1(symAndDb.assetId);
         }
 
         /// <summary>
@@ -768,15 +765,15 @@ namespace EllaRel.DataAccess
         /// </summary>
         private static (OperationResult result, string data) GetSubType2Worker(string symbol)
         {
-            var assetId = GetAssetIdAndDatabase(symbol);
-            if (assetId == null)
+            var symAndDb = GetAssetIdAndDatabase(symbol);
+            if (symAndDb == null)
                 return (OperationResult.AccessDenied, null);
 
-            DBBase db = GetDBBaseFor(assetId.Db);
+            DBBase db = GetDBBaseFor(symAndDb.Db);
             if (db == null)
                 return (OperationResult.AccessDenied, null);
 
-            return db.GetSubType2(assetId.assetId);
+            return db.GetSubType2(symAndDb.assetId);
         }
 
         /// <summary>
@@ -830,15 +827,15 @@ namespace EllaRel.DataAccess
 
         private static (OperationResult result, string data) GetSubType3Worker(string symbol)
         {
-            var assetId = GetAssetIdAndDatabase(symbol);
-            if (assetId == null)
+            var symAndDb = GetAssetIdAndDatabase(symbol);
+            if (symAndDb == null)
                 return (OperationResult.AccessDenied, null);
 
-            DBBase db = GetDBBaseFor(assetId.Db);
+            DBBase db = GetDBBaseFor(symAndDb.Db);
             if (db == null)
                 return (OperationResult.AccessDenied, null);
 
-            return db.GetSubType3(assetId.assetId);
+            return db.GetSubType3(symAndDb.assetId);
         }
 
         private static (OperationResult result, string data) GetSubType3Worker(int assetId)
@@ -886,15 +883,15 @@ namespace EllaRel.DataAccess
 
         private static (OperationResult result, DateTime data) GetSecondLastQuotedDateWorker(string symbol)
         {
-            var assetId = GetAssetIdAndDatabase(symbol);
-            if (assetId == null)
+            var symAndDb = GetAssetIdAndDatabase(symbol);
+            if (symAndDb == null)
                 return (OperationResult.AccessDenied, DateTime.MaxValue);
 
-            DBBase db = GetDBBaseFor(assetId.Db);
+            DBBase db = GetDBBaseFor(symAndDb.Db);
             if (db == null)
                 return (OperationResult.AccessDenied, DateTime.MaxValue);
 
-            return db.GetSecondLastQuotedDate(assetId.assetId);
+            return db.GetSecondLastQuotedDate(symAndDb.assetId);
         }
 
         /// <summary>
@@ -946,15 +943,15 @@ namespace EllaRel.DataAccess
 
         private static (OperationResult result, DateTime data) GetLastQuotedDateWorker(string symbol)
         {
-            var assetId = GetAssetIdAndDatabase(symbol);
-            if (assetId == null)
+            var symAndDb = GetAssetIdAndDatabase(symbol);
+            if (symAndDb == null)
                 return (OperationResult.AccessDenied, DateTime.MaxValue);
 
-            DBBase db = GetDBBaseFor(assetId.Db);
+            DBBase db = GetDBBaseFor(symAndDb.Db);
             if (db == null)
                 return (OperationResult.AccessDenied, DateTime.MaxValue);
 
-            return db.GetLastQuotedDate(assetId.assetId);
+            return db.GetLastQuotedDate(symAndDb.assetId);
         }
 
         /// <summary>
