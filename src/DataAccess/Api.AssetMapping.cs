@@ -121,9 +121,9 @@ namespace EllaRel.DataAccess
                                     }
                                     catch
                                     {
-                                        string message1234 = "Weird - clientdb " + clientdb + " not found in enum";
-                                        AppendToAPILog(message1234, true);
-                                        Console.WriteLine(message1234);
+                                        string message = "Weird - clientdb " + clientdb + " not found in enum";
+                                        AppendToAPILog(message, true);
+                                        Console.WriteLine(message);
                                         tmpdb = (Database)ushort.MaxValue; // taken care of below by Database considered list
                                     }
 
@@ -167,12 +167,12 @@ namespace EllaRel.DataAccess
                                             // A failure on one record is logged and the loop goes
                                             // on with the next record. Only exceptions outside
                                             // this block mark the whole file as corrupt.
-                                            string message1234 = "Exception on: " +
+                                            string message = "Exception on: " +
                                                 " symbol:" + symbol + " clientdb:" + clientdb + " securityname:" + securityname +
                                                 " securitynameshort:" + securitynameshort + " lastupdated: " + lastUpdated.ToString() +
                                                 " stage:" + stage.ToString();
-                                            AppendToAPILog(message1234, true);
-                                            OnError?.Invoke(message1234);
+                                            AppendToAPILog(message, true);
+                                            OnError?.Invoke(message);
                                         }
                                     }
                                 }// while
@@ -199,9 +199,9 @@ namespace EllaRel.DataAccess
                 }
                 catch
                 {
-                    string message1234 = "Could not release a read lock on codemap during database init";
-                    AppendToAPILog(message1234, true);
-                    OnError?.Invoke(message1234);
+                    string message = "Could not release a read lock on codemap during database init";
+                    AppendToAPILog(message, true);
+                    OnError?.Invoke(message);
                 }
 
                 if (error)
@@ -219,9 +219,9 @@ namespace EllaRel.DataAccess
                     }
                     catch
                     {
-                        string message1234 = "Unable to delete a corrupt codemap.cobra";
-                        AppendToAPILog(message1234, true);
-                        OnError?.Invoke(message1234);
+                        string message = "Unable to delete a corrupt codemap.cobra";
+                        AppendToAPILog(message, true);
+                        OnError?.Invoke(message);
                     }
                 }
 
