@@ -110,41 +110,41 @@ namespace EllaRel.DataAccess
                                     // record got, so the log line says which map insert threw.
                                     int stage = 1;
                                     // reverse lookup
-                                    Database tmpdb = (Database)ushort.MaxValue;
+                                    Database db = (Database)ushort.MaxValue;
                                     try
                                     {
                                         // If the client db name does not parse, the record keeps
                                         // the ushort.MaxValue sentinel. The check below then skips
                                         // it, so assets with an unknown database never enter any
                                         // map.
-                                        tmpdb = DamienG.System.Enum<Database>.Parse(clientdb);
+                                        db = DamienG.System.Enum<Database>.Parse(clientdb);
                                     }
                                     catch
                                     {
                                         string message = "Weird - clientdb " + clientdb + " not found in enum";
                                         AppendToAPILog(message, true);
                                         Console.WriteLine(message);
-                                        tmpdb = (Database)ushort.MaxValue; // taken care of below by Database considered list
+                                        db = (Database)ushort.MaxValue; // taken care of below by Database considered list
                                     }
 
-                                    if (tmpdb != (Database)ushort.MaxValue)
+                                    if (db != (Database)ushort.MaxValue)
                                     {
                                         try
                                         {
-                                            assetIdDatabase tmpad = new assetIdDatabase();
-                                            tmpad.assetId = assetId;
-                                            tmpad.Db = tmpdb;
+                                            assetIdDatabase iddb = new assetIdDatabase();
+                                            iddb.assetId = assetId;
+                                            iddb.Db = db;
                                             // The indexer assignments overwrite silently, so for a
                                             // duplicate symbol or assetId the last record in the
                                             // file wins. For a repeated symbol, the assetId-keyed
                                             // maps can still hold the earlier entry as well.
-                                            symbolToassetIdDatabase[symbol] = tmpad;
+                                            symbolToassetIdDatabase[symbol] = iddb;
 
                                             stage = 2;
-                                            var tmpsd = new SymbolDatabase();
-                                            tmpsd.Symbol = symbol;
-                                            tmpsd.Db = tmpdb;
-                                            assetIdToSymbolDatabase[assetId] = tmpsd;
+                                            var sdb = new SymbolDatabase();
+                                            sdb.Symbol = symbol;
+                                            sdb.Db = db;
+                                            assetIdToSymbolDatabase[assetId] = sdb;
 
                                             stage = 3;
                                             assetIdSymbol[assetId] = symbol;
@@ -159,8 +159,8 @@ namespace EllaRel.DataAccess
                                             assetIdToSecurityNameShort[assetId] = securitynameshort;
 
                                             // add DB to list if not already there
-                                            if (!vdb.Contains(tmpdb.ToString()))
-                                                vdb.Add(tmpdb.ToString());
+                                            if (!vdb.Contains(db.ToString()))
+                                                vdb.Add(db.ToString());
                                         }
                                         catch
                                         {
