@@ -378,13 +378,13 @@ namespace EllaRel.DataAccess
             CheckAndRefreshAssetMapping(globalNgdbPath);
             lock (codeMapLock)
             {
-                OperationResult result2;
-                OperationResult result1;
-                (result2, name) = GetSecurityNameShort(assetId);
-                (result1, symbol) = GetSymbol(assetId);
+                OperationResult nameResult;
+                OperationResult symbolResult;
+                (nameResult, name) = GetSecurityNameShort(assetId);
+                (symbolResult, symbol) = GetSymbol(assetId);
                 // Only the symbol lookup decides the result. A missing short name comes back as
                 // null under a Success result.
-                return (result1, symbol, name);                
+                return (symbolResult, symbol, name);                
             }
         }
 
@@ -1062,10 +1062,10 @@ namespace EllaRel.DataAccess
 
             try
             {
-                AssetInfo tmp = GetDBBaseFor(db).GetAssetInfo(symbol);
-                if (tmp != null)
+                AssetInfo infoBySymbol = GetDBBaseFor(db).GetAssetInfo(symbol);
+                if (infoBySymbol != null)
                 {
-                    ret = new AssetInfoEx(tmp);
+                    ret = new AssetInfoEx(infoBySymbol);
                     if (ret != null)
                     {
                         GetDBBaseFor(db).PopulateAssetInfoEx(ref ret);
@@ -1081,10 +1081,10 @@ namespace EllaRel.DataAccess
                     {
                         return null;
                     }
-                    AssetInfo goodSymbol = GetDBBaseFor(db).GetAssetInfo(alookup.assetId);
-                    if (goodSymbol != null)
+                    AssetInfo infoByAssetId = GetDBBaseFor(db).GetAssetInfo(alookup.assetId);
+                    if (infoByAssetId != null)
                     {
-                        ret = new AssetInfoEx(goodSymbol);
+                        ret = new AssetInfoEx(infoByAssetId);
                         GetDBBaseFor(db).PopulateAssetInfoEx(ref ret);
                     }
                 }
@@ -1483,9 +1483,9 @@ namespace EllaRel.DataAccess
                         // GetSymbolAndName refreshes the mapping and takes codeMapLock once per
                         // row. Rows whose assetId is not in the codemap are counted in reccount
                         // but skipped.
-                        bool WEworked = GetSymbolAndName(assetId, out symbol, out securityName);
+                        bool found = GetSymbolAndName(assetId, out symbol, out securityName);
                         reccount++;
-                        if (WEworked)
+                        if (found)
                         {
                             bool skip = false;
 
