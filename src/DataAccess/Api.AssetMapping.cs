@@ -1424,9 +1424,9 @@ namespace EllaRel.DataAccess
         {
 
             items = new SecurityList();
-            long timeTask1 = 0;
+            long connectionTime = 0;
             long reccount = 0;
-            Stopwatch codegetTimer = new Stopwatch();
+            Stopwatch connectionTimer = new Stopwatch();
             Stopwatch allTimer = Stopwatch.StartNew();
 
             HashSet<Security> data = new HashSet<Security>();
@@ -1466,9 +1466,9 @@ namespace EllaRel.DataAccess
             {
                 try
                 {
-                    codegetTimer.Restart();
+                    connectionTimer.Restart();
                     SQLiteConnection thiscon = GetDBBaseFor(db).GetCoreCon;
-                    timeTask1 += codegetTimer.ElapsedMilliseconds;
+                    connectionTime += connectionTimer.ElapsedMilliseconds;
 
                     string thisqs = qs;
                     // The sql can include the substitute: alvolixdbfd
@@ -1531,7 +1531,7 @@ namespace EllaRel.DataAccess
             {
                 // The timing line reports the total connection-fetch time, the rows read and the
                 // overall elapsed time in milliseconds.
-                WriteError(1, string.Format("getcodeandname = {0}  count = {1}  totime= {2}\r\n", timeTask1,reccount,allTimer.ElapsedMilliseconds));
+                WriteError(1, string.Format("getcodeandname = {0}  count = {1}  totime= {2}\r\n", connectionTime,reccount,allTimer.ElapsedMilliseconds));
             }
         }
 

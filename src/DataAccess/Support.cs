@@ -318,9 +318,9 @@ namespace EllaRel.DataAccess
         internal static void GetSecList3(List<Database> dbList, string qs, out SecurityList items)
         {
             items = new SecurityList();
-            long qptime = 0; long numGotten = 0;
-            Stopwatch sw1 = new Stopwatch();
-            Stopwatch sw0 = Stopwatch.StartNew();
+            long connectionTime = 0; long numGotten = 0;
+            Stopwatch connectionTimer = new Stopwatch();
+            Stopwatch allTimer = Stopwatch.StartNew();
             HashSet<Security> items_hs = new HashSet<Security>();
             
             int assetId = -1; string symbol = ""; string name = "";
@@ -333,10 +333,10 @@ namespace EllaRel.DataAccess
                 Nis.Tools.NGTable table = null;
                 try
                 {
-                    sw1.Restart(); 
+                    connectionTimer.Restart(); 
                     SQLiteConnection con = GetDBBaseFor(db).GetCoreCon; 
-                    // qptime sums only the time spent obtaining connections, not the query itself.
-                    qptime = qptime + sw1.ElapsedMilliseconds;
+                    // connectionTime sums only the time spent obtaining connections, not the query itself.
+                    connectionTime = connectionTime + connectionTimer.ElapsedMilliseconds;
 
                     // Replace date with a query specific DB start date for those DBs with a date type primary key
                     string replacedQS = qs; if (replacedQS.Contains("alvolixdbfd")) replacedQS = replacedQS.Replace("alvolixdbfd", Api.GetDBBaseFor(db).minStartDate.ToOADate().ToString(System.Globalization.CultureInfo.InvariantCulture));
@@ -370,7 +370,7 @@ namespace EllaRel.DataAccess
                 }
             }
 
-            if (WriteError != null) { WriteError.Invoke(1, string.Format("getcodeandname = {0}  count = {1}  totime= {2}\r\n", qptime, numGotten, sw0.ElapsedMilliseconds)); }
+            if (WriteError != null) { WriteError.Invoke(1, string.Format("getcodeandname = {0}  count = {1}  totime= {2}\r\n", connectionTime, numGotten, allTimer.ElapsedMilliseconds)); }
         }
 
         internal class TabGrpInfo
