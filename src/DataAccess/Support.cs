@@ -89,16 +89,16 @@ namespace EllaRel.DataAccess
                 {
                     // The remainder is scaled by FractionalBase and by 10000, and only the first
                     // character of its "F" text is kept, so at most one character is appended.
-                    double DecVail = (newprice - WholePart - (FractionalPart / FractionalBase)) * FractionalBase * 10000.0;
-                    DecPart = DecVail.ToString("F", nfi).Substring(0, 1);
+                    double DecValue = (newprice - WholePart - (FractionalPart / FractionalBase)) * FractionalBase * 10000.0;
+                    DecPart = DecValue.ToString("F", nfi).Substring(0, 1);
                 }
                 else if (ConversionFactor == 256)
                 {
-                    double DecVail = (newprice - WholePart - (FractionalPart / FractionalBase)) * FractionalBase;
+                    double DecValue = (newprice - WholePart - (FractionalPart / FractionalBase)) * FractionalBase;
                     // The remainder here stays below 1, so its "F" text has the form "0.dd" when
                     // the separator is one character. Index 2 is then its first decimal digit, and
                     // a longer separator in nfi would shift it.
-                    DecPart = DecVail.ToString("F", nfi).Substring(2, 1);
+                    DecPart = DecValue.ToString("F", nfi).Substring(2, 1);
                 }
                 ret = strWholePart + "^" + strFractionalPart + DecPart;
             }
@@ -156,21 +156,21 @@ namespace EllaRel.DataAccess
         /// <summary>
         /// Round off extra digits
         /// </summary>
-        double RoundToSignificantFigures(double num, int n)
+        double RoundToSignificantFigures(double value, int n)
         {
             // Log10(0) is negative infinity, so zero must return before the digit count is taken.
-            if (num == 0)
+            if (value == 0)
             {
                 return 0;
             }
 
             // Digits left of the decimal point, using the magnitude. For 1234567.8 this is 7,
             // which gives scale -1 and magnitude 0.1 when n is 6.
-            int digitLain = (int)Math.Ceiling(Math.Log10(num < 0 ? -num : (double)num));
-            int scale = n - digitLain;
+            int digitsLeft = (int)Math.Ceiling(Math.Log10(value < 0 ? -value : value));
+            int scale = n - digitsLeft;
             double magnitude = Math.Pow(10, scale);
 
-            return Math.Round(num * magnitude) / magnitude;
+            return Math.Round(value * magnitude) / magnitude;
         }
     }
 
