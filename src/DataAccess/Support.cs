@@ -344,7 +344,7 @@ namespace EllaRel.DataAccess
                     table = new Nis.Tools.NGTable(new SQLiteCommand(replacedQS, con));
                     while (table.EOF == false)
                     {
-                        assetId = (int)table.FieldAsInteger(0);
+                        assetId = table.FieldAsInteger(0);
 
                         // Get symbol and Name
                         bool stillGood = Api.GetSymbolAndName(assetId, out symbol, out name); numGotten = numGotten + 1;
@@ -755,17 +755,17 @@ namespace EllaRel.DataAccess
                 {
                     FilterDependencyList fDependency = null;
                     // A null column leaves the dependency list null.
-                    object fd = table.FieldNAsString(2);
+                    string fd = table.FieldNAsString(2);
                     if (fd != null)
                     {
-                        fDependency = new FilterDependencyList((string)fd);
+                        fDependency = new FilterDependencyList(fd);
                     }
 
                     FilterDependencyList fgDependency = null;
-                    object fgd = table.FieldNAsString(11);
+                    string fgd = table.FieldNAsString(11);
                     if (fgd != null)
                     {
-                        fgDependency = new FilterDependencyList((string)fgd);
+                        fgDependency = new FilterDependencyList(fgd);
                     }
 
                     NavTreeFilter aFilter = new NavTreeFilter(con, table.FieldAsInt64(0), table.FieldAsString(3), table.FieldAsString(4), table.FieldAsInt64(1), fDependency, fgDependency, table.FieldAsString(5), table.FieldAsString(6), table.FieldAsString(7), table.FieldAsInteger(8), table.FieldAsString(10));
