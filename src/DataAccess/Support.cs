@@ -916,9 +916,9 @@ namespace EllaRel.DataAccess
                 while (table.EOF == false)
                 {
                     string[] ids = table.FieldAsString(0).Split(',');
-                    foreach (string id1 in ids)
+                    foreach (string idOrRange in ids)
                     {
-                        string[] startEnd = id1.Split('-');
+                        string[] startEnd = idOrRange.Split('-');
                         if (startEnd.Length == 1)
                         {
                             IncludedNavids.Add(Convert.ToInt32(startEnd[0]));
@@ -1090,8 +1090,8 @@ namespace EllaRel.DataAccess
             foreach(int assetId in assetIdList)
             {
                 string symbol, name;
-                bool okofar = Api.GetSymbolAndName(assetId, out symbol, out name);
-                if (okofar)
+                bool found = Api.GetSymbolAndName(assetId, out symbol, out name);
+                if (found)
                 {
                     Add(new Security(assetId, symbol, name));
                 }
