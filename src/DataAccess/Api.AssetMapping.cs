@@ -110,41 +110,41 @@ namespace EllaRel.DataAccess
                                     // record got, so the log line says which map insert threw.
                                     int stage = 1;
                                     // reverse lookup
-                                    Database tmpdb = (Database)ushort.MaxValue;
+                                    Database db = (Database)ushort.MaxValue;
                                     try
                                     {
                                         // If the client db name does not parse, the record keeps
                                         // the ushort.MaxValue sentinel. The check below then skips
                                         // it, so assets with an unknown database never enter any
                                         // map.
-                                        tmpdb = DamienG.System.Enum<Database>.Parse(clientdb);
+                                        db = DamienG.System.Enum<Database>.Parse(clientdb);
                                     }
                                     catch
                                     {
-                                        string message1234 = "Weird - clientdb " + clientdb + " not found in enum";
-                                        AppendToAPILog(message1234, true);
-                                        Console.WriteLine(message1234);
-                                        tmpdb = (Database)ushort.MaxValue; // taken care of below by Database considered list
+                                        string message = "Weird - clientdb " + clientdb + " not found in enum";
+                                        AppendToAPILog(message, true);
+                                        Console.WriteLine(message);
+                                        db = (Database)ushort.MaxValue; // taken care of below by Database considered list
                                     }
 
-                                    if (tmpdb != (Database)ushort.MaxValue)
+                                    if (db != (Database)ushort.MaxValue)
                                     {
                                         try
                                         {
-                                            assetIdDatabase tmpad = new assetIdDatabase();
-                                            tmpad.assetId = assetId;
-                                            tmpad.Db = tmpdb;
+                                            assetIdDatabase iddb = new assetIdDatabase();
+                                            iddb.assetId = assetId;
+                                            iddb.Db = db;
                                             // The indexer assignments overwrite silently, so for a
                                             // duplicate symbol or assetId the last record in the
                                             // file wins. For a repeated symbol, the assetId-keyed
                                             // maps can still hold the earlier entry as well.
-                                            symbolToassetIdDatabase[symbol] = tmpad;
+                                            symbolToassetIdDatabase[symbol] = iddb;
 
                                             stage = 2;
-                                            var tmpsd = new SymbolDatabase();
-                                            tmpsd.Symbol = symbol;
-                                            tmpsd.Db = tmpdb;
-                                            assetIdToSymbolDatabase[assetId] = tmpsd;
+                                            var sdb = new SymbolDatabase();
+                                            sdb.Symbol = symbol;
+                                            sdb.Db = db;
+                                            assetIdToSymbolDatabase[assetId] = sdb;
 
                                             stage = 3;
                                             assetIdSymbol[assetId] = symbol;
@@ -159,20 +159,20 @@ namespace EllaRel.DataAccess
                                             assetIdToSecurityNameShort[assetId] = securitynameshort;
 
                                             // add DB to list if not already there
-                                            if (!vdb.Contains(tmpdb.ToString()))
-                                                vdb.Add(tmpdb.ToString());
+                                            if (!vdb.Contains(db.ToString()))
+                                                vdb.Add(db.ToString());
                                         }
                                         catch
                                         {
                                             // A failure on one record is logged and the loop goes
                                             // on with the next record. Only exceptions outside
                                             // this block mark the whole file as corrupt.
-                                            string message1234 = "Exception on: " +
+                                            string message = "Exception on: " +
                                                 " symbol:" + symbol + " clientdb:" + clientdb + " securityname:" + securityname +
                                                 " securitynameshort:" + securitynameshort + " lastupdated: " + lastUpdated.ToString() +
                                                 " stage:" + stage.ToString();
-                                            AppendToAPILog(message1234, true);
-                                            OnError?.Invoke(message1234);
+                                            AppendToAPILog(message, true);
+                                            OnError?.Invoke(message);
                                         }
                                     }
                                 }// while
@@ -199,9 +199,9 @@ namespace EllaRel.DataAccess
                 }
                 catch
                 {
-                    string message1234 = "Could not release a read lock on codemap during database init";
-                    AppendToAPILog(message1234, true);
-                    OnError?.Invoke(message1234);
+                    string message = "Could not release a read lock on codemap during database init";
+                    AppendToAPILog(message, true);
+                    OnError?.Invoke(message);
                 }
 
                 if (error)
@@ -219,9 +219,9 @@ namespace EllaRel.DataAccess
                     }
                     catch
                     {
-                        string message1234 = "Unable to delete a corrupt codemap.cobra";
-                        AppendToAPILog(message1234, true);
-                        OnError?.Invoke(message1234);
+                        string message = "Unable to delete a corrupt codemap.cobra";
+                        AppendToAPILog(message, true);
+                        OnError?.Invoke(message);
                     }
                 }
 
@@ -378,13 +378,13 @@ namespace EllaRel.DataAccess
             CheckAndRefreshAssetMapping(globalNgdbPath);
             lock (codeMapLock)
             {
-                OperationResult result2;
-                OperationResult result1;
-                (result2, name) = GetSecurityNameShort(assetId);
-                (result1, symbol) = GetSymbol(assetId);
+                OperationResult nameResult;
+                OperationResult symbolResult;
+                (nameResult, name) = GetSecurityNameShort(assetId);
+                (symbolResult, symbol) = GetSymbol(assetId);
                 // Only the symbol lookup decides the result. A missing short name comes back as
                 // null under a Success result.
-                return (result1, symbol, name);                
+                return (symbolResult, symbol, name);                
             }
         }
 
@@ -1062,10 +1062,10 @@ namespace EllaRel.DataAccess
 
             try
             {
-                AssetInfo tmp = GetDBBaseFor(db).GetAssetInfo(symbol);
-                if (tmp != null)
+                AssetInfo infoBySymbol = GetDBBaseFor(db).GetAssetInfo(symbol);
+                if (infoBySymbol != null)
                 {
-                    ret = new AssetInfoEx(tmp);
+                    ret = new AssetInfoEx(infoBySymbol);
                     if (ret != null)
                     {
                         GetDBBaseFor(db).PopulateAssetInfoEx(ref ret);
@@ -1081,10 +1081,10 @@ namespace EllaRel.DataAccess
                     {
                         return null;
                     }
-                    AssetInfo goodSymbol = GetDBBaseFor(db).GetAssetInfo(alookup.assetId);
-                    if (goodSymbol != null)
+                    AssetInfo infoByAssetId = GetDBBaseFor(db).GetAssetInfo(alookup.assetId);
+                    if (infoByAssetId != null)
                     {
-                        ret = new AssetInfoEx(goodSymbol);
+                        ret = new AssetInfoEx(infoByAssetId);
                         GetDBBaseFor(db).PopulateAssetInfoEx(ref ret);
                     }
                 }
@@ -1424,9 +1424,9 @@ namespace EllaRel.DataAccess
         {
 
             items = new SecurityList();
-            long timeTask1 = 0;
+            long connectionTime = 0;
             long reccount = 0;
-            Stopwatch codegetTimer = new Stopwatch();
+            Stopwatch connectionTimer = new Stopwatch();
             Stopwatch allTimer = Stopwatch.StartNew();
 
             HashSet<Security> data = new HashSet<Security>();
@@ -1466,9 +1466,9 @@ namespace EllaRel.DataAccess
             {
                 try
                 {
-                    codegetTimer.Restart();
+                    connectionTimer.Restart();
                     SQLiteConnection thiscon = GetDBBaseFor(db).GetCoreCon;
-                    timeTask1 += codegetTimer.ElapsedMilliseconds;
+                    connectionTime += connectionTimer.ElapsedMilliseconds;
 
                     string thisqs = qs;
                     // The sql can include the substitute: alvolixdbfd
@@ -1483,9 +1483,9 @@ namespace EllaRel.DataAccess
                         // GetSymbolAndName refreshes the mapping and takes codeMapLock once per
                         // row. Rows whose assetId is not in the codemap are counted in reccount
                         // but skipped.
-                        bool WEworked = GetSymbolAndName(assetId, out symbol, out securityName);
+                        bool found = GetSymbolAndName(assetId, out symbol, out securityName);
                         reccount++;
-                        if (WEworked)
+                        if (found)
                         {
                             bool skip = false;
 
@@ -1531,7 +1531,7 @@ namespace EllaRel.DataAccess
             {
                 // The timing line reports the total connection-fetch time, the rows read and the
                 // overall elapsed time in milliseconds.
-                WriteError(1, string.Format("getcodeandname = {0}  count = {1}  totime= {2}\r\n", timeTask1,reccount,allTimer.ElapsedMilliseconds));
+                WriteError(1, string.Format("getcodeandname = {0}  count = {1}  totime= {2}\r\n", connectionTime,reccount,allTimer.ElapsedMilliseconds));
             }
         }
 

@@ -89,16 +89,16 @@ namespace EllaRel.DataAccess
                 {
                     // The remainder is scaled by FractionalBase and by 10000, and only the first
                     // character of its "F" text is kept, so at most one character is appended.
-                    double DecVail = (newprice - WholePart - (FractionalPart / FractionalBase)) * FractionalBase * 10000.0;
-                    DecPart = DecVail.ToString("F", nfi).Substring(0, 1);
+                    double DecValue = (newprice - WholePart - (FractionalPart / FractionalBase)) * FractionalBase * 10000.0;
+                    DecPart = DecValue.ToString("F", nfi).Substring(0, 1);
                 }
                 else if (ConversionFactor == 256)
                 {
-                    double DecVail = (newprice - WholePart - (FractionalPart / FractionalBase)) * FractionalBase;
+                    double DecValue = (newprice - WholePart - (FractionalPart / FractionalBase)) * FractionalBase;
                     // The remainder here stays below 1, so its "F" text has the form "0.dd" when
                     // the separator is one character. Index 2 is then its first decimal digit, and
                     // a longer separator in nfi would shift it.
-                    DecPart = DecVail.ToString("F", nfi).Substring(2, 1);
+                    DecPart = DecValue.ToString("F", nfi).Substring(2, 1);
                 }
                 ret = strWholePart + "^" + strFractionalPart + DecPart;
             }
@@ -156,21 +156,21 @@ namespace EllaRel.DataAccess
         /// <summary>
         /// Round off extra digits
         /// </summary>
-        double RoundToSignificantFigures(double num, int n)
+        double RoundToSignificantFigures(double value, int n)
         {
             // Log10(0) is negative infinity, so zero must return before the digit count is taken.
-            if (num == 0)
+            if (value == 0)
             {
                 return 0;
             }
 
             // Digits left of the decimal point, using the magnitude. For 1234567.8 this is 7,
             // which gives scale -1 and magnitude 0.1 when n is 6.
-            int digitLain = (int)Math.Ceiling(Math.Log10(num < 0 ? -num : (double)num));
-            int scale = n - digitLain;
+            int digitsLeft = (int)Math.Ceiling(Math.Log10(value < 0 ? -value : value));
+            int scale = n - digitsLeft;
             double magnitude = Math.Pow(10, scale);
 
-            return Math.Round(num * magnitude) / magnitude;
+            return Math.Round(value * magnitude) / magnitude;
         }
     }
 
@@ -318,9 +318,9 @@ namespace EllaRel.DataAccess
         internal static void GetSecList3(List<Database> dbList, string qs, out SecurityList items)
         {
             items = new SecurityList();
-            long qptime = 0; long numGotten = 0;
-            Stopwatch sw1 = new Stopwatch();
-            Stopwatch sw0 = Stopwatch.StartNew();
+            long connectionTime = 0; long numGotten = 0;
+            Stopwatch connectionTimer = new Stopwatch();
+            Stopwatch allTimer = Stopwatch.StartNew();
             HashSet<Security> items_hs = new HashSet<Security>();
             
             int assetId = -1; string symbol = ""; string name = "";
@@ -333,10 +333,10 @@ namespace EllaRel.DataAccess
                 Nis.Tools.NGTable table = null;
                 try
                 {
-                    sw1.Restart(); 
+                    connectionTimer.Restart(); 
                     SQLiteConnection con = GetDBBaseFor(db).GetCoreCon; 
-                    // qptime sums only the time spent obtaining connections, not the query itself.
-                    qptime = qptime + sw1.ElapsedMilliseconds;
+                    // connectionTime sums only the time spent obtaining connections, not the query itself.
+                    connectionTime = connectionTime + connectionTimer.ElapsedMilliseconds;
 
                     // Replace date with a query specific DB start date for those DBs with a date type primary key
                     string replacedQS = qs; if (replacedQS.Contains("alvolixdbfd")) replacedQS = replacedQS.Replace("alvolixdbfd", Api.GetDBBaseFor(db).minStartDate.ToOADate().ToString(System.Globalization.CultureInfo.InvariantCulture));
@@ -344,7 +344,7 @@ namespace EllaRel.DataAccess
                     table = new Nis.Tools.NGTable(new SQLiteCommand(replacedQS, con));
                     while (table.EOF == false)
                     {
-                        assetId = (int)table.FieldAsInteger(0);
+                        assetId = table.FieldAsInteger(0);
 
                         // Get symbol and Name
                         bool stillGood = Api.GetSymbolAndName(assetId, out symbol, out name); numGotten = numGotten + 1;
@@ -370,7 +370,7 @@ namespace EllaRel.DataAccess
                 }
             }
 
-            if (WriteError != null) { WriteError.Invoke(1, string.Format("getcodeandname = {0}  count = {1}  totime= {2}\r\n", qptime, numGotten, sw0.ElapsedMilliseconds)); }
+            if (WriteError != null) { WriteError.Invoke(1, string.Format("getcodeandname = {0}  count = {1}  totime= {2}\r\n", connectionTime, numGotten, allTimer.ElapsedMilliseconds)); }
         }
 
         internal class TabGrpInfo
@@ -755,17 +755,17 @@ namespace EllaRel.DataAccess
                 {
                     FilterDependencyList fDependency = null;
                     // A null column leaves the dependency list null.
-                    object fd = table.FieldNAsString(2);
+                    string fd = table.FieldNAsString(2);
                     if (fd != null)
                     {
-                        fDependency = new FilterDependencyList((string)fd);
+                        fDependency = new FilterDependencyList(fd);
                     }
 
                     FilterDependencyList fgDependency = null;
-                    object fgd = table.FieldNAsString(11);
+                    string fgd = table.FieldNAsString(11);
                     if (fgd != null)
                     {
-                        fgDependency = new FilterDependencyList((string)fgd);
+                        fgDependency = new FilterDependencyList(fgd);
                     }
 
                     NavTreeFilter aFilter = new NavTreeFilter(con, table.FieldAsInt64(0), table.FieldAsString(3), table.FieldAsString(4), table.FieldAsInt64(1), fDependency, fgDependency, table.FieldAsString(5), table.FieldAsString(6), table.FieldAsString(7), table.FieldAsInteger(8), table.FieldAsString(10));
@@ -916,9 +916,9 @@ namespace EllaRel.DataAccess
                 while (table.EOF == false)
                 {
                     string[] ids = table.FieldAsString(0).Split(',');
-                    foreach (string id1 in ids)
+                    foreach (string idOrRange in ids)
                     {
-                        string[] startEnd = id1.Split('-');
+                        string[] startEnd = idOrRange.Split('-');
                         if (startEnd.Length == 1)
                         {
                             IncludedNavids.Add(Convert.ToInt32(startEnd[0]));
@@ -1090,8 +1090,8 @@ namespace EllaRel.DataAccess
             foreach(int assetId in assetIdList)
             {
                 string symbol, name;
-                bool okofar = Api.GetSymbolAndName(assetId, out symbol, out name);
-                if (okofar)
+                bool found = Api.GetSymbolAndName(assetId, out symbol, out name);
+                if (found)
                 {
                     Add(new Security(assetId, symbol, name));
                 }
