@@ -189,9 +189,9 @@ namespace EllaRel.DataAccess
                 string txtFullName = Path.Combine(txtPath, basename) + ".txt";
 
 
-                ValueTuple<OperationResult,Watchlist> tu = Api.GetWatchlist(f.Name);
-                OperationResult opResult = tu.Item1;
-                Watchlist w = tu.Item2;
+                ValueTuple<OperationResult,Watchlist> watchlistResult = Api.GetWatchlist(f.Name);
+                OperationResult opResult = watchlistResult.Item1;
+                Watchlist w = watchlistResult.Item2;
 
 
 
@@ -227,9 +227,9 @@ namespace EllaRel.DataAccess
                 //Check if we need to do a replace for this asset list
                 if (File.Exists(txtFullName))
                 {
-                    FileInfo ff = new FileInfo(txtFullName);
+                    FileInfo txtFile = new FileInfo(txtFullName);
 
-                    if(securityList.Count>0 && ff.Length==0)//because empty watchlists were occuring from the .net database code 
+                    if(securityList.Count>0 && txtFile.Length==0)//because empty watchlists were occuring from the .net database code 
                     {
                         mustWriteNewTextFile = true;
                     }
@@ -237,9 +237,9 @@ namespace EllaRel.DataAccess
                     {
                         // The digests cover the whole file, so identical content keeps the old
                         // file and the .new file is deleted.
-                        byte[] md51 = CalcMd5Digest(txtFullName);
-                        byte[] md52 = CalcMd5Digest(tempFullName);
-                        mustWriteNewTextFile = !Md5Compare(md51, md52);                   
+                        byte[] oldDigest = CalcMd5Digest(txtFullName);
+                        byte[] newDigest = CalcMd5Digest(tempFullName);
+                        mustWriteNewTextFile = !Md5Compare(oldDigest, newDigest);                   
                     }
                 }
                 else
@@ -257,9 +257,9 @@ namespace EllaRel.DataAccess
                         {
                             // File.Delete fails on a read-only file, so the attribute is cleared
                             // first.
-                            FileAttributes ass = File.GetAttributes(txtFullName);
-                            ass &= ~FileAttributes.ReadOnly;
-                            File.SetAttributes(txtFullName, ass);
+                            FileAttributes attributes = File.GetAttributes(txtFullName);
+                            attributes &= ~FileAttributes.ReadOnly;
+                            File.SetAttributes(txtFullName, attributes);
                             File.Delete(txtFullName);
                         }
                         catch(Exception ex)
@@ -275,9 +275,9 @@ namespace EllaRel.DataAccess
                         // File.Move will not overwrite an existing file, which is why the old file
                         // is deleted first. The new file is then marked read-only again.
                         File.Move(tempFullName, txtFullName);
-                        FileAttributes asz = File.GetAttributes(txtFullName);
-                        asz |= FileAttributes.ReadOnly;
-                        File.SetAttributes(txtFullName, asz);
+                        FileAttributes attributes = File.GetAttributes(txtFullName);
+                        attributes |= FileAttributes.ReadOnly;
+                        File.SetAttributes(txtFullName, attributes);
                     }
                     catch(Exception ex)
                     {
