@@ -141,19 +141,19 @@ namespace EllaRel.DataAccess
             // Lower-cased once so that the case-insensitive substring tests below compare like
             // with like.
             text = text.ToLower();
-            Predicate<Security> a = null;
+            Predicate<Security> match = null;
 
 
             switch (colNr)
             {
                 case 0:
                     {
-                        a = s => s.Symbol.ToLower().Contains(text); 
+                        match = s => s.Symbol.ToLower().Contains(text); 
                         break;
                     }
                 case 1:
                     {
-                        a = s => s.Name.ToLower().Contains(text);
+                        match = s => s.Name.ToLower().Contains(text);
                         break;
                     }
                 default:
@@ -162,8 +162,8 @@ namespace EllaRel.DataAccess
 
             // Each filter runs against fullList, so successive filters replace each other instead
             // of narrowing further. The result comes from a HashSet, so it is not in sorted order.
-            HashSet<Security> s = fullList.MyFindAll(a);
-            secList = new SecurityList(s);
+            HashSet<Security> matches = fullList.MyFindAll(match);
+            secList = new SecurityList(matches);
         }
 
         /// <summary>
@@ -187,14 +187,14 @@ namespace EllaRel.DataAccess
         /// </summary>
         public override void RemoveObjects(ICollection modelObjects)
         {
-            HashSet<Security> tz = new HashSet<Security>(fullList);
-            tz.RemoveWhere(s => s.IsSelected);
-            fullList = new SecurityList(tz);
+            HashSet<Security> remainingFull = new HashSet<Security>(fullList);
+            remainingFull.RemoveWhere(s => s.IsSelected);
+            fullList = new SecurityList(remainingFull);
 
             
-            HashSet<Security> t = new HashSet<Security>(secList);
-            t.RemoveWhere(s => s.IsSelected);
-            secList = new SecurityList(t);
+            HashSet<Security> remainingView = new HashSet<Security>(secList);
+            remainingView.RemoveWhere(s => s.IsSelected);
+            secList = new SecurityList(remainingView);
         }
 
         /// <summary>
@@ -231,10 +231,10 @@ namespace EllaRel.DataAccess
             }
             else
             {
-                HashSet<Security> h1 = new HashSet<Security>(fullList);
+                HashSet<Security> merged = new HashSet<Security>(fullList);
                 foreach (Security s in items)
-                    h1.Add(s);
-                fullList = new SecurityList(h1);
+                    merged.Add(s);
+                fullList = new SecurityList(merged);
             }
             fullList.Clone(out secList);
         }
@@ -271,13 +271,13 @@ namespace EllaRel.DataAccess
         {
             get
             {
-                bool ret = false;
+                bool anyChecked = false;
                 foreach (Security s in secList)
                 {
                     if (s.IsSelected)
-                        ret = true;
+                        anyChecked = true;
                 }
-                return ret;
+                return anyChecked;
             }
         }
 
