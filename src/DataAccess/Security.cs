@@ -22,17 +22,10 @@ namespace EllaRel.DataAccess
 		/// </summary>
 		internal Security ( Security s )
 			{
-			int assetId = s.AssetId ;
-			AssetId = assetId ;
-
-			string symbol = s.Symbol ;
-			Symbol = symbol ;
-
-			string name = s.Name ;
-			Name = name ;
-
-			bool isActive = s.IsActive ;
-			IsActive = isActive ;
+			AssetId = s.AssetId ;
+			Symbol = s.Symbol ;
+			Name = s.Name ;
+			IsActive = s.IsActive ;
 			}
 
 		public string Symbol
