@@ -10,24 +10,24 @@ namespace EllaRel.DataAccess
         /// Tokens are comma separated ids, and a "!" marks an id as excluded. For example "12,!7"
         /// gives 7=false and 12=true. Empty input gives an empty list, and a repeated id throws.
         /// </summary>
-        public FilterDependencyList(string ds)
+        public FilterDependencyList(string dependencyText)
         {
-            if (ds.Length > 0)
+            if (dependencyText.Length > 0)
             {
-                string[] tokens = ds.Split(',');
+                string[] tokens = dependencyText.Split(',');
 
                 foreach (string s in tokens)
                 {
-                    string str = s;
-                    bool Include = true;
+                    string idText = s;
+                    bool include = true;
 
                     if (s.Contains('!'))
                     {
-                        Include = false;
-                        str = s.Replace("!", "");
+                        include = false;
+                        idText = s.Replace("!", "");
                     }
 
-                    Add(Convert.ToInt64(str), Include);
+                    Add(Convert.ToInt64(idText), include);
                 }
             }
         }
