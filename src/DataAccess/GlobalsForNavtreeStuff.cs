@@ -26,7 +26,7 @@ namespace EllaRel.DataAccess
         public GlobalsForNavtreeStuff()
         {
             APIHelper.RefreshPlastupdate();
-            var k = Api.DatabasesOpenedOK;
+            _ = Api.DatabasesOpenedOK;
         }
 
         private void api_OnError(string message)
@@ -47,8 +47,6 @@ namespace EllaRel.DataAccess
 
             protected override void OnDrawNode(DrawTreeNodeEventArgs e)
             {
-                var state = e.State;
-
                 // A node without its own font or colour falls back to the tree's.
                 Font nodeFont = e.Node.NodeFont;
                 if (nodeFont == null) nodeFont = e.Node.TreeView.Font;
