@@ -50,8 +50,8 @@ namespace EllaRel.DataAccess
                 // A node without its own font or colour falls back to the tree's.
                 Font nodeFont = e.Node.NodeFont;
                 if (nodeFont == null) nodeFont = e.Node.TreeView.Font;
-                Color fc = e.Node.ForeColor;
-                if (fc == Color.Empty) fc = e.Node.TreeView.ForeColor;
+                Color foreColor = e.Node.ForeColor;
+                if (foreColor == Color.Empty) foreColor = e.Node.TreeView.ForeColor;
 
                 // NoPrefix shows an ampersand in node text as written instead of turning it into
                 // an underlined mnemonic.
@@ -60,22 +60,22 @@ namespace EllaRel.DataAccess
                 Rectangle r = e.Bounds;
                 if (e.Node == e.Node.TreeView.SelectedNode)
                 {
-                    fc = g != null ? g.BtnForeColor : SystemColors.HighlightText;
+                    foreColor = g != null ? g.BtnForeColor : SystemColors.HighlightText;
 
                     // Fill first, then the focus rectangle, then the text, so nothing painted
                     // later covers the label.
                     e.Graphics.FillRectangle(SystemBrushes.Highlight, r);
 
-                    ControlPaint.DrawFocusRectangle(e.Graphics, r, fc, SystemColors.Highlight);
+                    ControlPaint.DrawFocusRectangle(e.Graphics, r, foreColor, SystemColors.Highlight);
 
-                    TextRenderer.DrawText(e.Graphics, e.Node.Text, nodeFont, r, fc, flags);
+                    TextRenderer.DrawText(e.Graphics, e.Node.Text, nodeFont, r, foreColor, flags);
                 }
                 else
                 {
                     // Unselected nodes are filled with the window colour, which erases any
                     // highlight left over from an earlier selection.
                     e.Graphics.FillRectangle(SystemBrushes.Window, e.Bounds);
-                    TextRenderer.DrawText(e.Graphics, e.Node.Text, nodeFont, e.Bounds, fc, flags);
+                    TextRenderer.DrawText(e.Graphics, e.Node.Text, nodeFont, e.Bounds, foreColor, flags);
                 }
             }
 
