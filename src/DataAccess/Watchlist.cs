@@ -992,19 +992,19 @@ namespace EllaRel.DataAccess
 					else
 					{
 						// Deal with groups where no active filter is checked
-						bool allOn = true;
-						// allOn is true when no active filter is checked, despite its name; that
-						// group then adds "1=0" and matches nothing.
+						bool noneChecked = true;
+						// noneChecked stays true when no active filter is checked; that group then
+						// adds "1=0" and matches nothing.
 						foreach (long filterID in group.FilterIDs)
 						{
 							if (FilterList[filterID].IsActiveFilter && FilterList[filterID].Checked)
 							{
-								allOn = false;
+								noneChecked = false;
 							}
 						}
 
 						// Turned off all filters for the group
-						if (allOn)
+						if (noneChecked)
 						{
 							filterWheres.Add("1=0");
 						}
@@ -1056,14 +1056,14 @@ namespace EllaRel.DataAccess
 				}
 			}
 
-			StringBuilder ts = new StringBuilder();
+			StringBuilder fromClause = new StringBuilder();
 			foreach (string t in tables)
 			{
-				ts.Append(t + ",");
+				fromClause.Append(t + ",");
 			}
 
 			// tables always holds "asset a1", so there is always a trailing comma to remove.
-			ts.Length -= 1;
+			fromClause.Length -= 1;
 
 			StringBuilder whereClause = new StringBuilder();
 			foreach (string t in whereClauses)
@@ -1078,7 +1078,7 @@ namespace EllaRel.DataAccess
 			sql += "\r\nFROM {0} ";
 			sql += "\r\nWHERE {1};";
 
-			SqlText = string.Format(sql, ts.ToString(), whereClause.ToString());
+			SqlText = string.Format(sql, fromClause.ToString(), whereClause.ToString());
 
 			validDbList = new List<Database>();
 			// Only names that are defined Database values and currently available are kept; the
@@ -1150,9 +1150,9 @@ namespace EllaRel.DataAccess
 			// NullReferenceException.
 			ReturnCandidateList(out var candidates);
 
-			foreach (Security y in candidates)
+			foreach (Security security in candidates)
 			{
-				items.Add(y.AssetId);
+				items.Add(security.AssetId);
 			}
         }
 
@@ -1198,14 +1198,14 @@ namespace EllaRel.DataAccess
         {
             foreach (long currGrpID in FilterGrpList.Keys)
             {
-                NavTreeFilterGroup n = FilterGrpList[currGrpID];
+                NavTreeFilterGroup group = FilterGrpList[currGrpID];
 
                 // A group is active only if its navid list holds NavidSelected; an empty list
                 // turns the group off.
-                if (n.IncludedNavids.Contains(NavidSelected))
-                    n.IsActiveFilterGroup = true;
+                if (group.IncludedNavids.Contains(NavidSelected))
+                    group.IsActiveFilterGroup = true;
                 else
-                    n.IsActiveFilterGroup = false;
+                    group.IsActiveFilterGroup = false;
             }
         }
 
@@ -1261,12 +1261,12 @@ namespace EllaRel.DataAccess
         {
             foreach (long currFilterID in FilterList.Keys)
             {
-                NavTreeFilter n = FilterList[currFilterID];
+                NavTreeFilter filter = FilterList[currFilterID];
 
                 // An empty IncludedNavids means the filter applies to every navid, unlike groups,
                 // where an empty list turns them off.
-                if ((n.IncludedNavids.Count > 0) && (!n.IncludedNavids.Contains(NavidSelected)))
-                    n.IsActiveFilter = false;
+                if ((filter.IncludedNavids.Count > 0) && (!filter.IncludedNavids.Contains(NavidSelected)))
+                    filter.IsActiveFilter = false;
             }
         }
         #endregion
@@ -1291,15 +1291,15 @@ namespace EllaRel.DataAccess
                 {
                     if( FilterList.ContainsKey(f) )
                     {
-                        NavTreeFilter u = FilterList[f];
+                        NavTreeFilter requiredFilter = FilterList[f];
 
                         // Need to check all the filter states above this state
                         // Recursive loop
-                        if (u.FiltDependency.Count > 0 && !ChkFilterDependency(f))
+                        if (requiredFilter.FiltDependency.Count > 0 && !ChkFilterDependency(f))
                         {
                             filtersAreCorrect = false;
                         }
-                        else if (u.IsActiveFilter)
+                        else if (requiredFilter.IsActiveFilter)
                         {
                             if (FilterList[f].Checked != reqFilterState[f])
                                 filtersAreCorrect = false;
@@ -1419,7 +1419,7 @@ namespace EllaRel.DataAccess
                         continue;
                     }
 
-                    bool allFiltersEnabled = true;
+                    bool allFiltersChecked = true;
                     int countActiveFilters = 0;
                     foreach (long filterID in grp.FilterIDs)
                     {
@@ -1427,7 +1427,7 @@ namespace EllaRel.DataAccess
                         // Counts checked filters even when inactive; a group with every filter
                         // checked filters nothing, so it is switched off.
                         if (!filter.Checked)
-                            allFiltersEnabled = false;
+                            allFiltersChecked = false;
 
                         if( filter.IsActiveFilter )
                         {
@@ -1435,7 +1435,7 @@ namespace EllaRel.DataAccess
                         }
                     }
 
-                    if (allFiltersEnabled)
+                    if (allFiltersChecked)
                         grp.IsActiveFilterGroup = false;
 
                     grp.ShowGroupOnThisTabPage = countActiveFilters > 1;
@@ -1477,10 +1477,10 @@ namespace EllaRel.DataAccess
 
                 if (FilterState.Length > 0)
                 {
-                    string[] filterlist = FilterState.Split(',');
+                    string[] storedIds = FilterState.Split(',');
 
                     List<long> chkList = new List<long>();
-                    foreach (string f in filterlist)
+                    foreach (string f in storedIds)
                     {
                         chkList.Add(Convert.ToInt64(f));
                     }
