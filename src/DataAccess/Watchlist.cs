@@ -1524,8 +1524,6 @@ namespace EllaRel.DataAccess
                 // group is lost on the next save.
                 if (FilterGrpList.ContainsKey(filter.FilterGroupID))
                 {
-                    NavTreeFilterGroup grp = FilterGrpList[filter.FilterGroupID];
-
                     if (filter.Checked)
                     {
                         sb.Append(string.Format("{0},", filter.FilterID));
