@@ -182,35 +182,35 @@ namespace EllaRel.WatchListLibrary
 				{
 				}
 				Size = size;
-				int num = scMain.SplitterDistance;
+				int splitterDistance = scMain.SplitterDistance;
 				try
 				{
-					num = Settings.Default.DynamicScMainPos;
+					splitterDistance = Settings.Default.DynamicScMainPos;
 				}
 				catch
 				{
 				}
 				// A stored splitter position is used only when it is above zero. Otherwise the
 				// designer value stays.
-				if (num > 0)
+				if (splitterDistance > 0)
 				{
-					scMain.SplitterDistance = num;
+					scMain.SplitterDistance = splitterDistance;
 				}
-				num = scLHS.SplitterDistance;
+				splitterDistance = scLHS.SplitterDistance;
 				try
 				{
-					num = Settings.Default.DynamicScLhsPos;
+					splitterDistance = Settings.Default.DynamicScLhsPos;
 				}
 				catch
 				{
 				}
-				if (num > 0)
+				if (splitterDistance > 0)
 				{
-					scLHS.SplitterDistance = num;
+					scLHS.SplitterDistance = splitterDistance;
 				}
 				try
 				{
-					num = Settings.Default.DynamicScRhsPos;
+					splitterDistance = Settings.Default.DynamicScRhsPos;
 				}
 				catch
 				{
@@ -223,9 +223,9 @@ namespace EllaRel.WatchListLibrary
 				lvSelectedAssets.SelectedForeColor = lvSelectedAssets.ForeColor;
 				g.TT = ttFilterPanel;
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
-				Console.WriteLine(ex2.Message);
+				Console.WriteLine(ex.Message);
 			}
 			_ = SystemInformation.VerticalScrollBarWidth;
 			try
@@ -242,32 +242,32 @@ namespace EllaRel.WatchListLibrary
 			catch
 			{
 			}
-			int num2 = 0;
+			int rightColumnOneWidth = 0;
 			try
 			{
-				num2 = Settings.Default.RightColumnOne;
+				rightColumnOneWidth = Settings.Default.RightColumnOne;
 			}
 			catch
 			{
 			}
-			int num3 = 0;
+			int rightColumnTwoWidth = 0;
 			try
 			{
-				num3 = Settings.Default.RightColumnTwo;
+				rightColumnTwoWidth = Settings.Default.RightColumnTwo;
 			}
 			catch
 			{
 			}
 			// A zero width for either column means no widths were saved, so the columns are sized
 			// to fit.
-			if (num2 == 0 || num3 == 0)
+			if (rightColumnOneWidth == 0 || rightColumnTwoWidth == 0)
 			{
 				AutosizeColumns(lvSelectedAssets);
 			}
 			else
 			{
-				lvSelectedAssets.Columns[0].Width = num2;
-				lvSelectedAssets.Columns[1].Width = num3;
+				lvSelectedAssets.Columns[0].Width = rightColumnOneWidth;
+				lvSelectedAssets.Columns[1].Width = rightColumnTwoWidth;
 			}
 			tc.SelectedIndexChanged += tc_SelectedIndexChanged;
 
@@ -321,22 +321,22 @@ namespace EllaRel.WatchListLibrary
 		{
 			foreach (ColumnHeader column in lvwl.Columns)
 			{
-				int width = column.Width;
+				int originalWidth = column.Width;
 				column.AutoResize(ColumnHeaderAutoResizeStyle.HeaderSize);
-				int width2 = column.Width;
+				int headerWidth = column.Width;
 				column.AutoResize(ColumnHeaderAutoResizeStyle.ColumnContent);
-				int width3 = column.Width;
-				if (width2 > width3)
+				int contentWidth = column.Width;
+				if (headerWidth > contentWidth)
 				{
 					column.AutoResize(ColumnHeaderAutoResizeStyle.HeaderSize);
 				}
-				if (width > width3)
+				if (originalWidth > contentWidth)
 				{
-					column.Width = width;
+					column.Width = originalWidth;
 				}
 				else
 				{
-					column.Width = width3;
+					column.Width = contentWidth;
 				}
 			}
 		}
@@ -347,43 +347,43 @@ namespace EllaRel.WatchListLibrary
             {
                 return;
             }
-            string mask = "Search";
-            string mask2 = "Search";
+            string codeMask = "Search";
+            string nameMask = "Search";
             SearchState searchState = g.WatchList.SearchState;
             // "Search" is the placeholder meaning no search. Only the saved column gets its mask
             // back, and the other box returns to the placeholder.
             switch (searchState.ColNr)
             {
                 case 0:
-                    mask = searchState.Mask;
+                    codeMask = searchState.Mask;
                     break;
                 case 1:
-                    mask2 = searchState.Mask;
+                    nameMask = searchState.Mask;
                     break;
             }
             if (searchState.LvNr == 2)
             {
-                tbCodeSearch2.Text = mask;
-                tbNameSearch2.Text = mask2;
+                tbCodeSearch2.Text = codeMask;
+                tbNameSearch2.Text = nameMask;
             }
         }
 
         private void saveSearchState()
         {
             g.WatchList.SearchState = null;
-            string mask = tbNameSearch2.Text;
-            string mask2 = tbCodeSearch2.Text;
+            string nameMask = tbNameSearch2.Text;
+            string codeMask = tbCodeSearch2.Text;
             byte lvNr = 2;
             g.WatchList.SearchState = null;
             // Only one SearchState is kept. If both boxes hold text, the name search wins because
             // it is assigned last.
-            if (!mask2.Equals("Search"))
+            if (!codeMask.Equals("Search"))
             {
-                g.WatchList.SearchState = new SearchState(lvNr, 0, mask2);
+                g.WatchList.SearchState = new SearchState(lvNr, 0, codeMask);
             }
-            if (!mask.Equals("Search"))
+            if (!nameMask.Equals("Search"))
             {
-                g.WatchList.SearchState = new SearchState(lvNr, 1, mask);
+                g.WatchList.SearchState = new SearchState(lvNr, 1, nameMask);
             }
             checkBtnEnablement();
         }
@@ -421,29 +421,29 @@ namespace EllaRel.WatchListLibrary
 					return watchlistItems;
 				}
 
-				ArrayList arrayList2 = new ArrayList();
+				ArrayList children = new ArrayList();
 				foreach (NavTreeItem value in g.WatchList.NavTreeList.Values)
 				{
 					if (value.ParentID == navTreeItem.NavID)
 					{
-						arrayList2.Add(value);
+						children.Add(value);
 					}
 				}
-				return arrayList2;
+				return children;
 			};
 			tvTreeList.TreeColumnRenderer.LinePen = new Pen(Color.Firebrick, 0.5f);
-			ArrayList arrayList = new ArrayList();
-			foreach (NavTreeItem value2 in g.WatchList.NavTreeList.Values)
+			ArrayList roots = new ArrayList();
+			foreach (NavTreeItem item in g.WatchList.NavTreeList.Values)
 			{
-				if (value2.ParentID == 0)
+				if (item.ParentID == 0)
 				{
-					arrayList.Add(value2);
+					roots.Add(item);
 				}
 			}
 			// The watchlists folder is always appended after the category roots, which are the
 			// items with ParentID 0.
-			arrayList.Add(new NavTreeItem(-1, "Watchlists", "", 0, "", "", true));
-			tvTreeList.Roots = arrayList;
+			roots.Add(new NavTreeItem(-1, "Watchlists", "", 0, "", "", true));
+			tvTreeList.Roots = roots;
 			try
 			{
 				// Ancestors must be expanded before EnsureModelVisible can scroll to a nested
@@ -845,20 +845,20 @@ namespace EllaRel.WatchListLibrary
 			}
 			// The old root and the old delisted state must be read before NavidSelected is
 			// overwritten at the assignment below. After that, the previous selection is gone.
-			int num = g.WatchList.NavTreeList.RootParent(g.WatchList.NavidSelected);
-			bool flag = g.WatchList.IsDelistedNavid(g.WatchList.NavidSelected);
-			bool flag2 = g.WatchList.IsDelistedNavid(navTreeItem.NavID);
+			int previousRoot = g.WatchList.NavTreeList.RootParent(g.WatchList.NavidSelected);
+			bool wasDelisted = g.WatchList.IsDelistedNavid(g.WatchList.NavidSelected);
+			bool isDelisted = g.WatchList.IsDelistedNavid(navTreeItem.NavID);
 			// Delisted filters are reset only when moving between a delisted and a listed node.
 			// Moving between two of the same kind keeps them.
 			bool resetDelisted = true;
-			if (flag == flag2)
+			if (wasDelisted == isDelisted)
 			{
 				resetDelisted = false;
 			}
 			g.WatchList.NavidSelected = navTreeItem.NavID;
 			// A saved search is kept within one root branch and dropped when the selection moves
 			// to a different root.
-			if (g.WatchList.NavTreeList.RootParent(g.WatchList.NavidSelected) != num)
+			if (g.WatchList.NavTreeList.RootParent(g.WatchList.NavidSelected) != previousRoot)
 			{
 				g.WatchList.SearchState = null;
 			}
@@ -1016,7 +1016,7 @@ namespace EllaRel.WatchListLibrary
 			TextBox textBox = sender as TextBox;
 			// Tag holds two digits, list number then column. Subtracting 48 turns the character
 			// code into its digit: Tag "21" gives '2' = 50, and 50 - 48 = 2.
-			int num = Convert.ToInt32(((string)textBox.Tag)[0]) - 48;
+			int listNr = Convert.ToInt32(((string)textBox.Tag)[0]) - 48;
 			if (!textBox.Text.Equals("Search"))
 			{
 				return;
@@ -1033,7 +1033,7 @@ namespace EllaRel.WatchListLibrary
 					tbCodeSearch2.Text = "Search";
 					break;
 			}
-			if (num == 2)
+			if (listNr == 2)
 			{
 				lvSelectedAssets.GetColumn(0).Renderer = null;
 				lvSelectedAssets.GetColumn(1).Renderer = null;
@@ -1048,12 +1048,12 @@ namespace EllaRel.WatchListLibrary
 
 		private void tbSearch_KeyUp(object sender, KeyEventArgs e)
 		{
-			string text = (sender as TextBox).Tag as string;
+			string tag = (sender as TextBox).Tag as string;
 			// Same Tag layout as in tbSearch_Enter: "20" is list 2, column 0 (ticker), and "21" is
 			// list 2, column 1 (name).
-			int num = Convert.ToInt32(text[0]) - 48;
-			_ = Convert.ToInt32(text[1]) - 48;
-			if (num == 2)
+			int listNr = Convert.ToInt32(tag[0]) - 48;
+			_ = Convert.ToInt32(tag[1]) - 48;
+			if (listNr == 2)
 			{
 				saveSearchState();
 				PopulateCandidateLv();
@@ -1167,9 +1167,9 @@ namespace EllaRel.WatchListLibrary
 			{
 				// Read before collapsing Panel2, because afterwards Panel1 fills the whole
 				// container.
-				int num = scMain.Panel1.Width;
+				int panel1Width = scMain.Panel1.Width;
 				scMain.Panel2Collapsed = true;
-				OnPanelSizeChange(num, IsShrink: true);
+				OnPanelSizeChange(panel1Width, IsShrink: true);
 			}
 			shrinking = false;
 		}
