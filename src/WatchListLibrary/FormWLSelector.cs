@@ -1014,9 +1014,9 @@ namespace EllaRel.WatchListLibrary
 		private void tbSearch_Enter(object sender, EventArgs e)
 		{
 			TextBox textBox = sender as TextBox;
-			// Tag holds two digits, list number then column. Subtracting 48 turns the character
-			// code into its digit: Tag "21" gives '2' = 50, and 50 - 48 = 2.
-			int listNr = Convert.ToInt32(((string)textBox.Tag)[0]) - 48;
+			// Tag holds two digits, list number then column. Subtracting '0' turns the character
+			// code into its digit: Tag "21" gives '2' = 50, and 50 - '0' = 2.
+			int listNr = Convert.ToInt32(((string)textBox.Tag)[0]) - '0';
 			if (!textBox.Text.Equals("Search"))
 			{
 				return;
@@ -1051,8 +1051,8 @@ namespace EllaRel.WatchListLibrary
 			string tag = (sender as TextBox).Tag as string;
 			// Same Tag layout as in tbSearch_Enter: "20" is list 2, column 0 (ticker), and "21" is
 			// list 2, column 1 (name).
-			int listNr = Convert.ToInt32(tag[0]) - 48;
-			_ = Convert.ToInt32(tag[1]) - 48;
+			int listNr = Convert.ToInt32(tag[0]) - '0';
+			_ = Convert.ToInt32(tag[1]) - '0';
 			if (listNr == 2)
 			{
 				saveSearchState();
