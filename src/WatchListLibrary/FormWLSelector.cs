@@ -227,7 +227,6 @@ namespace EllaRel.WatchListLibrary
 			{
 				Console.WriteLine(ex.Message);
 			}
-			_ = SystemInformation.VerticalScrollBarWidth;
 			try
 			{
 				_ = Settings.Default.LeftColumnOne;
@@ -715,7 +714,6 @@ namespace EllaRel.WatchListLibrary
 		public void PopulateCandidateLv()
 		{
 			loadSearchState();
-			string text = $"\r\n{g.WatchList.SqlText}\r\n\r\n";
 			populateLv2();
 			timedFilter();
 		}
@@ -768,10 +766,6 @@ namespace EllaRel.WatchListLibrary
 			filterPanel = new FilterPanel(g, PopulateCandidateLv, RefreshFilterPanel, tc, gbFilters);
 			tc.BackColor = Color.FromArgb(204, 222, 243);
 			tc.ForeColor = Color.FromArgb(204, 222, 243);
-			if (tc.TabCount > 0)
-			{
-				_ = tc.SelectedTab;
-			}
 			if (tc.TabCount > 0)
 			{
 				tc.SelectedIndex = 0;
@@ -1142,9 +1136,8 @@ namespace EllaRel.WatchListLibrary
 
 		private void checkBtnEnablement()
 		{
-			bool flag = true;
-			tbCodeSearch2.Enabled = flag;
-			tbNameSearch2.Enabled = flag;
+			tbCodeSearch2.Enabled = true;
+			tbNameSearch2.Enabled = true;
 		}
 
 		private void tvTreeList_Click(object sender, EventArgs e)
