@@ -32,11 +32,11 @@ namespace EllaRel.WatchListLibrary
         /// The filter group box keeps its own border-free painting; its title is replaced by a
         /// separate centred label placed on the group box's parent.
         /// </summary>
-        public FilterPanel(GlobalsForNavtreeStuff g, PopulateHandler popHand, RefreshTabsHandler tabHand, TabControlEx tc, GroupBox gbFilters)
+        public FilterPanel(GlobalsForNavtreeStuff g, PopulateHandler populate, RefreshTabsHandler refreshTabs, TabControlEx tc, GroupBox gbFilters)
         {
             this.g = g;
-            this.populate = popHand;
-            this.refreshTabs = tabHand;
+            this.populate = populate;
+            this.refreshTabs = refreshTabs;
             CenterGroupBoxTitle(gbFilters, "Filters");
             this.gbFilters = gbFilters;
             this.gbFilters.Paint += new PaintEventHandler(PaintBorderlessGroupBox);
@@ -572,7 +572,7 @@ namespace EllaRel.WatchListLibrary
         private GlobalsForNavtreeStuff g;
         private FlowLayoutPanel flp;
 
-        public FilterGroupBox(GlobalsForNavtreeStuff g, long fgID, EventHandler cbcc, EventHandler rbcl, EventHandler rbcc)
+        public FilterGroupBox(GlobalsForNavtreeStuff g, long fgID, EventHandler checkBoxCheckedChanged, EventHandler radioClicked, EventHandler radioCheckedChanged)
         {
             this.DoubleBuffered = true;
             this.Paint += new PaintEventHandler(PaintBorderlessGroupBox);
@@ -604,13 +604,13 @@ namespace EllaRel.WatchListLibrary
                 NavTreeFilter ntf = g.WatchList.FilterList[fg.ActiveFilterIDs[i]];
                 if (fg.FilterGroupType == FilterGroupType.CheckBox)
                 {
-                    FilterCheckBox cb = new FilterCheckBox(g, ntf, cbcc);
+                    FilterCheckBox cb = new FilterCheckBox(g, ntf, checkBoxCheckedChanged);
                     cb.Parent = this.flp;
                     g.TT.SetToolTip(cb, ntf.FilterDesc);
                 }
                 else
                 {
-                    FilterGroupRadioButton rb = new FilterGroupRadioButton(g, ntf, rbcl, rbcc);
+                    FilterGroupRadioButton rb = new FilterGroupRadioButton(g, ntf, radioClicked, radioCheckedChanged);
                     rb.Parent = this.flp;
                     g.TT.SetToolTip(rb, ntf.FilterDesc);
                 }
@@ -721,7 +721,7 @@ namespace EllaRel.WatchListLibrary
         private GlobalsForNavtreeStuff g;
         public long FilterID;
 
-        public FilterCheckBox(GlobalsForNavtreeStuff g, NavTreeFilter filter, EventHandler cc)
+        public FilterCheckBox(GlobalsForNavtreeStuff g, NavTreeFilter filter, EventHandler checkedChanged)
         {
             this.FlatStyle = FlatStyle.Flat;
             this.FlatAppearance.BorderSize = 0;
@@ -739,7 +739,7 @@ namespace EllaRel.WatchListLibrary
 
             // Attached after the initial Checked assignment so building the button raises no
             // change event.
-            this.CheckedChanged += cc;
+            this.CheckedChanged += checkedChanged;
 
             this.MouseHover += (s, e) =>
             {
