@@ -306,26 +306,26 @@ namespace EllaRel.WatchListLibrary
                 {
                     // see if all the filter check boxes in the group are checked
                     // if so, we disregard this group
-                    var all = true;
+                    var restricts = true;
                     // Here the flag means "this group still restricts"; a checkbox group with
                     // every filter checked adds no condition.
                     if (fg.FilterGroupType == FilterGroupType.CheckBox)
                     {
                         if (allFiltersActive(fg.FilterGroupID))
                         {
-                            all = false;
+                            restricts = false;
                         }
                     }
 
                     // we also disregard the SLD filter group ( radiobutton group ) if disabled            
                     if (fg.FilterGroupID == 13 && !fg.IsActiveFilterGroup)
                     {
-                        all = false;
+                        restricts = false;
                     }
 
                     // An inactive group never restricts, which already covers the group 13 case
                     // above.
-                    if (!fg.IsActiveFilterGroup) all = false;
+                    if (!fg.IsActiveFilterGroup) restricts = false;
                     
                     // check if FilterGroup has been "turned off" to display buttons in FilterPanel
                     // this is done to implement the special case of the SLD filter group
@@ -334,7 +334,7 @@ namespace EllaRel.WatchListLibrary
                     if (fg.ShowGroupOnThisTabPage)
                     {
                         // Only groups shown as buttons on tab pages add where clauses here.
-                        if (all)
+                        if (restricts)
                         {
                             List<string> fgWhere = new List<string>();
                             // get ids of all shown filters in group
@@ -353,8 +353,8 @@ namespace EllaRel.WatchListLibrary
                                     foreach (long fId in checkedFilters)
                                     {
                                         // Narrowed to int before indexing the filter list.
-                                        int fgId = (int)fId;
-                                        NavTreeFilter ntf = g.WatchList.FilterList[fgId];
+                                        int filterId = (int)fId;
+                                        NavTreeFilter ntf = g.WatchList.FilterList[filterId];
                                         if (ntf.Tables.Length > 0)
                                         {
                                             var nt = ntf.Tables.Split(',');
@@ -415,13 +415,13 @@ namespace EllaRel.WatchListLibrary
             {
                 // Groups reached here are ANDed together; tables form a comma list with the last
                 // comma removed.
-                StringBuilder db = new StringBuilder();
+                StringBuilder fromList = new StringBuilder();
                 foreach (string s in tables)
                 { 
-                    db.Append(s + ",");
+                    fromList.Append(s + ",");
                 }
 
-                db.Length -= 1;
+                fromList.Length -= 1;
                 StringBuilder wc = new StringBuilder();
                 foreach(string s in where)
                 {
@@ -430,7 +430,7 @@ namespace EllaRel.WatchListLibrary
                 // Removes the final "\r\nAND " (six characters) from the joined clauses.
                 wc.Length -= 6;
                 qs = "SELECT a1.assetid \r\nFROM {0} \r\nWHERE {1};";
-                qs = string.Format(qs, db.ToString(), wc.ToString());
+                qs = string.Format(qs, fromList.ToString(), wc.ToString());
 
                 validDbList = new List<Database>();
 
@@ -441,10 +441,10 @@ namespace EllaRel.WatchListLibrary
                 {
                     if (Enum.IsDefined(typeof(Database), item))
                     {
-                        Database db1 = (Database)Enum.Parse(typeof(Database), item);
-                        if (Api.DBAvailable(db1))
+                        Database database = (Database)Enum.Parse(typeof(Database), item);
+                        if (Api.DBAvailable(database))
                         {
-                            validDbList.Add(db1);
+                            validDbList.Add(database);
                         }
                     }
                 }
@@ -626,8 +626,8 @@ namespace EllaRel.WatchListLibrary
                 {
                     if (c.GetType() == typeof(FilterGroupRadioButton))
                     {
-                        var sender = c as FilterGroupRadioButton;
-                        if (sender.Checked)
+                        var radioButton = c as FilterGroupRadioButton;
+                        if (radioButton.Checked)
                             count++;
                     }
                 }
@@ -648,19 +648,19 @@ namespace EllaRel.WatchListLibrary
                     {
                         if (c.GetType() == typeof(FilterGroupRadioButton))
                         {
-                            var sender = c as FilterGroupRadioButton;
-                            if (sender.FilterID == fg.DefaultFilterId)
+                            var radioButton = c as FilterGroupRadioButton;
+                            if (radioButton.FilterID == fg.DefaultFilterId)
                             {
-                                sender.Checked = true;
+                                radioButton.Checked = true;
                             }
                             else
                             {
-                                sender.Checked = false;
+                                radioButton.Checked = false;
                             }
 
                             // Writes the corrected choice back so the query sees the same
                             // selection as the buttons.
-                            g.WatchList.FilterList[sender.FilterID].Checked = sender.Checked;
+                            g.WatchList.FilterList[radioButton.FilterID].Checked = radioButton.Checked;
                         }
                     }
                 }
@@ -685,10 +685,10 @@ namespace EllaRel.WatchListLibrary
 
             // Keeps the box at least 1.35 times the title width: a 100 pixel title gives 135, so
             // the box is widened to 160.
-            var padding = (int)(size.Width * 1.35f);
-            if (this.Width < padding)
+            var minWidth = (int)(size.Width * 1.35f);
+            if (this.Width < minWidth)
             {
-                this.Width = padding + 25;
+                this.Width = minWidth + 25;
             }
 
             this.Height = s.Height + 25;
