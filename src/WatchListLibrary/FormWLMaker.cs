@@ -199,10 +199,10 @@ namespace EllaRel.WatchListLibrary
                     Size = fwlSize;
 
 
-                    int i = scMain.SplitterDistance;
+                    int splitterDistance = scMain.SplitterDistance;
                     try
                     {
-                        i = EllaRel.DataAccess.Properties.Settings.Default.StaticScMainPos;
+                        splitterDistance = EllaRel.DataAccess.Properties.Settings.Default.StaticScMainPos;
                     }
                     catch
                     {
@@ -210,28 +210,28 @@ namespace EllaRel.WatchListLibrary
 
                     // Zero or negative stored positions are ignored, so a first run keeps the
                     // designer splitter distances.
-                    if (i > 0)
-                        scMain.SplitterDistance = i;
-                    i = scLHS.SplitterDistance;
+                    if (splitterDistance > 0)
+                        scMain.SplitterDistance = splitterDistance;
+                    splitterDistance = scLHS.SplitterDistance;
                     try
                     {
-                        i = EllaRel.DataAccess.Properties.Settings.Default.StaticScLhsPos;
+                        splitterDistance = EllaRel.DataAccess.Properties.Settings.Default.StaticScLhsPos;
                     }
                     catch
                     {
                     }
-                    if (i > 0)
-                        scLHS.SplitterDistance = i;
-                    i = scRHS.SplitterDistance;
+                    if (splitterDistance > 0)
+                        scLHS.SplitterDistance = splitterDistance;
+                    splitterDistance = scRHS.SplitterDistance;
                     try
                     {
-                        i = EllaRel.DataAccess.Properties.Settings.Default.StaticScRhsPos;
+                        splitterDistance = EllaRel.DataAccess.Properties.Settings.Default.StaticScRhsPos;
                     }
                     catch
                     {
                     }
-                    if (i > 0)
-                        scRHS.SplitterDistance = i;
+                    if (splitterDistance > 0)
+                        scRHS.SplitterDistance = splitterDistance;
 
                     if (isNew)
                     {
@@ -265,39 +265,39 @@ namespace EllaRel.WatchListLibrary
                     }
                     Size = dynFwlSize;
 
-                    int i = scMain.SplitterDistance;
+                    int splitterDistance = scMain.SplitterDistance;
                     try
                     {
-                        i = EllaRel.DataAccess.Properties.Settings.Default.DynamicScMainPos;
+                        splitterDistance = EllaRel.DataAccess.Properties.Settings.Default.DynamicScMainPos;
                     }
                     catch
                     {
                     }
 
-                    if (i > 0)
-                        scMain.SplitterDistance = i;
-                    i = scLHS.SplitterDistance;
+                    if (splitterDistance > 0)
+                        scMain.SplitterDistance = splitterDistance;
+                    splitterDistance = scLHS.SplitterDistance;
                     try
                     {
-                        i = EllaRel.DataAccess.Properties.Settings.Default.DynamicScLhsPos;
+                        splitterDistance = EllaRel.DataAccess.Properties.Settings.Default.DynamicScLhsPos;
                     }
                     catch
                     {
                     }
 
-                    if (i > 0)
-                        scLHS.SplitterDistance = i;
-                    i = scRHS.SplitterDistance;
+                    if (splitterDistance > 0)
+                        scLHS.SplitterDistance = splitterDistance;
+                    splitterDistance = scRHS.SplitterDistance;
                     try
                     {
-                        i = EllaRel.DataAccess.Properties.Settings.Default.DynamicScRhsPos;
+                        splitterDistance = EllaRel.DataAccess.Properties.Settings.Default.DynamicScRhsPos;
                     }
                     catch
                     {
                     }
 
-                    if (i > 0)
-                        scRHS.SplitterDistance = i;
+                    if (splitterDistance > 0)
+                        scRHS.SplitterDistance = splitterDistance;
 
                     // Dynamic mode has no candidate pane. The contents panel moves into the lower
                     // left, lv2 shows the rule-based result without checkboxes, and Add/Remove are
