@@ -570,10 +570,10 @@ namespace EllaRel.WatchListLibrary
                     };
             tv.ChildrenGetter = delegate (Object x)
             {
-                NavTreeItem y = (NavTreeItem)x;
+                NavTreeItem parent = (NavTreeItem)x;
                 var children = new ArrayList();
                 foreach (NavTreeItem ntt in g.WatchList.NavTreeList.Values)
-                    if (ntt.ParentID == y.NavID)
+                    if (ntt.ParentID == parent.NavID)
                         children.Add(ntt);
                 return children;
             };
@@ -592,10 +592,10 @@ namespace EllaRel.WatchListLibrary
                 // search is dropped and the search boxes show their placeholders.
                 if ((g.WatchList.NavidSelected > 0) && (g.WatchList.NavTreeList.ContainsKey(g.WatchList.NavidSelected)))
                 {
-                    var obj = g.WatchList.NavTreeList[g.WatchList.NavidSelected];
-                    expandNodes(obj);
-                    tv.SelectedObject = obj;
-                    tv.EnsureModelVisible(obj);
+                    var selectedItem = g.WatchList.NavTreeList[g.WatchList.NavidSelected];
+                    expandNodes(selectedItem);
+                    tv.SelectedObject = selectedItem;
+                    tv.EnsureModelVisible(selectedItem);
                 }
                 else
                 {
@@ -1176,35 +1176,35 @@ namespace EllaRel.WatchListLibrary
             processingNavtreeChange = true;
             tv.Refresh();
             var sw = Stopwatch.StartNew();               
-            NavTreeItem rn = null;
+            NavTreeItem selectedItem = null;
             if (tv.SelectedObject != null)
             {
-                rn = tv.SelectedObject as NavTreeItem;
+                selectedItem = tv.SelectedObject as NavTreeItem;
             }
-            if (rn == null)
+            if (selectedItem == null)
                 return;
 
-            if (rn.NavID == g.WatchList.NavidSelected)
+            if (selectedItem.NavID == g.WatchList.NavidSelected)
             {
                 processingNavtreeChange = false;
                 return;
             }
 
-            int root = g.WatchList.NavTreeList.RootParent(g.WatchList.NavidSelected);
+            int previousRoot = g.WatchList.NavTreeList.RootParent(g.WatchList.NavidSelected);
             bool currentDelisted = g.WatchList.IsDelistedNavid(g.WatchList.NavidSelected);
-            bool newDelisted = g.WatchList.IsDelistedNavid(rn.NavID);
+            bool newDelisted = g.WatchList.IsDelistedNavid(selectedItem.NavID);
             // The filter groups are rebuilt with resetDelisted only when moving between delisted
             // and listed nodes.
             bool resetDelisted = true;
             if (currentDelisted == newDelisted)
                 resetDelisted = false;
 
-            g.WatchList.NavidSelected = rn.NavID;
-            TbQueryAppend(1, $"\r\nNavid={rn.NavID}");
+            g.WatchList.NavidSelected = selectedItem.NavID;
+            TbQueryAppend(1, $"\r\nNavid={selectedItem.NavID}");
 
             // Moving under a different root drops the search and puts every filter back to its
             // default check.
-            if (g.WatchList.NavTreeList.RootParent(g.WatchList.NavidSelected) != root)
+            if (g.WatchList.NavTreeList.RootParent(g.WatchList.NavidSelected) != previousRoot)
             {
                 g.WatchList.SearchState = null;
                 foreach (NavTreeFilter ntf in g.WatchList.FilterList.Values)
@@ -1217,7 +1217,7 @@ namespace EllaRel.WatchListLibrary
 
             RefreshFilterPanel(tc.SelectedTab, resetDelisted);
             TbQueryAppend(1, $"tv_ItemSelectionChanged method took {sw.ElapsedMilliseconds}ms\r\n");
-            TbQueryAppend(2, $"{rn.Description}\r\n");
+            TbQueryAppend(2, $"{selectedItem.Description}\r\n");
             if (!isStatic)
                 modified = true;
             checkBtnEnablement();
@@ -1246,13 +1246,13 @@ namespace EllaRel.WatchListLibrary
         private void tbWatchlistName_TextChanged(object sender, EventArgs e)
         {
             var isDuplicate = false;
-            var tmp = tbWatchlistName.Text;
+            var typedName = tbWatchlistName.Text;
 
             // Setting Text raises this handler again. The second pass finds the name already valid
             // and makes no further change.
             tbWatchlistName.Text = makeValidFileName(tbWatchlistName.Text);
 
-            if (tmp != tbWatchlistName.Text)
+            if (typedName != tbWatchlistName.Text)
             {
                 tbWatchlistName.SelectionStart = tbWatchlistName.Text.Length;
                 tbWatchlistName.SelectionLength = 0;
@@ -1488,8 +1488,8 @@ namespace EllaRel.WatchListLibrary
                 return;
             }
             Security s = e.Item.RowObject as Security;
-            var sector = EllaRel.DataAccess.Api.GetBusinessSummary(s.AssetId);
-            var busSummary = sector.Item2;
+            var summaryResult = EllaRel.DataAccess.Api.GetBusinessSummary(s.AssetId);
+            var busSummary = summaryResult.Item2;
             // A summary starting with "n/a", in any case, counts as no data.
             if(busSummary.ToLower().StartsWith("n/a"))
             {
