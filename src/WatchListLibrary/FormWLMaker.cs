@@ -929,8 +929,7 @@ namespace EllaRel.WatchListLibrary
             loadSearchState();
             SecurityList items;
             g.WatchList.ReturnCandidateList(out items);
-            string s = string.Format("\r\n{0}\r\n\r\n", g.WatchList.SqlText);
-            TbQueryAppend(1, s);
+            TbQueryAppend(1, string.Format("\r\n{0}\r\n\r\n", g.WatchList.SqlText));
             if (isStatic)
                 populateLv1(ref items);
             else
@@ -1596,7 +1595,7 @@ namespace EllaRel.WatchListLibrary
         {
             if (e.ColumnIndex != 0)
                 return;
-            e.AutoPopDelay = new int?(3000);
+            e.AutoPopDelay = 3000;
             e.Text = "Tick the checkbox to select/deselect all items in the list";
         }
 
@@ -1781,13 +1780,11 @@ namespace EllaRel.WatchListLibrary
             btnRemove.Enabled = canRemove;
 
             // The search boxes are always enabled, whatever the list state.
-            canAdd = true;
-            tbCodeSearch1.Enabled = canAdd;
-            tbNameSearch1.Enabled = canAdd;
+            tbCodeSearch1.Enabled = true;
+            tbNameSearch1.Enabled = true;
 
-            canRemove = true;
-            tbCodeSearch2.Enabled = canRemove;
-            tbNameSearch2.Enabled = canRemove;
+            tbCodeSearch2.Enabled = true;
+            tbNameSearch2.Enabled = true;
 
         }
     }
