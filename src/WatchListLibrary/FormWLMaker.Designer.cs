@@ -85,7 +85,7 @@ namespace EllaRel.WatchListLibrary
             panelBottomRight = new System.Windows.Forms.Panel();
             pnlSave = new System.Windows.Forms.Panel();
             gbFileName = new System.Windows.Forms.Label();
-            btnExitEithoutSaving = new System.Windows.Forms.Button();
+            btnExitWithoutSaving = new System.Windows.Forms.Button();
             timerTv2 = new Timer(components);
             timerLv1 = new Timer(components);
             gbFilters.SuspendLayout();
@@ -689,7 +689,7 @@ namespace EllaRel.WatchListLibrary
             // 
             pnlSave.AutoSizeMode = AutoSizeMode.GrowAndShrink;
             pnlSave.Controls.Add(gbFileName);
-            pnlSave.Controls.Add(btnExitEithoutSaving);
+            pnlSave.Controls.Add(btnExitWithoutSaving);
             pnlSave.Controls.Add(lblWlName);
             pnlSave.Controls.Add(tbWatchlistName);
             pnlSave.Controls.Add(btnSave);
@@ -708,17 +708,17 @@ namespace EllaRel.WatchListLibrary
             gbFileName.TabIndex = 26;
             gbFileName.Text = "Watchlist Name";
             // 
-            // btnExitEithoutSaving
+            // btnExitWithoutSaving
             // 
-            btnExitEithoutSaving.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
-            btnExitEithoutSaving.AutoSize = true;
-            btnExitEithoutSaving.Location = new Point(393, 13);
-            btnExitEithoutSaving.Name = "btnExitEithoutSaving";
-            btnExitEithoutSaving.Size = new Size(71, 23);
-            btnExitEithoutSaving.TabIndex = 25;
-            btnExitEithoutSaving.Text = "Exit";
-            btnExitEithoutSaving.UseVisualStyleBackColor = true;
-            btnExitEithoutSaving.Click += btnExitEithoutSaving_Click;
+            btnExitWithoutSaving.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
+            btnExitWithoutSaving.AutoSize = true;
+            btnExitWithoutSaving.Location = new Point(393, 13);
+            btnExitWithoutSaving.Name = "btnExitWithoutSaving";
+            btnExitWithoutSaving.Size = new Size(71, 23);
+            btnExitWithoutSaving.TabIndex = 25;
+            btnExitWithoutSaving.Text = "Exit";
+            btnExitWithoutSaving.UseVisualStyleBackColor = true;
+            btnExitWithoutSaving.Click += btnExitWithoutSaving_Click;
             // 
             // timerTv2
             // 
@@ -841,7 +841,7 @@ namespace EllaRel.WatchListLibrary
         private delegate void refreshTabsHandler(TabPage tp);
         private Timer timerTv2;
         private Timer timerLv1;
-        private Button btnExitEithoutSaving;
+        private Button btnExitWithoutSaving;
         private Panel panelTopLeft;
         private Panel panelTopRight;
         private Panel panelBottomRight;

@@ -1599,7 +1599,7 @@ namespace EllaRel.WatchListLibrary
             e.Text = "Tick the checkbox to select/deselect all items in the list";
         }
 
-        private void btnExitEithoutSaving_Click(object sender, EventArgs e)
+        private void btnExitWithoutSaving_Click(object sender, EventArgs e)
         {
             Close();
         }
