@@ -84,7 +84,7 @@ namespace EllaRel.WatchListLibrary
             panelTopRight = new System.Windows.Forms.Panel();
             panelBottomRight = new System.Windows.Forms.Panel();
             pnlSave = new System.Windows.Forms.Panel();
-            gbFileName = new System.Windows.Forms.Label();
+            lblFileName = new System.Windows.Forms.Label();
             btnExitWithoutSaving = new System.Windows.Forms.Button();
             timerTv2 = new Timer(components);
             timerLv1 = new Timer(components);
@@ -688,7 +688,7 @@ namespace EllaRel.WatchListLibrary
             // pnlSave
             // 
             pnlSave.AutoSizeMode = AutoSizeMode.GrowAndShrink;
-            pnlSave.Controls.Add(gbFileName);
+            pnlSave.Controls.Add(lblFileName);
             pnlSave.Controls.Add(btnExitWithoutSaving);
             pnlSave.Controls.Add(lblWlName);
             pnlSave.Controls.Add(tbWatchlistName);
@@ -699,14 +699,14 @@ namespace EllaRel.WatchListLibrary
             pnlSave.Size = new Size(1127, 60);
             pnlSave.TabIndex = 26;
             // 
-            // gbFileName
+            // lblFileName
             // 
-            gbFileName.AutoSize = true;
-            gbFileName.Location = new Point(12, 18);
-            gbFileName.Name = "gbFileName";
-            gbFileName.Size = new Size(82, 13);
-            gbFileName.TabIndex = 26;
-            gbFileName.Text = "Watchlist Name";
+            lblFileName.AutoSize = true;
+            lblFileName.Location = new Point(12, 18);
+            lblFileName.Name = "lblFileName";
+            lblFileName.Size = new Size(82, 13);
+            lblFileName.TabIndex = 26;
+            lblFileName.Text = "Watchlist Name";
             // 
             // btnExitWithoutSaving
             // 
@@ -845,7 +845,7 @@ namespace EllaRel.WatchListLibrary
         private Panel panelTopLeft;
         private Panel panelTopRight;
         private Panel panelBottomRight;
-        private Label gbFileName;
+        private Label lblFileName;
         private Panel panelContentListOnly;
     }
 }
