@@ -84,8 +84,8 @@ namespace EllaRel.WatchListLibrary
             panelTopRight = new System.Windows.Forms.Panel();
             panelBottomRight = new System.Windows.Forms.Panel();
             pnlSave = new System.Windows.Forms.Panel();
-            gbFileName = new System.Windows.Forms.Label();
-            btnExitEithoutSaving = new System.Windows.Forms.Button();
+            lblFileName = new System.Windows.Forms.Label();
+            btnExitWithoutSaving = new System.Windows.Forms.Button();
             timerTv2 = new Timer(components);
             timerLv1 = new Timer(components);
             gbFilters.SuspendLayout();
@@ -688,8 +688,8 @@ namespace EllaRel.WatchListLibrary
             // pnlSave
             // 
             pnlSave.AutoSizeMode = AutoSizeMode.GrowAndShrink;
-            pnlSave.Controls.Add(gbFileName);
-            pnlSave.Controls.Add(btnExitEithoutSaving);
+            pnlSave.Controls.Add(lblFileName);
+            pnlSave.Controls.Add(btnExitWithoutSaving);
             pnlSave.Controls.Add(lblWlName);
             pnlSave.Controls.Add(tbWatchlistName);
             pnlSave.Controls.Add(btnSave);
@@ -699,26 +699,26 @@ namespace EllaRel.WatchListLibrary
             pnlSave.Size = new Size(1127, 60);
             pnlSave.TabIndex = 26;
             // 
-            // gbFileName
+            // lblFileName
             // 
-            gbFileName.AutoSize = true;
-            gbFileName.Location = new Point(12, 18);
-            gbFileName.Name = "gbFileName";
-            gbFileName.Size = new Size(82, 13);
-            gbFileName.TabIndex = 26;
-            gbFileName.Text = "Watchlist Name";
+            lblFileName.AutoSize = true;
+            lblFileName.Location = new Point(12, 18);
+            lblFileName.Name = "lblFileName";
+            lblFileName.Size = new Size(82, 13);
+            lblFileName.TabIndex = 26;
+            lblFileName.Text = "Watchlist Name";
             // 
-            // btnExitEithoutSaving
+            // btnExitWithoutSaving
             // 
-            btnExitEithoutSaving.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
-            btnExitEithoutSaving.AutoSize = true;
-            btnExitEithoutSaving.Location = new Point(393, 13);
-            btnExitEithoutSaving.Name = "btnExitEithoutSaving";
-            btnExitEithoutSaving.Size = new Size(71, 23);
-            btnExitEithoutSaving.TabIndex = 25;
-            btnExitEithoutSaving.Text = "Exit";
-            btnExitEithoutSaving.UseVisualStyleBackColor = true;
-            btnExitEithoutSaving.Click += btnExitEithoutSaving_Click;
+            btnExitWithoutSaving.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
+            btnExitWithoutSaving.AutoSize = true;
+            btnExitWithoutSaving.Location = new Point(393, 13);
+            btnExitWithoutSaving.Name = "btnExitWithoutSaving";
+            btnExitWithoutSaving.Size = new Size(71, 23);
+            btnExitWithoutSaving.TabIndex = 25;
+            btnExitWithoutSaving.Text = "Exit";
+            btnExitWithoutSaving.UseVisualStyleBackColor = true;
+            btnExitWithoutSaving.Click += btnExitWithoutSaving_Click;
             // 
             // timerTv2
             // 
@@ -841,11 +841,11 @@ namespace EllaRel.WatchListLibrary
         private delegate void refreshTabsHandler(TabPage tp);
         private Timer timerTv2;
         private Timer timerLv1;
-        private Button btnExitEithoutSaving;
+        private Button btnExitWithoutSaving;
         private Panel panelTopLeft;
         private Panel panelTopRight;
         private Panel panelBottomRight;
-        private Label gbFileName;
+        private Label lblFileName;
         private Panel panelContentListOnly;
     }
 }

@@ -199,10 +199,10 @@ namespace EllaRel.WatchListLibrary
                     Size = fwlSize;
 
 
-                    int i = scMain.SplitterDistance;
+                    int splitterDistance = scMain.SplitterDistance;
                     try
                     {
-                        i = EllaRel.DataAccess.Properties.Settings.Default.StaticScMainPos;
+                        splitterDistance = EllaRel.DataAccess.Properties.Settings.Default.StaticScMainPos;
                     }
                     catch
                     {
@@ -210,28 +210,28 @@ namespace EllaRel.WatchListLibrary
 
                     // Zero or negative stored positions are ignored, so a first run keeps the
                     // designer splitter distances.
-                    if (i > 0)
-                        scMain.SplitterDistance = i;
-                    i = scLHS.SplitterDistance;
+                    if (splitterDistance > 0)
+                        scMain.SplitterDistance = splitterDistance;
+                    splitterDistance = scLHS.SplitterDistance;
                     try
                     {
-                        i = EllaRel.DataAccess.Properties.Settings.Default.StaticScLhsPos;
+                        splitterDistance = EllaRel.DataAccess.Properties.Settings.Default.StaticScLhsPos;
                     }
                     catch
                     {
                     }
-                    if (i > 0)
-                        scLHS.SplitterDistance = i;
-                    i = scRHS.SplitterDistance;
+                    if (splitterDistance > 0)
+                        scLHS.SplitterDistance = splitterDistance;
+                    splitterDistance = scRHS.SplitterDistance;
                     try
                     {
-                        i = EllaRel.DataAccess.Properties.Settings.Default.StaticScRhsPos;
+                        splitterDistance = EllaRel.DataAccess.Properties.Settings.Default.StaticScRhsPos;
                     }
                     catch
                     {
                     }
-                    if (i > 0)
-                        scRHS.SplitterDistance = i;
+                    if (splitterDistance > 0)
+                        scRHS.SplitterDistance = splitterDistance;
 
                     if (isNew)
                     {
@@ -265,39 +265,39 @@ namespace EllaRel.WatchListLibrary
                     }
                     Size = dynFwlSize;
 
-                    int i = scMain.SplitterDistance;
+                    int splitterDistance = scMain.SplitterDistance;
                     try
                     {
-                        i = EllaRel.DataAccess.Properties.Settings.Default.DynamicScMainPos;
+                        splitterDistance = EllaRel.DataAccess.Properties.Settings.Default.DynamicScMainPos;
                     }
                     catch
                     {
                     }
 
-                    if (i > 0)
-                        scMain.SplitterDistance = i;
-                    i = scLHS.SplitterDistance;
+                    if (splitterDistance > 0)
+                        scMain.SplitterDistance = splitterDistance;
+                    splitterDistance = scLHS.SplitterDistance;
                     try
                     {
-                        i = EllaRel.DataAccess.Properties.Settings.Default.DynamicScLhsPos;
+                        splitterDistance = EllaRel.DataAccess.Properties.Settings.Default.DynamicScLhsPos;
                     }
                     catch
                     {
                     }
 
-                    if (i > 0)
-                        scLHS.SplitterDistance = i;
-                    i = scRHS.SplitterDistance;
+                    if (splitterDistance > 0)
+                        scLHS.SplitterDistance = splitterDistance;
+                    splitterDistance = scRHS.SplitterDistance;
                     try
                     {
-                        i = EllaRel.DataAccess.Properties.Settings.Default.DynamicScRhsPos;
+                        splitterDistance = EllaRel.DataAccess.Properties.Settings.Default.DynamicScRhsPos;
                     }
                     catch
                     {
                     }
 
-                    if (i > 0)
-                        scRHS.SplitterDistance = i;
+                    if (splitterDistance > 0)
+                        scRHS.SplitterDistance = splitterDistance;
 
                     // Dynamic mode has no candidate pane. The contents panel moves into the lower
                     // left, lv2 shows the rule-based result without checkboxes, and Add/Remove are
@@ -570,10 +570,10 @@ namespace EllaRel.WatchListLibrary
                     };
             tv.ChildrenGetter = delegate (Object x)
             {
-                NavTreeItem y = (NavTreeItem)x;
+                NavTreeItem parent = (NavTreeItem)x;
                 var children = new ArrayList();
                 foreach (NavTreeItem ntt in g.WatchList.NavTreeList.Values)
-                    if (ntt.ParentID == y.NavID)
+                    if (ntt.ParentID == parent.NavID)
                         children.Add(ntt);
                 return children;
             };
@@ -592,10 +592,10 @@ namespace EllaRel.WatchListLibrary
                 // search is dropped and the search boxes show their placeholders.
                 if ((g.WatchList.NavidSelected > 0) && (g.WatchList.NavTreeList.ContainsKey(g.WatchList.NavidSelected)))
                 {
-                    var obj = g.WatchList.NavTreeList[g.WatchList.NavidSelected];
-                    expandNodes(obj);
-                    tv.SelectedObject = obj;
-                    tv.EnsureModelVisible(obj);
+                    var selectedItem = g.WatchList.NavTreeList[g.WatchList.NavidSelected];
+                    expandNodes(selectedItem);
+                    tv.SelectedObject = selectedItem;
+                    tv.EnsureModelVisible(selectedItem);
                 }
                 else
                 {
@@ -929,8 +929,7 @@ namespace EllaRel.WatchListLibrary
             loadSearchState();
             SecurityList items;
             g.WatchList.ReturnCandidateList(out items);
-            string s = string.Format("\r\n{0}\r\n\r\n", g.WatchList.SqlText);
-            TbQueryAppend(1, s);
+            TbQueryAppend(1, string.Format("\r\n{0}\r\n\r\n", g.WatchList.SqlText));
             if (isStatic)
                 populateLv1(ref items);
             else
@@ -1176,35 +1175,35 @@ namespace EllaRel.WatchListLibrary
             processingNavtreeChange = true;
             tv.Refresh();
             var sw = Stopwatch.StartNew();               
-            NavTreeItem rn = null;
+            NavTreeItem selectedItem = null;
             if (tv.SelectedObject != null)
             {
-                rn = tv.SelectedObject as NavTreeItem;
+                selectedItem = tv.SelectedObject as NavTreeItem;
             }
-            if (rn == null)
+            if (selectedItem == null)
                 return;
 
-            if (rn.NavID == g.WatchList.NavidSelected)
+            if (selectedItem.NavID == g.WatchList.NavidSelected)
             {
                 processingNavtreeChange = false;
                 return;
             }
 
-            int root = g.WatchList.NavTreeList.RootParent(g.WatchList.NavidSelected);
+            int previousRoot = g.WatchList.NavTreeList.RootParent(g.WatchList.NavidSelected);
             bool currentDelisted = g.WatchList.IsDelistedNavid(g.WatchList.NavidSelected);
-            bool newDelisted = g.WatchList.IsDelistedNavid(rn.NavID);
+            bool newDelisted = g.WatchList.IsDelistedNavid(selectedItem.NavID);
             // The filter groups are rebuilt with resetDelisted only when moving between delisted
             // and listed nodes.
             bool resetDelisted = true;
             if (currentDelisted == newDelisted)
                 resetDelisted = false;
 
-            g.WatchList.NavidSelected = rn.NavID;
-            TbQueryAppend(1, $"\r\nNavid={rn.NavID}");
+            g.WatchList.NavidSelected = selectedItem.NavID;
+            TbQueryAppend(1, $"\r\nNavid={selectedItem.NavID}");
 
             // Moving under a different root drops the search and puts every filter back to its
             // default check.
-            if (g.WatchList.NavTreeList.RootParent(g.WatchList.NavidSelected) != root)
+            if (g.WatchList.NavTreeList.RootParent(g.WatchList.NavidSelected) != previousRoot)
             {
                 g.WatchList.SearchState = null;
                 foreach (NavTreeFilter ntf in g.WatchList.FilterList.Values)
@@ -1217,7 +1216,7 @@ namespace EllaRel.WatchListLibrary
 
             RefreshFilterPanel(tc.SelectedTab, resetDelisted);
             TbQueryAppend(1, $"tv_ItemSelectionChanged method took {sw.ElapsedMilliseconds}ms\r\n");
-            TbQueryAppend(2, $"{rn.Description}\r\n");
+            TbQueryAppend(2, $"{selectedItem.Description}\r\n");
             if (!isStatic)
                 modified = true;
             checkBtnEnablement();
@@ -1246,13 +1245,13 @@ namespace EllaRel.WatchListLibrary
         private void tbWatchlistName_TextChanged(object sender, EventArgs e)
         {
             var isDuplicate = false;
-            var tmp = tbWatchlistName.Text;
+            var typedName = tbWatchlistName.Text;
 
             // Setting Text raises this handler again. The second pass finds the name already valid
             // and makes no further change.
             tbWatchlistName.Text = makeValidFileName(tbWatchlistName.Text);
 
-            if (tmp != tbWatchlistName.Text)
+            if (typedName != tbWatchlistName.Text)
             {
                 tbWatchlistName.SelectionStart = tbWatchlistName.Text.Length;
                 tbWatchlistName.SelectionLength = 0;
@@ -1488,8 +1487,8 @@ namespace EllaRel.WatchListLibrary
                 return;
             }
             Security s = e.Item.RowObject as Security;
-            var sector = EllaRel.DataAccess.Api.GetBusinessSummary(s.AssetId);
-            var busSummary = sector.Item2;
+            var summaryResult = EllaRel.DataAccess.Api.GetBusinessSummary(s.AssetId);
+            var busSummary = summaryResult.Item2;
             // A summary starting with "n/a", in any case, counts as no data.
             if(busSummary.ToLower().StartsWith("n/a"))
             {
@@ -1596,11 +1595,11 @@ namespace EllaRel.WatchListLibrary
         {
             if (e.ColumnIndex != 0)
                 return;
-            e.AutoPopDelay = new int?(3000);
+            e.AutoPopDelay = 3000;
             e.Text = "Tick the checkbox to select/deselect all items in the list";
         }
 
-        private void btnExitEithoutSaving_Click(object sender, EventArgs e)
+        private void btnExitWithoutSaving_Click(object sender, EventArgs e)
         {
             Close();
         }
@@ -1781,13 +1780,11 @@ namespace EllaRel.WatchListLibrary
             btnRemove.Enabled = canRemove;
 
             // The search boxes are always enabled, whatever the list state.
-            canAdd = true;
-            tbCodeSearch1.Enabled = canAdd;
-            tbNameSearch1.Enabled = canAdd;
+            tbCodeSearch1.Enabled = true;
+            tbNameSearch1.Enabled = true;
 
-            canRemove = true;
-            tbCodeSearch2.Enabled = canRemove;
-            tbNameSearch2.Enabled = canRemove;
+            tbCodeSearch2.Enabled = true;
+            tbNameSearch2.Enabled = true;
 
         }
     }
