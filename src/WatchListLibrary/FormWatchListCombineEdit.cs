@@ -141,7 +141,7 @@ namespace EllaRel.WatchListLibrary
             this.DoEdit = edit;
             this.inPageLoad = false;
             // The single real count, run once the grid is complete.
-            this.refreshConsitiuentCount();
+            this.refreshConstituentCount();
             Application.DoEvents();
             // OK always starts disabled. It is enabled only by a valid new name, or in edit mode
             // by a grid or radio change.
@@ -198,7 +198,7 @@ namespace EllaRel.WatchListLibrary
 
         private void btnOK_Click(object sender, EventArgs e)
         {
-            // The warning depends on the label text that refreshConsitiuentCount last wrote.
+            // The warning depends on the label text that refreshConstituentCount last wrote.
             if (this.lblNumConstituents.Text == "0")
             {
                 if (MessageBox.Show("The Combined Watchlist has been modified in such a way as to leave it without any constituents.\n\nClick \"OK\" to continue or \"Cancel\" to return to the Modify dialog.", "Warning! Watchlist has no constituents.", MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation) != DialogResult.OK)
@@ -306,7 +306,7 @@ namespace EllaRel.WatchListLibrary
 
         private void rdoIntersection_CheckedChanged(object sender, EventArgs e)
         {
-            this.refreshConsitiuentCount();
+            this.refreshConstituentCount();
             this.setupCorrectOKButtonState();
         }
 
@@ -319,7 +319,7 @@ namespace EllaRel.WatchListLibrary
             this.btnOK.Enabled = true;
         }
 
-        private void refreshConsitiuentCount()
+        private void refreshConstituentCount()
         {
             if (this.inPageLoad)
                 return;
@@ -367,7 +367,7 @@ namespace EllaRel.WatchListLibrary
 
         private void dataGridView1_CellValueChanged(object sender, DataGridViewCellEventArgs e)
         {
-            this.refreshConsitiuentCount();
+            this.refreshConstituentCount();
             this.setupCorrectOKButtonState();
         }
 
