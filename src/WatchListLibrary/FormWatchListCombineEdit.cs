@@ -119,17 +119,17 @@ namespace EllaRel.WatchListLibrary
             {
                 foreach (WatchListCombineItem watchListCombineItem in selectedWL)
                 {
-                    string str = "Combined";
+                    string typeText = "Combined";
                     WatchListType watchListType = this.findWLType(watchListCombineItem.Name);
                     if (watchListType == WatchListType.Static)
-                        str = "Static";
+                        typeText = "Static";
                     else if (watchListType == WatchListType.Dynamic)
-                        str = "Dynamic";
+                        typeText = "Dynamic";
                     else if (watchListType == WatchListType.Set)
-                        str = "Combined";
+                        typeText = "Combined";
                     else
-                        str = "Missing";
-                    this.dataGridView1.Rows.Add((object)watchListCombineItem.Name, (object)str, (object)(watchListCombineItem.Included ? "Included" : "Excluded"));
+                        typeText = "Missing";
+                    this.dataGridView1.Rows.Add((object)watchListCombineItem.Name, (object)typeText, (object)(watchListCombineItem.Included ? "Included" : "Excluded"));
                 }
             }
             catch
@@ -170,15 +170,15 @@ namespace EllaRel.WatchListLibrary
         /// </summary>
         private Watchlist loadWatchlistFromName(string name)
         {
-            bool flag = true;
+            bool fileFound = true;
             string watchlistName = Path.Combine(Api.WatchlistPath, name + ".wls");
             if (!File.Exists(watchlistName))
             {
                 watchlistName = Path.Combine(Api.WatchlistPath, name + ".wld");
                 if (!File.Exists(watchlistName))
-                    flag = false;
+                    fileFound = false;
             }
-            if (flag)
+            if (fileFound)
             {
                 Watchlist watchlist = new Watchlist(watchlistName);
                 if (watchlist.Found)
@@ -241,7 +241,7 @@ namespace EllaRel.WatchListLibrary
             Color color = Color.Black;
             if (this.doEdit)
                 return;
-            bool flag = false;
+            bool nameExists = false;
             string text = this.tbWatchlistName.Text;
             // Assigning Text raises this handler again. The second pass finds nothing to replace,
             // so the recursion stops after one level.
@@ -260,12 +260,12 @@ namespace EllaRel.WatchListLibrary
                     // Names are compared case-insensitively, so "Tech" collides with "tech".
                     if (enumerator.Current.ToLower() == this.tbWatchlistName.Text.ToLower())
                     {
-                        flag = true;
+                        nameExists = true;
                         break;
                     }
                 }
             }
-            if (flag)
+            if (nameExists)
             {
                 color = this.tbWatchlistName.ForeColor;
                 this.tbWatchlistName.ForeColor = Color.Red;
@@ -345,15 +345,15 @@ namespace EllaRel.WatchListLibrary
 
         private int getIncludeWLCount()
         {
-            int num = 0;
+            int includedCount = 0;
             for (int index = 0; index < this.dataGridView1.Rows.Count; ++index)
             {
                 WatchListCombineItem watchListCombineItem = new WatchListCombineItem(this.dataGridView1.Rows[index].Cells[0].Value.ToString(), this.dataGridView1.Rows[index].Cells[2].Value.ToString() == "Included");
                 if (watchListCombineItem.Included)
-                    ++num;
+                    ++includedCount;
                 this.CombinedWatchLists.Add(watchListCombineItem);
             }
-            return num;
+            return includedCount;
         }
 
         private void dataGridView1_CurrentCellDirtyStateChanged(object sender, EventArgs e)
