@@ -129,7 +129,7 @@ namespace EllaRel.WatchListLibrary
                         typeText = "Combined";
                     else
                         typeText = "Missing";
-                    this.dataGridView1.Rows.Add((object)watchListCombineItem.Name, (object)typeText, (object)(watchListCombineItem.Included ? "Included" : "Excluded"));
+                    this.dataGridView1.Rows.Add(watchListCombineItem.Name, typeText, watchListCombineItem.Included ? "Included" : "Excluded");
                 }
             }
             catch
@@ -184,7 +184,7 @@ namespace EllaRel.WatchListLibrary
                 if (watchlist.Found)
                     return watchlist;
             }
-            return (Watchlist)null;
+            return null;
         }
 
         private bool IsValidFilename(string testName)
@@ -235,7 +235,7 @@ namespace EllaRel.WatchListLibrary
                 // Each run of disallowed characters becomes one "_", and so do trailing dots along
                 // with any disallowed characters before them. For example "a<>b" becomes "a_b" and
                 // "abc..." becomes "abc_".
-                string pattern = string.Format("([{0}]*\\.+$)|([{0}]+)", (object)invalidChars);
+                string pattern = string.Format("([{0}]*\\.+$)|([{0}]+)", invalidChars);
                 return Regex.Replace(name, pattern, "_");
             }
             Color color = Color.Black;
@@ -407,8 +407,8 @@ namespace EllaRel.WatchListLibrary
             this.panel1.SuspendLayout();
             this.SuspendLayout();
             this.gbFileName.Anchor = AnchorStyles.Top;
-            this.gbFileName.Controls.Add((Control)this.lblWlName);
-            this.gbFileName.Controls.Add((Control)this.tbWatchlistName);
+            this.gbFileName.Controls.Add(this.lblWlName);
+            this.gbFileName.Controls.Add(this.tbWatchlistName);
             this.gbFileName.Location = new Point(13, 303);
             this.gbFileName.Name = "gbFileName";
             this.gbFileName.Size = new Size(332, 81);
@@ -454,7 +454,7 @@ namespace EllaRel.WatchListLibrary
             this.dataGridView1.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
             this.dataGridView1.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill;
             this.dataGridView1.ColumnHeadersHeightSizeMode = DataGridViewColumnHeadersHeightSizeMode.AutoSize;
-            this.dataGridView1.Columns.AddRange((DataGridViewColumn)this.colWLName, (DataGridViewColumn)this.WLType, (DataGridViewColumn)this.colIncluded);
+            this.dataGridView1.Columns.AddRange(this.colWLName, this.WLType, this.colIncluded);
             this.dataGridView1.Location = new Point(13, 13);
             this.dataGridView1.MultiSelect = false;
             this.dataGridView1.Name = "dataGridView1";
@@ -481,8 +481,8 @@ namespace EllaRel.WatchListLibrary
             this.colIncluded.HeaderText = "Constituents";
             this.colIncluded.Items.AddRange(new object[2]
             {
-        (object) "Included",
-        (object) "Excluded"
+        "Included",
+        "Excluded"
             });
             this.colIncluded.Name = "colIncluded";
             this.labelCombineIncludeByTheir.AutoSize = true;
@@ -515,7 +515,7 @@ namespace EllaRel.WatchListLibrary
             this.label2.TabIndex = 32;
             this.label2.Text = "Number of constituents";
             this.panel1.BorderStyle = BorderStyle.FixedSingle;
-            this.panel1.Controls.Add((Control)this.lblNumConstituents);
+            this.panel1.Controls.Add(this.lblNumConstituents);
             this.panel1.Location = new Point(270, 261);
             this.panel1.Name = "panel1";
             this.panel1.Size = new Size(74, 23);
@@ -528,17 +528,17 @@ namespace EllaRel.WatchListLibrary
             this.lblNumConstituents.Text = "0";
             this.AutoScaleDimensions = new SizeF(96f, 96f);
             this.AutoScaleMode = AutoScaleMode.Dpi;
-            this.CancelButton = (IButtonControl)this.btnCancel;
+            this.CancelButton = this.btnCancel;
             this.ClientSize = new Size(356, 440);
-            this.Controls.Add((Control)this.panel1);
-            this.Controls.Add((Control)this.label2);
-            this.Controls.Add((Control)this.rdoIntersection);
-            this.Controls.Add((Control)this.rdoUnion);
-            this.Controls.Add((Control)this.labelCombineIncludeByTheir);
-            this.Controls.Add((Control)this.dataGridView1);
-            this.Controls.Add((Control)this.btnCancel);
-            this.Controls.Add((Control)this.gbFileName);
-            this.Controls.Add((Control)this.btnOK);
+            this.Controls.Add(this.panel1);
+            this.Controls.Add(this.label2);
+            this.Controls.Add(this.rdoIntersection);
+            this.Controls.Add(this.rdoUnion);
+            this.Controls.Add(this.labelCombineIncludeByTheir);
+            this.Controls.Add(this.dataGridView1);
+            this.Controls.Add(this.btnCancel);
+            this.Controls.Add(this.gbFileName);
+            this.Controls.Add(this.btnOK);
             this.FormBorderStyle = FormBorderStyle.FixedDialog;
             this.Icon = (Icon)componentResourceManager.GetObject("$this.Icon");
             this.MaximizeBox = false;
