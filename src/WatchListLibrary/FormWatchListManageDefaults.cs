@@ -156,13 +156,13 @@ namespace EllaRel.WatchListLibrary
                     // (6 & 4 = 4) but not bundle 1 (6 & 1 = 0). Bundle 0 always passes.
                     if ((plastupdate & wlversion) == wlversion)
                     {
-                        foreach (string filenames in getWLFileFromZipfiles(file))
+                        foreach (string entryName in getWLFileFromZipfiles(file))
                         {
-                            string extensiontoCompare = System.IO.Path.GetExtension(filenames).ToLower();
+                            string extensiontoCompare = System.IO.Path.GetExtension(entryName).ToLower();
                             if (extensiontoCompare == ".wls" || extensiontoCompare == ".wld")
                             {
 
-                                string filenameWithoutExt = System.IO.Path.GetFileNameWithoutExtension(filenames);
+                                string filenameWithoutExt = System.IO.Path.GetFileNameWithoutExtension(entryName);
                                 bool enabling = true;
                                 // A saved choice overrides the default of ticked.
                                 EnabledAlvolixWatchlists testEWL = userEnabledWL.Find(delegate(EnabledAlvolixWatchlists x) { return x.WLName == filenameWithoutExt; });
@@ -303,10 +303,10 @@ namespace EllaRel.WatchListLibrary
             {
                 if (!clbAlvolixWLs.GetItemChecked(i))
                 {
-                    string wlwithoutpath = System.IO.Path.Combine(EllaRel.DataAccess.Api.WatchlistPath, clbAlvolixWLs.Items[i].ToString());
+                    string wlFileWithoutExt = System.IO.Path.Combine(EllaRel.DataAccess.Api.WatchlistPath, clbAlvolixWLs.Items[i].ToString());
                     // Only unticked lists that still exist on disk count as deletions. Lists that
                     // are already absent are ignored.
-                    if ((File.Exists(wlwithoutpath + ".wld")) || (File.Exists(wlwithoutpath + ".wls")))
+                    if ((File.Exists(wlFileWithoutExt + ".wld")) || (File.Exists(wlFileWithoutExt + ".wls")))
                     {
                         listOfDeletedWatchlists.Add(clbAlvolixWLs.Items[i].ToString());
 
@@ -392,15 +392,15 @@ namespace EllaRel.WatchListLibrary
 
             for (int i = 0; i <= clbAlvolixWLs.Items.Count - 1;i++)
             {
-                bool enableStateToSAve = true; ;
+                bool enableStateToSave = true;
                 
                 if (clbAlvolixWLs.GetItemChecked(i))
                 {
-                    enableStateToSAve = true;
+                    enableStateToSave = true;
                 }
                 else
                 {
-                    enableStateToSAve = false;
+                    enableStateToSave = false;
                     try
                     {
                         string wlFileWithoutExt = System.IO.Path.Combine(Api.WatchlistPath, clbAlvolixWLs.Items[i].ToString());
@@ -446,13 +446,13 @@ namespace EllaRel.WatchListLibrary
                     if (ewl.WLName.ToLower() == clbAlvolixWLs.Items[i].ToString().ToLower())
                     {
                         alreadythere = true;
-                        ewl.Enabled = enableStateToSAve;
+                        ewl.Enabled = enableStateToSave;
                         break;
                     }
                 }
                 if (alreadythere == false)
                 {
-                    userEnabledWL.Add(new EnabledAlvolixWatchlists(clbAlvolixWLs.Items[i].ToString(), enableStateToSAve));
+                    userEnabledWL.Add(new EnabledAlvolixWatchlists(clbAlvolixWLs.Items[i].ToString(), enableStateToSave));
                 }
             }
 
