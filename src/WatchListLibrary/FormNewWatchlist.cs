@@ -17,7 +17,7 @@ namespace EllaRel.WatchListLibrary
         private System.Windows.Forms.Label lblDynamic;
         private System.Windows.Forms.Button btnDynamic;
         private System.Windows.Forms.Label lblStatic;
-        private System.Windows.Forms.Button btnStatid;
+        private System.Windows.Forms.Button btnStatic;
         private System.Windows.Forms.Label lblSet;
         private System.Windows.Forms.Button BtnSet;
         private System.Windows.Forms.Label lblDefaults;
@@ -31,10 +31,10 @@ namespace EllaRel.WatchListLibrary
 
         private void btn_Click(object sender, EventArgs e)
         {
-            Button B = sender as Button;
+            Button button = sender as Button;
             // TabIndex is the reported choice (Dynamic 0, Static 1, Set 2, Defaults 3), so
             // reordering tabs changes what callers receive.
-            ButtonID = B.TabIndex;
+            ButtonID = button.TabIndex;
             this.DialogResult = DialogResult.OK;
         }
         protected override void Dispose(bool disposing)
@@ -53,7 +53,7 @@ namespace EllaRel.WatchListLibrary
 		this.lblDynamic = new System.Windows.Forms.Label();
 		this.btnDynamic = new System.Windows.Forms.Button();
 		this.lblStatic = new System.Windows.Forms.Label();
-		this.btnStatid = new System.Windows.Forms.Button();
+		this.btnStatic = new System.Windows.Forms.Button();
 		this.lblSet = new System.Windows.Forms.Label();
 		this.BtnSet = new System.Windows.Forms.Button();
 		this.lblDefaults = new System.Windows.Forms.Label();
@@ -96,19 +96,19 @@ namespace EllaRel.WatchListLibrary
 		this.lblStatic.Text = "Static watchlists have a user-defined set of constituents. The contents of static" +
     " watchlists do not change.";
 		// 
-		// btnStatid
+		// btnStatic
 		// 
-		this.btnStatid.BackColor = System.Drawing.SystemColors.Control;
-		this.btnStatid.FlatAppearance.BorderSize = 10;
-		this.btnStatid.Font = new System.Drawing.Font("Microsoft Sans Serif", 11.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-		this.btnStatid.Location = new System.Drawing.Point(43, 152);
-		this.btnStatid.Name = "btnStatid";
-		this.btnStatid.Size = new System.Drawing.Size(126, 40);
-		this.btnStatid.TabIndex = 1;
-		this.btnStatid.Text = "Static";
-		this.toolTip1.SetToolTip(this.btnStatid, "Open static watchlist generation screen");
-		this.btnStatid.UseVisualStyleBackColor = false;
-		this.btnStatid.Click += new System.EventHandler(this.btn_Click);
+		this.btnStatic.BackColor = System.Drawing.SystemColors.Control;
+		this.btnStatic.FlatAppearance.BorderSize = 10;
+		this.btnStatic.Font = new System.Drawing.Font("Microsoft Sans Serif", 11.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+		this.btnStatic.Location = new System.Drawing.Point(43, 152);
+		this.btnStatic.Name = "btnStatic";
+		this.btnStatic.Size = new System.Drawing.Size(126, 40);
+		this.btnStatic.TabIndex = 1;
+		this.btnStatic.Text = "Static";
+		this.toolTip1.SetToolTip(this.btnStatic, "Open static watchlist generation screen");
+		this.btnStatic.UseVisualStyleBackColor = false;
+		this.btnStatic.Click += new System.EventHandler(this.btn_Click);
 		// 
 		// lblSet
 		// 
@@ -173,7 +173,7 @@ namespace EllaRel.WatchListLibrary
 		this.Controls.Add(this.lblSet);
 		this.Controls.Add(this.BtnSet);
 		this.Controls.Add(this.lblStatic);
-		this.Controls.Add(this.btnStatid);
+		this.Controls.Add(this.btnStatic);
 		this.Controls.Add(this.lblDynamic);
 		this.Controls.Add(this.btnDynamic);
 		this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
