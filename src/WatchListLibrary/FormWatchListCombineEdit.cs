@@ -119,17 +119,17 @@ namespace EllaRel.WatchListLibrary
             {
                 foreach (WatchListCombineItem watchListCombineItem in selectedWL)
                 {
-                    string str = "Combined";
+                    string typeText = "Combined";
                     WatchListType watchListType = this.findWLType(watchListCombineItem.Name);
                     if (watchListType == WatchListType.Static)
-                        str = "Static";
+                        typeText = "Static";
                     else if (watchListType == WatchListType.Dynamic)
-                        str = "Dynamic";
+                        typeText = "Dynamic";
                     else if (watchListType == WatchListType.Set)
-                        str = "Combined";
+                        typeText = "Combined";
                     else
-                        str = "Missing";
-                    this.dataGridView1.Rows.Add((object)watchListCombineItem.Name, (object)str, (object)(watchListCombineItem.Included ? "Included" : "Excluded"));
+                        typeText = "Missing";
+                    this.dataGridView1.Rows.Add(watchListCombineItem.Name, typeText, watchListCombineItem.Included ? "Included" : "Excluded");
                 }
             }
             catch
@@ -141,7 +141,7 @@ namespace EllaRel.WatchListLibrary
             this.DoEdit = edit;
             this.inPageLoad = false;
             // The single real count, run once the grid is complete.
-            this.refreshConsitiuentCount();
+            this.refreshConstituentCount();
             Application.DoEvents();
             // OK always starts disabled. It is enabled only by a valid new name, or in edit mode
             // by a grid or radio change.
@@ -170,21 +170,21 @@ namespace EllaRel.WatchListLibrary
         /// </summary>
         private Watchlist loadWatchlistFromName(string name)
         {
-            bool flag = true;
+            bool fileFound = true;
             string watchlistName = Path.Combine(Api.WatchlistPath, name + ".wls");
             if (!File.Exists(watchlistName))
             {
                 watchlistName = Path.Combine(Api.WatchlistPath, name + ".wld");
                 if (!File.Exists(watchlistName))
-                    flag = false;
+                    fileFound = false;
             }
-            if (flag)
+            if (fileFound)
             {
                 Watchlist watchlist = new Watchlist(watchlistName);
                 if (watchlist.Found)
                     return watchlist;
             }
-            return (Watchlist)null;
+            return null;
         }
 
         private bool IsValidFilename(string testName)
@@ -198,7 +198,7 @@ namespace EllaRel.WatchListLibrary
 
         private void btnOK_Click(object sender, EventArgs e)
         {
-            // The warning depends on the label text that refreshConsitiuentCount last wrote.
+            // The warning depends on the label text that refreshConstituentCount last wrote.
             if (this.lblNumConstituents.Text == "0")
             {
                 if (MessageBox.Show("The Combined Watchlist has been modified in such a way as to leave it without any constituents.\n\nClick \"OK\" to continue or \"Cancel\" to return to the Modify dialog.", "Warning! Watchlist has no constituents.", MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation) != DialogResult.OK)
@@ -235,13 +235,13 @@ namespace EllaRel.WatchListLibrary
                 // Each run of disallowed characters becomes one "_", and so do trailing dots along
                 // with any disallowed characters before them. For example "a<>b" becomes "a_b" and
                 // "abc..." becomes "abc_".
-                string pattern = string.Format("([{0}]*\\.+$)|([{0}]+)", (object)invalidChars);
+                string pattern = string.Format("([{0}]*\\.+$)|([{0}]+)", invalidChars);
                 return Regex.Replace(name, pattern, "_");
             }
             Color color = Color.Black;
             if (this.doEdit)
                 return;
-            bool flag = false;
+            bool nameExists = false;
             string text = this.tbWatchlistName.Text;
             // Assigning Text raises this handler again. The second pass finds nothing to replace,
             // so the recursion stops after one level.
@@ -260,12 +260,12 @@ namespace EllaRel.WatchListLibrary
                     // Names are compared case-insensitively, so "Tech" collides with "tech".
                     if (enumerator.Current.ToLower() == this.tbWatchlistName.Text.ToLower())
                     {
-                        flag = true;
+                        nameExists = true;
                         break;
                     }
                 }
             }
-            if (flag)
+            if (nameExists)
             {
                 color = this.tbWatchlistName.ForeColor;
                 this.tbWatchlistName.ForeColor = Color.Red;
@@ -306,7 +306,7 @@ namespace EllaRel.WatchListLibrary
 
         private void rdoIntersection_CheckedChanged(object sender, EventArgs e)
         {
-            this.refreshConsitiuentCount();
+            this.refreshConstituentCount();
             this.setupCorrectOKButtonState();
         }
 
@@ -319,7 +319,7 @@ namespace EllaRel.WatchListLibrary
             this.btnOK.Enabled = true;
         }
 
-        private void refreshConsitiuentCount()
+        private void refreshConstituentCount()
         {
             if (this.inPageLoad)
                 return;
@@ -345,15 +345,15 @@ namespace EllaRel.WatchListLibrary
 
         private int getIncludeWLCount()
         {
-            int num = 0;
+            int includedCount = 0;
             for (int index = 0; index < this.dataGridView1.Rows.Count; ++index)
             {
                 WatchListCombineItem watchListCombineItem = new WatchListCombineItem(this.dataGridView1.Rows[index].Cells[0].Value.ToString(), this.dataGridView1.Rows[index].Cells[2].Value.ToString() == "Included");
                 if (watchListCombineItem.Included)
-                    ++num;
+                    ++includedCount;
                 this.CombinedWatchLists.Add(watchListCombineItem);
             }
-            return num;
+            return includedCount;
         }
 
         private void dataGridView1_CurrentCellDirtyStateChanged(object sender, EventArgs e)
@@ -367,7 +367,7 @@ namespace EllaRel.WatchListLibrary
 
         private void dataGridView1_CellValueChanged(object sender, DataGridViewCellEventArgs e)
         {
-            this.refreshConsitiuentCount();
+            this.refreshConstituentCount();
             this.setupCorrectOKButtonState();
         }
 
@@ -407,8 +407,8 @@ namespace EllaRel.WatchListLibrary
             this.panel1.SuspendLayout();
             this.SuspendLayout();
             this.gbFileName.Anchor = AnchorStyles.Top;
-            this.gbFileName.Controls.Add((Control)this.lblWlName);
-            this.gbFileName.Controls.Add((Control)this.tbWatchlistName);
+            this.gbFileName.Controls.Add(this.lblWlName);
+            this.gbFileName.Controls.Add(this.tbWatchlistName);
             this.gbFileName.Location = new Point(13, 303);
             this.gbFileName.Name = "gbFileName";
             this.gbFileName.Size = new Size(332, 81);
@@ -454,7 +454,7 @@ namespace EllaRel.WatchListLibrary
             this.dataGridView1.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
             this.dataGridView1.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill;
             this.dataGridView1.ColumnHeadersHeightSizeMode = DataGridViewColumnHeadersHeightSizeMode.AutoSize;
-            this.dataGridView1.Columns.AddRange((DataGridViewColumn)this.colWLName, (DataGridViewColumn)this.WLType, (DataGridViewColumn)this.colIncluded);
+            this.dataGridView1.Columns.AddRange(this.colWLName, this.WLType, this.colIncluded);
             this.dataGridView1.Location = new Point(13, 13);
             this.dataGridView1.MultiSelect = false;
             this.dataGridView1.Name = "dataGridView1";
@@ -481,8 +481,8 @@ namespace EllaRel.WatchListLibrary
             this.colIncluded.HeaderText = "Constituents";
             this.colIncluded.Items.AddRange(new object[2]
             {
-        (object) "Included",
-        (object) "Excluded"
+        "Included",
+        "Excluded"
             });
             this.colIncluded.Name = "colIncluded";
             this.labelCombineIncludeByTheir.AutoSize = true;
@@ -515,7 +515,7 @@ namespace EllaRel.WatchListLibrary
             this.label2.TabIndex = 32;
             this.label2.Text = "Number of constituents";
             this.panel1.BorderStyle = BorderStyle.FixedSingle;
-            this.panel1.Controls.Add((Control)this.lblNumConstituents);
+            this.panel1.Controls.Add(this.lblNumConstituents);
             this.panel1.Location = new Point(270, 261);
             this.panel1.Name = "panel1";
             this.panel1.Size = new Size(74, 23);
@@ -528,17 +528,17 @@ namespace EllaRel.WatchListLibrary
             this.lblNumConstituents.Text = "0";
             this.AutoScaleDimensions = new SizeF(96f, 96f);
             this.AutoScaleMode = AutoScaleMode.Dpi;
-            this.CancelButton = (IButtonControl)this.btnCancel;
+            this.CancelButton = this.btnCancel;
             this.ClientSize = new Size(356, 440);
-            this.Controls.Add((Control)this.panel1);
-            this.Controls.Add((Control)this.label2);
-            this.Controls.Add((Control)this.rdoIntersection);
-            this.Controls.Add((Control)this.rdoUnion);
-            this.Controls.Add((Control)this.labelCombineIncludeByTheir);
-            this.Controls.Add((Control)this.dataGridView1);
-            this.Controls.Add((Control)this.btnCancel);
-            this.Controls.Add((Control)this.gbFileName);
-            this.Controls.Add((Control)this.btnOK);
+            this.Controls.Add(this.panel1);
+            this.Controls.Add(this.label2);
+            this.Controls.Add(this.rdoIntersection);
+            this.Controls.Add(this.rdoUnion);
+            this.Controls.Add(this.labelCombineIncludeByTheir);
+            this.Controls.Add(this.dataGridView1);
+            this.Controls.Add(this.btnCancel);
+            this.Controls.Add(this.gbFileName);
+            this.Controls.Add(this.btnOK);
             this.FormBorderStyle = FormBorderStyle.FixedDialog;
             this.Icon = (Icon)componentResourceManager.GetObject("$this.Icon");
             this.MaximizeBox = false;
