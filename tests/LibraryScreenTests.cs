@@ -66,9 +66,9 @@ namespace EllaRel.Tests
 					Assert.False(Find<Button>(screen, "btnEdit").Enabled);
 
 					// New, Set: the selected lists become the new combined list's members.
-					Click(screen, "btnNew", new[] { "US Tech", "NA Miners" }, NewSet, Name("a8 Set"));
-					Assert.Contains("a8 Set/Combined/5*", Rows(screen));
-					Assert.Equal("Union:NA Miners+,US Tech+", Members(Combined("a8 Set")));
+					Click(screen, "btnNew", new[] { "US Tech", "NA Miners" }, NewSet, Name("Test Set"));
+					Assert.Contains("Test Set/Combined/5*", Rows(screen));
+					Assert.Equal("Union:NA Miners+,US Tech+", Members(Combined("Test Set")));
 
 					// Edit opens the combined editor with the list's name fixed; Cancel changes nothing.
 					string names = null;
@@ -76,23 +76,23 @@ namespace EllaRel.Tests
 					{
 						names = string.Join(",", Find<DataGridView>(f, "dataGridView1").Rows.Cast<DataGridViewRow>().Select(r => r.Cells[0].Value + "/" + r.Cells[1].Value + "/" + r.Cells[2].Value));
 						Assert.False(Find<TextBox>(f, "tbWatchlistName").Enabled);
-						Assert.Equal("a8 Set", Find<TextBox>(f, "tbWatchlistName").Text);
+						Assert.Equal("Test Set", Find<TextBox>(f, "tbWatchlistName").Text);
 						Press(f, "Cancel");
 					});
 					Assert.Equal("NA Miners/Dynamic/Included,US Tech/Static/Included", names);
-					Assert.Contains("a8 Set/Combined/5*", Rows(screen));
+					Assert.Contains("Test Set/Combined/5*", Rows(screen));
 
 					// Delete asks first: No keeps the list, Yes deletes it and its text export.
 					Click(screen, "btnDelete", null, f => Press(f, "No"));
-					Assert.True(File.Exists(Wl("a8 Set.wlc")));
+					Assert.True(File.Exists(Wl("Test Set.wlc")));
 					Click(screen, "btnDelete", null, f => Press(f, "Yes"));
-					Assert.False(File.Exists(Wl("a8 Set.wlc")));
-					Assert.False(File.Exists(Path.Combine(Api.WatchlistPath, "txt", "a8 Set.txt")));
+					Assert.False(File.Exists(Wl("Test Set.wlc")));
+					Assert.False(File.Exists(Path.Combine(Api.WatchlistPath, "txt", "Test Set.txt")));
 					Assert.Equal(7, Rows(screen).Length);
 				}
 				finally
 				{
-					DeleteWatchlists("a8 Set.wlc");
+					DeleteWatchlists("Test Set.wlc");
 				}
 			});
 		}
@@ -111,11 +111,11 @@ namespace EllaRel.Tests
 						counts = Find<Label>(f, "lblNumConstituents").Text;
 						Find<RadioButton>(f, "rdoIntersection").Checked = true;
 						counts += "," + Find<Label>(f, "lblNumConstituents").Text;
-						Name("a8 Both")(f);
+						Name("Test Both")(f);
 					});
 					Assert.Equal("5,2", counts);
-					Assert.Equal("Intersection:Core Picks+,US Tech+", Members(Combined("a8 Both")));
-					Assert.Equal(new[] { "ARVX", "DWLT" }, Symbols(Get("a8 Both")));
+					Assert.Equal("Intersection:Core Picks+,US Tech+", Members(Combined("Test Both")));
+					Assert.Equal(new[] { "ARVX", "DWLT" }, Symbols(Get("Test Both")));
 
 					// Edit: excluding US Tech leaves Core Picks minus US Tech.
 					Click(screen, "btnEdit", null, f =>
@@ -124,13 +124,13 @@ namespace EllaRel.Tests
 						Assert.False(Find<RadioButton>(f, "rdoIntersection").Enabled);
 						Find<Button>(f, "btnOK").PerformClick();
 					});
-					Assert.Equal("Intersection:Core Picks+,US Tech-", Members(Combined("a8 Both")));
-					Assert.Equal(new[] { "CPRZ", "TNDR.ca" }, Symbols(Get("a8 Both")));
-					Assert.Contains("a8 Both/Combined/2*", Rows(screen));
+					Assert.Equal("Intersection:Core Picks+,US Tech-", Members(Combined("Test Both")));
+					Assert.Equal(new[] { "CPRZ", "TNDR.ca" }, Symbols(Get("Test Both")));
+					Assert.Contains("Test Both/Combined/2*", Rows(screen));
 				}
 				finally
 				{
-					DeleteWatchlists("a8 Both.wlc");
+					DeleteWatchlists("Test Both.wlc");
 				}
 			});
 		}
@@ -210,7 +210,7 @@ namespace EllaRel.Tests
 		[Fact]
 		public void CombinedListEditedToLeaveNoConstituentsIsSavedOnlyAfterTheWarning()
 		{
-			var wl = new Watchlist("a8 Empty", WatchListType.Set, Watchlist.WLLoadType.Fast);
+			var wl = new Watchlist("Test Empty", WatchListType.Set, Watchlist.WLLoadType.Fast);
 			wl.CombinedWatchlists = new List<WatchListCombineItem> { new WatchListCombineItem("NA Miners", true), new WatchListCombineItem("US Delisted", true) };
 			wl.BuildAssetListFromCombined();
 			Assert.True(wl.Save());
@@ -227,19 +227,19 @@ namespace EllaRel.Tests
 						Find<Button>(f, "btnOK").PerformClick();
 					};
 					// Cancel in the warning returns to the editor, and the list is unchanged; OK saves it.
-					Click(screen, "btnEdit", new[] { "a8 Empty" }, excludeAllAndOk, f => { warnings.Add(f.Text); Press(f, "Cancel"); },
+					Click(screen, "btnEdit", new[] { "Test Empty" }, excludeAllAndOk, f => { warnings.Add(f.Text); Press(f, "Cancel"); },
 						f =>
 						{
-							Assert.Equal("Union:NA Miners+,US Delisted+", Members(Combined("a8 Empty")));
+							Assert.Equal("Union:NA Miners+,US Delisted+", Members(Combined("Test Empty")));
 							Find<Button>(f, "btnOK").PerformClick();
 						}, f => { warnings.Add(f.Text); Press(f, "OK"); });
 					Assert.Equal(2, warnings.Count(w => w == "Warning! Watchlist has no constituents."));
-					Assert.Equal("Union:NA Miners-,US Delisted-", Members(Combined("a8 Empty")));
-					Assert.Contains("a8 Empty/Combined/0*", Rows(screen));
+					Assert.Equal("Union:NA Miners-,US Delisted-", Members(Combined("Test Empty")));
+					Assert.Contains("Test Empty/Combined/0*", Rows(screen));
 				}
 				finally
 				{
-					DeleteWatchlists("a8 Empty.wlc");
+					DeleteWatchlists("Test Empty.wlc");
 				}
 			});
 		}

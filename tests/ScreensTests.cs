@@ -75,7 +75,7 @@ namespace EllaRel.Tests
 		[Fact]
 		public void StaticEditorMovesSecuritiesAndSavesTheList()
 		{
-			const string name = "A7 Test Static";
+			const string name = "Test Static";
 			try
 			{
 				using (var f = Open(new FormWLMaker(new GlobalsForNavtreeStuff(), true, "")))
@@ -147,7 +147,7 @@ namespace EllaRel.Tests
 		[Fact]
 		public void DynamicEditorFollowsTheFiltersAndSavesTheirState()
 		{
-			const string name = "A7 Test Dynamic";
+			const string name = "Test Dynamic";
 			int lhs;
 			try
 			{

@@ -91,30 +91,30 @@ namespace EllaRel.Tests
 			try
 			{
 				// A dynamic list whose stored ids are stale, and a combined list of it.
-				WriteOld("t11 Price.wld", 500, "202", new[] { 9001 }, 5);
-				var set = new Watchlist("t11 Set", WatchListType.Set, Watchlist.WLLoadType.Full);
-				set.CombinedWatchlists = new List<WatchListCombineItem> { new WatchListCombineItem("t11 Price", true), new WatchListCombineItem("US Tech", true) };
+				WriteOld("Test Price.wld", 500, "202", new[] { 9001 }, 5);
+				var set = new Watchlist("Test Price Set", WatchListType.Set, Watchlist.WLLoadType.Full);
+				set.CombinedWatchlists = new List<WatchListCombineItem> { new WatchListCombineItem("Test Price", true), new WatchListCombineItem("US Tech", true) };
 				Assert.True(set.Save());
 				UpdateWatchlistConstituents.RefreshAllWatchlists();
-				Assert.Equal(new[] { "$USX500" }, Symbols(Get("t11 Price")));
-				Assert.Equal(new[] { 392, 1001, 1004, 9002 }, Get("t11 Set").AssetIdList.OrderBy(id => id));
+				Assert.Equal(new[] { "$USX500" }, Symbols(Get("Test Price")));
+				Assert.Equal(new[] { 392, 1001, 1004, 9002 }, Get("Test Price Set").AssetIdList.OrderBy(id => id));
 				Assert.Equal(new[] { "CPRZ", "TNDR.ca" }, Symbols(Get("NA Miners")));
 
 				File.Delete(Path.Combine(txt, "lastupdated.flg"));
 				UpdateWatchlistConstituents.RefreshTextfiles();
-				Assert.Equal(new[] { "$USX500", "$USXSOFT", "ARVX", "DWLT" }, File.ReadAllLines(Path.Combine(txt, "t11 Set.txt")).OrderBy(s => s, StringComparer.Ordinal));
+				Assert.Equal(new[] { "$USX500", "$USXSOFT", "ARVX", "DWLT" }, File.ReadAllLines(Path.Combine(txt, "Test Price Set.txt")).OrderBy(s => s, StringComparer.Ordinal));
 				Assert.Equal(new[] { "CPRZ", "TNDR.ca" }, File.ReadAllLines(Path.Combine(txt, "NA Miners.txt")));
 				Assert.False(File.Exists(Path.Combine(txt, "Energy Package.txt")));
 				// Unchanged text files leave the flag file alone.
 				Assert.False(File.Exists(Path.Combine(txt, "lastupdated.flg")));
-				WriteOld("t11 Price.wld", 500, "202", new[] { 9001 }, 5);
-				UpdateWatchlistConstituents.RefreshTextfiles("t11 Price");
-				Assert.Equal(new[] { "$USXENGY" }, File.ReadAllLines(Path.Combine(txt, "t11 Price.txt")));
+				WriteOld("Test Price.wld", 500, "202", new[] { 9001 }, 5);
+				UpdateWatchlistConstituents.RefreshTextfiles("Test Price");
+				Assert.Equal(new[] { "$USXENGY" }, File.ReadAllLines(Path.Combine(txt, "Test Price.txt")));
 				Assert.True(DateTime.Now - DateTime.Parse(File.ReadAllText(Path.Combine(txt, "lastupdated.flg"))) < TimeSpan.FromMinutes(1));
 			}
 			finally
 			{
-				DeleteWatchlists("t11 Price.wld", "t11 Set.wlc");
+				DeleteWatchlists("Test Price.wld", "Test Price Set.wlc");
 			}
 		}
 
@@ -197,8 +197,8 @@ namespace EllaRel.Tests
 			try
 			{
 				// Schema 1 stores the filters that differ from their default: 18 (default off) is on.
-				WriteOld("t Old.wld", 100, "18", new[] { 1001 }, 1);
-				var wl = Get("t Old");
+				WriteOld("Test Old.wld", 100, "18", new[] { 1001 }, 1);
+				var wl = Get("Test Old");
 				var all = new[] { 17L, 18, 101, 102, 103, 105, 107, 111, 112, 201 };
 				Assert.Equal(all, wl.FilterList.Values.Where(f => f.Checked).Select(f => f.FilterID).OrderBy(id => id));
 				using (var r = new BinaryReader(File.OpenRead(wl.FullPathName)))
@@ -212,15 +212,15 @@ namespace EllaRel.Tests
 				}
 
 				// Schema 4: only the sector group (47), new in schema 5, is checked in full.
-				WriteOld("t Old.wld", 100, "17,111", new[] { 1001 }, 4);
-				Assert.Equal(new[] { 17L, 101, 102, 103, 105, 107, 111 }, Get("t Old").FilterState.Split(',').Select(long.Parse).OrderBy(id => id));
+				WriteOld("Test Old.wld", 100, "17,111", new[] { 1001 }, 4);
+				Assert.Equal(new[] { 17L, 101, 102, 103, 105, 107, 111 }, Get("Test Old").FilterState.Split(',').Select(long.Parse).OrderBy(id => id));
 				// Without a schema id the file counts as current.
-				WriteOld("t Old.wld", 100, "17", new[] { 1001 }, 0);
-				Assert.Equal("17", Get("t Old").FilterState);
+				WriteOld("Test Old.wld", 100, "17", new[] { 1001 }, 0);
+				Assert.Equal("17", Get("Test Old").FilterState);
 			}
 			finally
 			{
-				DeleteWatchlists("t Old.wld");
+				DeleteWatchlists("Test Old.wld");
 			}
 		}
 	}
