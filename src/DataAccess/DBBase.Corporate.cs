@@ -17,7 +17,7 @@ namespace EllaRel.DataAccess
 		/// <summary>The asset's records of the dilutions cobra file, in ex date order.</summary>
 		private List<DilutionInfo> ReadDilutionRecords(int assetId)
 		{
-			var list = new List<DilutionInfo>();
+			var dilutions = new List<DilutionInfo>();
 			using (var r = ReadCobra("dilutions", assetId, DilutionRecordSize, out int count))
 			{
 				for (int i = 0; i < count; i++)
@@ -25,10 +25,10 @@ namespace EllaRel.DataAccess
 					var d = new DilutionInfo { ExDate = CobraDate(r.ReadInt32()), DilutionType = r.ReadInt32(), Value = r.ReadDouble() };
 					int pay = r.ReadInt32();
 					d.PayDate = pay == 0 ? (DateTime?)null : CobraDate(pay);
-					list.Add(d);
+					dilutions.Add(d);
 				}
 			}
-			return list;
+			return dilutions;
 		}
 
 		private static bool IsDividendRecord(DilutionInfo d) => d.DilutionType == 1 || d.DilutionType == 2;
@@ -76,42 +76,42 @@ namespace EllaRel.DataAccess
 		}
 
 		/// <summary>
-		/// The symbol of the industry index of family index (Api's numbers: 1 $SPX, 2 $SP1500, 3 $XJO,
+		/// The symbol of the industry index of family (Api's numbers: 1 $SPX, 2 $SP1500, 3 $XJO,
 		/// 4 $XKO, 9 $SPTSX; ttntrsuffix 1 the select/capped variant) for the cut code classval at the
 		/// level, in the flavour ttntr (1 price, 2 total return); a Warning without one.
 		/// </summary>
-		internal (OperationResult, string) CorrespondingIndustryIndex(int index, int ttntrsuffix, int level, ClassificationScheme scheme, string classval, int ttntr)
+		internal (OperationResult, string) CorrespondingIndustryIndex(int family, int ttntrsuffix, int level, ClassificationScheme scheme, string classval, int ttntr)
 		{
 			var rows = Rows("SELECT a.symbol FROM industryindex i JOIN asset a ON a.assetid=i.assetid WHERE i.family=? AND i.ttntrsuffix=? AND i.level=? AND i.scheme=? AND i.code=? AND i.ttntr=?",
-				index, ttntrsuffix, level, scheme.ToString(), classval, ttntr);
+				family, ttntrsuffix, level, scheme.ToString(), classval, ttntr);
 			if (rows.Count > 0)
 				return (OperationResult.Success, Convert.ToString(rows[0][0]));
 			var result = OperationResult.Warning;
-			result.ErrorMessage = $"no industry index of family {index} for {classval} at level {level}";
+			result.ErrorMessage = $"no industry index of family {family} for {classval} at level {level}";
 			return (result, null);
 		}
 
 		/// <summary>The dividends of each ex date added up.</summary>
 		internal (OperationResult, List<AggregatedDividendInfo>) GetAggregatedDividendInfo(int assetId)
 		{
-			var list = ReadDividends(assetId).GroupBy(d => d.ExDate)
+			var dividends = ReadDividends(assetId).GroupBy(d => d.ExDate)
 				.Select(g => new AggregatedDividendInfo { ExDate = g.Key, PayDate = g.Max(d => d.PayDate), Amount = g.Sum(d => d.Amount) }).ToList();
-			return (OperationResult.Success, list);
+			return (OperationResult.Success, dividends);
 		}
 
 		/// <summary>The unadjusted dividends per ex date from startDate to endDate: one value per ex date, the day's dividends added up.</summary>
 		internal (OperationResult, List<RecIndicator>) GetDividendTimeSeries(int assetId, DateTime startDate, DateTime endDate)
 		{
-			var list = GetAggregatedDividendInfo(assetId).Item2.Where(d => d.ExDate >= startDate && d.ExDate <= EndOrMax(endDate))
+			var series = GetAggregatedDividendInfo(assetId).Item2.Where(d => d.ExDate >= startDate && d.ExDate <= EndOrMax(endDate))
 				.Select(d => new RecIndicator(d.ExDate, d.Amount)).ToList();
-			return (OperationResult.Success, list);
+			return (OperationResult.Success, series);
 		}
 
 		/// <summary>The dividends with ex dates from startDate to endDate; those after today only when showUpcomingDividends.</summary>
 		internal (OperationResult, List<DividendInfo>) GetUnadjustedDividendList(int assetId, DateTime startDate, DateTime endDate, bool showUpcomingDividends)
 		{
-			var list = ReadDividends(assetId).Where(d => d.ExDate >= startDate && d.ExDate <= EndOrMax(endDate) && (showUpcomingDividends || d.ExDate <= DateTime.Today)).ToList();
-			return (OperationResult.Success, list);
+			var dividends = ReadDividends(assetId).Where(d => d.ExDate >= startDate && d.ExDate <= EndOrMax(endDate) && (showUpcomingDividends || d.ExDate <= DateTime.Today)).ToList();
+			return (OperationResult.Success, dividends);
 		}
 
 		/// <summary>All the asset's capital events and dividends, as stored.</summary>
@@ -134,15 +134,15 @@ namespace EllaRel.DataAccess
 		internal (OperationResult, List<RecIndicator>) GetDividendYieldTimeSeries(int assetId, DateTime startdate, DateTime enddate, PaddingType paddingSetting, int limit)
 		{
 			var dilutions = ReadDilutionRecords(assetId);
-			var list = new List<RecIndicator>();
+			var yields = new List<RecIndicator>();
 			foreach (var b in ReadBars(assetId, startdate, enddate, AdjustmentType.NoAdjustment, false))
 			{
 				double sum = 0;
 				foreach (var d in dilutions.Where(d => IsDividendRecord(d) && d.ExDate > b.Date.AddYears(-1) && d.ExDate <= b.Date))
 					sum += d.Value / dilutions.Where(c => IsCapitalRecord(c) && c.ExDate > d.ExDate && c.ExDate <= b.Date).Aggregate(1.0, (f, c) => f * c.Value);
-				list.Add(new RecIndicator(b.Date, b.Close == 0 ? 0 : 100 * sum / b.Close));
+				yields.Add(new RecIndicator(b.Date, b.Close == 0 ? 0 : 100 * sum / b.Close));
 			}
-			return (OperationResult.Success, Last(list, limit));
+			return (OperationResult.Success, Last(yields, limit));
 		}
 
 		/// <summary>The latest value of a named field (table fundamentals) and its date; ErrorAccessingItem when the asset has none.</summary>
@@ -166,12 +166,12 @@ namespace EllaRel.DataAccess
 		{
 			var periods = Rows("SELECT fromdate,todate FROM indexmember WHERE assetid=? AND indexname=?", assetId, indexName)
 				.Select(r => (from: Convert.ToInt32(r[0]), to: Convert.ToInt32(r[1]))).ToList();
-			var list = validDates.Select(v =>
+			var series = validDates.Select(v =>
 			{
 				int d = DateKey(v.Date);
 				return new RecIndicator(v.Date, periods.Any(p => p.from <= d && (p.to == 0 || d <= p.to)) ? 1 : 0);
 			}).ToList();
-			return (OperationResult.Success, list);
+			return (OperationResult.Success, series);
 		}
 
 		/// <summary>Per valid date 1 when it is a padded day, else 0.</summary>
@@ -188,15 +188,15 @@ namespace EllaRel.DataAccess
 		/// </summary>
 		internal (OperationResult, List<RecIndicator>) GetCapitalEventTimeSeries(int assetId, List<RecIndicator> validDates)
 		{
-			var list = validDates.Select(v => new RecIndicator(v.Date, 0)).ToList();
-			DateTime? before = list.Count == 0 ? null : StoredBars(assetId, false).LastOrDefault(b => b.Date < list[0].Date)?.Date;
+			var series = validDates.Select(v => new RecIndicator(v.Date, 0)).ToList();
+			DateTime? before = series.Count == 0 ? null : StoredBars(assetId, false).LastOrDefault(b => b.Date < series[0].Date)?.Date;
 			foreach (var c in ReadDilutionRecords(assetId).Where(IsCapitalRecord))
 			{
-				int i = list.FindIndex(v => v.Date >= c.ExDate);
-				if (i > 0 || i == 0 && (list[0].Date == c.ExDate || c.ExDate > before))
-					list[i].Value = list[i].Value == 0 ? c.Value : list[i].Value * c.Value;
+				int i = series.FindIndex(v => v.Date >= c.ExDate);
+				if (i > 0 || i == 0 && (series[0].Date == c.ExDate || c.ExDate > before))
+					series[i].Value = series[i].Value == 0 ? c.Value : series[i].Value * c.Value;
 			}
-			return (OperationResult.Success, list);
+			return (OperationResult.Success, series);
 		}
 	}
 }

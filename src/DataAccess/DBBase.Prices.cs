@@ -153,8 +153,8 @@ namespace EllaRel.DataAccess
 
 		internal (OperationResult, List<RecIndicator>) GetAux1TimeSeries(int assetId, CobraDateTimeRecordstatus fromDate, CobraDateTimeRecordstatus toDate, PaddingType paddingSetting, int limit)
 		{
-			var list = ReadBars(assetId, fromDate.DateTime, toDate.DateTime, AdjustmentType.NoAdjustment, false).ConvertAll(b => new RecIndicator(b.Date, b.Aux1));
-			return (OperationResult.Success, Last(list, limit));
+			var series = ReadBars(assetId, fromDate.DateTime, toDate.DateTime, AdjustmentType.NoAdjustment, false).ConvertAll(b => new RecIndicator(b.Date, b.Aux1));
+			return (OperationResult.Success, Last(series, limit));
 		}
 
 		/// <summary>

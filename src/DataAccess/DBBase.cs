@@ -162,25 +162,25 @@ namespace EllaRel.DataAccess
 
 		private List<T> ReadAssets<T>(string where, params object[] values) where T : AssetInfo, new()
 		{
-			var list = new List<T>();
+			var assets = new List<T>();
 			using (var cmd = Command(AssetColumns + where, values))
 			{
-				NGTable t = new NGTable(cmd);
-				while (!t.EOF)
+				NGTable table = new NGTable(cmd);
+				while (!table.EOF)
 				{
-					var a = new T { AssetId = t.FieldAsInt64(0), Symbol = t.FieldAsString(1), Name = t.FieldAsString(2), StatusCode = t.FieldAsInteger(3) };
-					if (a is AssetInfoAdv adv)
+					var asset = new T { AssetId = table.FieldAsInt64(0), Symbol = table.FieldAsString(1), Name = table.FieldAsString(2), StatusCode = table.FieldAsInteger(3) };
+					if (asset is AssetInfoAdv adv)
 					{
-						adv.ShortName = t.FieldAsString(4);
-						adv.IssuerId = t.FieldAsInteger(5);
-						adv.PCode = t.FieldAsInt64(6);
+						adv.ShortName = table.FieldAsString(4);
+						adv.IssuerId = table.FieldAsInteger(5);
+						adv.PCode = table.FieldAsInt64(6);
 					}
-					list.Add(a);
-					t.Next();
+					assets.Add(asset);
+					table.Next();
 				}
-				t.Close();
+				table.Close();
 			}
-			return list;
+			return assets;
 		}
 
 		internal List<AssetInfo> GetAssetList() => ReadAssets<AssetInfo>("ORDER BY assetid");
@@ -211,8 +211,8 @@ namespace EllaRel.DataAccess
 
 		internal AssetTypeCollection GetAssetTypeCollection(int assetId)
 		{
-			var r = Rows("SELECT basetype,subtype1,subtype2,subtype3 FROM asset WHERE assetid=?", assetId).FirstOrDefault();
-			return r == null ? null : new AssetTypeCollection { BaseType = Convert.ToInt32(r[0]), Subtype1 = Convert.ToInt32(r[1]), Subtype2 = Convert.ToInt32(r[2]), Subtype3 = Convert.ToInt32(r[3]) };
+			var row = Rows("SELECT basetype,subtype1,subtype2,subtype3 FROM asset WHERE assetid=?", assetId).FirstOrDefault();
+			return row == null ? null : new AssetTypeCollection { BaseType = Convert.ToInt32(row[0]), Subtype1 = Convert.ToInt32(row[1]), Subtype2 = Convert.ToInt32(row[2]), Subtype3 = Convert.ToInt32(row[3]) };
 		}
 	}
 }
