@@ -180,21 +180,21 @@ namespace Updater
 			using (var index = new BinaryWriter(File.Create(Path.Combine(Folder, stem + ".index.cobra"))))
 			using (var data = new BinaryWriter(File.Create(Path.Combine(Folder, stem + ".data.cobra"))))
 			{
-				int n = 0;
+				int first = 0;
 				foreach (int id in ids.Where(records.ContainsKey))
 				{
-					var list = records[id];
+					var assetRecords = records[id];
 					index.Write(id);
-					index.Write(n);
-					index.Write(list.Count);
-					foreach (var r in list)
+					index.Write(first);
+					index.Write(assetRecords.Count);
+					foreach (var r in assetRecords)
 					{
 						long at = data.BaseStream.Position;
 						write(data, r);
 						if (data.BaseStream.Position - at != size)
 							throw new InvalidOperationException(stem + ": record of " + (data.BaseStream.Position - at) + " bytes");
 					}
-					n += list.Count;
+					first += assetRecords.Count;
 				}
 			}
 			File.Create(Path.Combine(Folder, stem + ".bloxindex.cobra")).Close();
