@@ -26,28 +26,28 @@ namespace EllaRel.DataAccess {
 		{
 			get
 			{
-				if (uderlyingSymbolToassetIdDatabase == null) {
-					uderlyingSymbolToassetIdDatabase = new Dictionary<String, assetIdDatabase>(StringComparer.InvariantCultureIgnoreCase);
+				if (underlyingSymbolToassetIdDatabase == null) {
+					underlyingSymbolToassetIdDatabase = new Dictionary<String, assetIdDatabase>(StringComparer.InvariantCultureIgnoreCase);
 				}
-				return uderlyingSymbolToassetIdDatabase;
+				return underlyingSymbolToassetIdDatabase;
 			}
 			set
 			{
-				uderlyingSymbolToassetIdDatabase = value;
+				underlyingSymbolToassetIdDatabase = value;
 			}
 		}
 		private static Dictionary<Int32, SymbolDatabase> assetIdToSymbolDatabase
 		{
 			get
 			{
-				if (underlyingSssetIdToSymbolDatabase == null) {
-					underlyingSssetIdToSymbolDatabase = new Dictionary<Int32, SymbolDatabase>();
+				if (underlyingAssetIdToSymbolDatabase == null) {
+					underlyingAssetIdToSymbolDatabase = new Dictionary<Int32, SymbolDatabase>();
 				}
-				return underlyingSssetIdToSymbolDatabase;
+				return underlyingAssetIdToSymbolDatabase;
 			}
 			set
 			{
-				underlyingSssetIdToSymbolDatabase = value;
+				underlyingAssetIdToSymbolDatabase = value;
 			}
 		}
 		private static Dictionary<int, String> assetIdToSecurityName

@@ -90,9 +90,9 @@ namespace EllaRel.DataAccess
 
 		internal static EditionCollection Editions;
 
-		private static Dictionary<string, assetIdDatabase> uderlyingSymbolToassetIdDatabase;
+		private static Dictionary<string, assetIdDatabase> underlyingSymbolToassetIdDatabase;
 
-		private static Dictionary<int, SymbolDatabase> underlyingSssetIdToSymbolDatabase;
+		private static Dictionary<int, SymbolDatabase> underlyingAssetIdToSymbolDatabase;
 
 		private static Dictionary<int, string> underlyingAssetIdToSecurityName;
 

@@ -100,7 +100,7 @@ namespace EllaRel.WatchListLibrary
         /// Shows a tab only when some group on it applies to the selected nav item; tab group 0
         /// matches every group.
         /// </summary>
-        public void SetTabPagesVisibityStatus(ref FilterTabPageList tpList)
+        public void SetTabPagesVisibilityStatus(ref FilterTabPageList tpList)
         {
             List<FilterTabPage> activePages = new List<FilterTabPage>();
 
@@ -124,9 +124,9 @@ namespace EllaRel.WatchListLibrary
 
         /// <summary>
         /// Shows only the tab titled "All"; the two-tab rule below is kept in step with
-        /// SetTabPagesVisibityStatus.
+        /// SetTabPagesVisibilityStatus.
         /// </summary>
-        public void SetTabPagesVisibityStatusALL(ref FilterTabPageList tpList)
+        public void SetTabPagesVisibilityStatusALL(ref FilterTabPageList tpList)
         {
             List<FilterTabPage> activePages = new List<FilterTabPage>();
 

@@ -673,7 +673,7 @@ namespace EllaRel.WatchListLibrary
 
             lv2.GetColumn(0).Renderer = null;
             lv2.GetColumn(1).Renderer = null;
-            filterPanel.SetTabPagesVisibityStatus(ref fpTabList);
+            filterPanel.SetTabPagesVisibilityStatus(ref fpTabList);
 
             tc.SuspendLayout();
             // With no active filter tabs there is nothing to filter on, so the tabs and lists are

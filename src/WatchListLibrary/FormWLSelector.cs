@@ -522,11 +522,11 @@ namespace EllaRel.WatchListLibrary
 			lvSelectedAssets.GetColumn(1).Renderer = null;
 			if (showAllFilters)
 			{
-				filterPanel.SetTabPagesVisibityStatusALL(ref fpTabList);
+				filterPanel.SetTabPagesVisibilityStatusALL(ref fpTabList);
 			}
 			else
 			{
-				filterPanel.SetTabPagesVisibityStatus(ref fpTabList);
+				filterPanel.SetTabPagesVisibilityStatus(ref fpTabList);
 			}
 			tc.SuspendLayout();
 			if (fpTabList.ActiveTabs > 0)
@@ -1063,7 +1063,7 @@ namespace EllaRel.WatchListLibrary
 			}
 		}
 
-		private void btnExitEithoutSaving_Click(object sender, EventArgs e)
+		private void btnExitWithoutSaving_Click(object sender, EventArgs e)
 		{
 			Close();
 		}
