@@ -60,9 +60,9 @@ namespace EllaRel.Tests
 			Assert.Equal(new[] { "ARVX", "BLQN", "CPRZ", "DWLT", "EMBQ" }, Rebuilt(Get("US Stocks")));
 			// A database whose query fails (here one not installed) is passed over, and the next one still answers.
 			var dbs = new List<Database> { Database.StocksUK, Database.IndicesUS };
-			Api.GetSecList2(dbs, "SELECT a1.assetid FROM asset a1", null, out var found);
+			Api.GetSecurityList(dbs, "SELECT a1.assetid FROM asset a1", null, out var found);
 			Assert.Contains(found, s => s.Symbol == "$USX500");
-			Api.GetSecList3(dbs, "SELECT a1.assetid FROM asset a1", out found);
+			Api.GetSecurityList(dbs, "SELECT a1.assetid FROM asset a1", out found);
 			Assert.Contains(found, s => s.Symbol == "$USX500");
 
 			var picks = Get("Core Picks");

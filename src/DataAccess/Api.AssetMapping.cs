@@ -1393,7 +1393,7 @@ namespace EllaRel.DataAccess
         /// </summary>
         /// <param name="aids">The assetIds to look for stocks for</param>
         /// <param name="items">returns a list of stocks as recstockcodename</param>
-        internal static void GetSecList2(HashSet<int> aids, out SecurityList items)
+        internal static void GetSecurityList(HashSet<int> aids, out SecurityList items)
         {
             items = new SecurityList();
             lock (codeMapLock)
@@ -1420,7 +1420,7 @@ namespace EllaRel.DataAccess
         /// <param name="qs">the sql to search the filter with</param>
         /// <param name="searchState">the mask to use in the search</param>
         /// <param name="items">returns a list of stocks as recstockcodename</param>
-        internal static void GetSecList2(List<Database> dbList, string qs, SearchState searchState, out SecurityList items)
+        internal static void GetSecurityList(List<Database> dbList, string qs, SearchState searchState, out SecurityList items)
         {
 
             items = new SecurityList();

@@ -306,7 +306,7 @@ namespace EllaRel.DataAccess
 
             }
 
-            GetSecList3(navtreeDbs, qs, out scl);
+            GetSecurityList(navtreeDbs, qs, out scl);
 
             return scl;
         }
@@ -315,7 +315,7 @@ namespace EllaRel.DataAccess
         /// Runs qs against each database in turn and merges the hits into one set of securities. A
         /// failure in one database is logged, and the loop goes on with the next.
         /// </summary>
-        internal static void GetSecList3(List<Database> dbList, string qs, out SecurityList items)
+        internal static void GetSecurityList(List<Database> dbList, string qs, out SecurityList items)
         {
             items = new SecurityList();
             long connectionTime = 0; long numGotten = 0;

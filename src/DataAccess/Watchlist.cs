@@ -1173,7 +1173,7 @@ namespace EllaRel.DataAccess
 
 		public void ReturnContentsList(out SecurityList items)
 		{
-			Api.GetSecList2(AssetIdList, out items);
+			Api.GetSecurityList(AssetIdList, out items);
 		}
 
 		internal void ReturnCandidateList(out SecurityList items)
@@ -1183,7 +1183,7 @@ namespace EllaRel.DataAccess
 			try
 			{
 				BuildQuery(out var validDbList);
-				Api.GetSecList2(validDbList, SqlText, SearchState, out items);
+				Api.GetSecurityList(validDbList, SqlText, SearchState, out items);
 			}
 			catch (Exception ex)
 			{
